@@ -1,0 +1,20 @@
+// Does AutoCAD's part for the example: loads the plug-in (NETLOAD) and runs its TorraLix
+// command through the AutoCAD stand-in. WPF windows need Windows.
+using System;
+using System.IO;
+using System.Reflection;
+using Autodesk.AutoCAD.ApplicationServices;
+
+namespace Host
+{
+    public static class Program
+    {
+        [STAThread]
+        public static void Main(string[] args)
+        {
+            string plugin = args.Length > 0 ? args[0] : Path.Combine("src", "bin", "Debug", "net10.0-windows", "TorraLix.dll");
+            Assembly.LoadFrom(Path.GetFullPath(plugin));
+            Application.DocumentManager.MdiActiveDocument.SendStringToExecute("TorraLix ", true, false, false);
+        }
+    }
+}

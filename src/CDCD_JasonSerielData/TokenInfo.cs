@@ -1,0 +1,7 @@
+namespace CDCD_JasonSerielData
+{
+    public class TokenInfo
+    {
+        public string access_token { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace CDCD_JasonSerielData
+{
+    public class UserInfoData
+    {
+        public UserInfo OBJ { get; set; }
+    }
+}

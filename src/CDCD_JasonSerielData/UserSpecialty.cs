@@ -1,0 +1,8 @@
+namespace CDCD_JasonSerielData
+{
+    public class UserSpecialty
+    {
+        public string specialtyCode { get; set; }
+        public string specialtyName { get; set; }
+    }
+}

@@ -1,0 +1,23 @@
+using System;
+using System.Net;
+using CDCS_Static;
+
+namespace CDCS_Util
+{
+    /// <summary>
+    /// 与服务器通信时的异常
+    /// </summary>
+    public class BaseException : Exception
+    {
+        public int ErrorCode { get; private set; }
+
+        public BaseException(WebException ex) : this(ex, 0)
+        {
+        }
+
+        public BaseException(WebException ex, int errorCode) : base(MessageConstant.MESSAGE_E_NETWORK + ex.Message, ex)
+        {
+            ErrorCode = errorCode;
+        }
+    }
+}

@@ -1,0 +1,53 @@
+// Stand-in for AutoCAD's Document: a drawing held in memory. SendStringToExecute runs the
+// [CommandMethod] of that name from the loaded plug-ins.
+using System;
+using System.Linq;
+using System.Reflection;
+using Autodesk.AutoCAD.Runtime;
+
+namespace Autodesk.AutoCAD.ApplicationServices
+{
+    public class Document
+    {
+        public Document(string name)
+        {
+            Name = name;
+        }
+
+        public string Name { get; private set; }
+
+        public void SendStringToExecute(string command, bool activate, bool wrapUpInactiveDoc, bool echoCommand)
+        {
+            foreach (string name in command.Split(new[] { ' ', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                CommandRegistry.Run(name);
+            }
+        }
+    }
+
+    internal static class CommandRegistry
+    {
+        public static void Run(string name)
+        {
+            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                Type[] types;
+                try { types = assembly.GetTypes(); }
+                catch (ReflectionTypeLoadException ex) { types = ex.Types.Where(t => t != null).ToArray(); }
+                foreach (Type type in types)
+                {
+                    foreach (MethodInfo method in type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static))
+                    {
+                        CommandMethodAttribute attr = method.GetCustomAttribute<CommandMethodAttribute>();
+                        if (attr != null && string.Equals(attr.GlobalName, name, StringComparison.OrdinalIgnoreCase))
+                        {
+                            method.Invoke(method.IsStatic ? null : Activator.CreateInstance(type), null);
+                            return;
+                        }
+                    }
+                }
+            }
+            throw new InvalidOperationException("Unknown command: " + name);
+        }
+    }
+}

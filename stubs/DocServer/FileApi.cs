@@ -1,0 +1,39 @@
+// Stand-in for the document server: files moved by URL, kept in the files folder.
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
+
+namespace DocServer
+{
+    public static class FileApi
+    {
+        public static void Map(WebApplication app, Store store)
+        {
+            app.MapPut("/files/{**path}", async (string path, HttpContext context) =>
+            {
+                string local = LocalPath(store, path);
+                Directory.CreateDirectory(Path.GetDirectoryName(local));
+                using (FileStream file = File.Create(local))
+                {
+                    await context.Request.Body.CopyToAsync(file);
+                }
+                return Results.Ok();
+            });
+            app.MapGet("/files/{**path}", (string path) =>
+            {
+                string local = LocalPath(store, path);
+                return File.Exists(local) ? Results.File(File.ReadAllBytes(local), "application/octet-stream") : Results.NotFound();
+            });
+        }
+
+        /// <summary>Where a file of that server path is kept.</summary>
+        public static string LocalPath(Store store, string path)
+        {
+            string local = Path.GetFullPath(Path.Combine(store.FilesFolder, path.Replace('\\', '/')));
+            if (!local.StartsWith(Path.GetFullPath(store.FilesFolder)))
+            {
+                throw new ArgumentException("path");
+            }
+            return local;
+        }
+    }
+}
