@@ -7,10 +7,10 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
 using CDCD_JasonSerielData;
-using MELLENOR_Util;
+using CDCS_Util;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
-using MELLENOR_Static;
+using CDCS_Static;
 
 namespace TorraLix
 {
@@ -43,11 +43,11 @@ namespace TorraLix
             }
             catch (System.Net.WebException fex)
             {
-                MELLENOR_Util.ExceptionUtil.ExceptionExport(new BaseException(fex));
+                CDCS_Util.ExceptionUtil.ExceptionExport(new BaseException(fex));
             }
             catch (Exception ex)
             {
-                MELLENOR_Util.ExceptionUtil.ExceptionExport(ex);
+                CDCS_Util.ExceptionUtil.ExceptionExport(ex);
             }
         }
 
@@ -65,11 +65,11 @@ namespace TorraLix
             }
             catch (System.Net.WebException fex)
             {
-                MELLENOR_Util.ExceptionUtil.ExceptionExport(new BaseException(fex));
+                CDCS_Util.ExceptionUtil.ExceptionExport(new BaseException(fex));
             }
             catch (Exception ex)
             {
-                MELLENOR_Util.ExceptionUtil.ExceptionExport(ex);
+                CDCS_Util.ExceptionUtil.ExceptionExport(ex);
             }
         }
 
@@ -90,11 +90,11 @@ namespace TorraLix
             }
             catch (System.Net.WebException fex)
             {
-                MELLENOR_Util.ExceptionUtil.ExceptionExport(new BaseException(fex));
+                CDCS_Util.ExceptionUtil.ExceptionExport(new BaseException(fex));
             }
             catch (Exception ex)
             {
-                MELLENOR_Util.ExceptionUtil.ExceptionExport(ex);
+                CDCS_Util.ExceptionUtil.ExceptionExport(ex);
             }
         }
 
@@ -184,11 +184,11 @@ namespace TorraLix
             }
             catch (System.Net.WebException fex)
             {
-                MELLENOR_Util.ExceptionUtil.ExceptionExport(new BaseException(fex));
+                CDCS_Util.ExceptionUtil.ExceptionExport(new BaseException(fex));
             }
             catch (Exception ex)
             {
-                MELLENOR_Util.ExceptionUtil.ExceptionExport(ex);
+                CDCS_Util.ExceptionUtil.ExceptionExport(ex);
             }
 
 
@@ -248,11 +248,11 @@ namespace TorraLix
             }
             catch (System.Net.WebException fex)
             {
-                MELLENOR_Util.ExceptionUtil.ExceptionExport(new BaseException(fex));
+                CDCS_Util.ExceptionUtil.ExceptionExport(new BaseException(fex));
             }
             catch (Exception ex)
             {
-                MELLENOR_Util.ExceptionUtil.ExceptionExport(ex);
+                CDCS_Util.ExceptionUtil.ExceptionExport(ex);
             }
         }
 
@@ -266,11 +266,11 @@ namespace TorraLix
             }
             catch (System.Net.WebException fex)
             {
-                MELLENOR_Util.ExceptionUtil.ExceptionExport(new BaseException(fex));
+                CDCS_Util.ExceptionUtil.ExceptionExport(new BaseException(fex));
             }
             catch (Exception ex)
             {
-                MELLENOR_Util.ExceptionUtil.ExceptionExport(ex);
+                CDCS_Util.ExceptionUtil.ExceptionExport(ex);
             }
         }
 

@@ -1,4 +1,4 @@
-using MELLENOR_Model;
+using CDCS_Model;
 using System.Collections.Generic;
 using System.IO;
 

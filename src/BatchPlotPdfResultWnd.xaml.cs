@@ -1,6 +1,6 @@
-using MELLENOR_Model;
-using MELLENOR_Util;
-using MELLENOR_Util.UI;
+using CDCS_Model;
+using CDCS_Util;
+using CDCS_Util.UI;
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -29,11 +29,11 @@ namespace TorraLix
             }
             catch (System.Net.WebException fex)
             {
-                MELLENOR_Util.ExceptionUtil.ExceptionExport(new BaseException(fex));
+                CDCS_Util.ExceptionUtil.ExceptionExport(new BaseException(fex));
             }
             catch (Exception ex)
             {
-                MELLENOR_Util.ExceptionUtil.ExceptionExport(ex);
+                CDCS_Util.ExceptionUtil.ExceptionExport(ex);
             }
         }
 
@@ -60,9 +60,9 @@ namespace TorraLix
             // here.
             bool isSuccessed = (bool)value;
             if (isSuccessed)
-                return CommonUtil.GetImagePath(MELLENOR_Static.CommonConstant.IMAGE_NAME_REF_CORRECT);
+                return CommonUtil.GetImagePath(CDCS_Static.CommonConstant.IMAGE_NAME_REF_CORRECT);
             else
-                return CommonUtil.GetImagePath(MELLENOR_Static.CommonConstant.IMAGE_NAME_REF_ERROR);
+                return CommonUtil.GetImagePath(CDCS_Static.CommonConstant.IMAGE_NAME_REF_ERROR);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)

@@ -1,14 +1,14 @@
-using MELLENOR_Model;
+using CDCS_Model;
 using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.IO;
-using MELLENOR_Util;
+using CDCS_Util;
 using Encoding = System.Text.Encoding;
 using FileStream = System.IO.FileStream;
 using CDCD_JasonSerielData;
-using MELLENOR_Static;
+using CDCS_Static;
 
 using System.Linq;
 using WPF = System.Windows.Controls;
@@ -53,11 +53,11 @@ namespace TorraLix
             }
             catch (System.Net.WebException fex)
             {
-                MELLENOR_Util.ExceptionUtil.ExceptionExport(new BaseException(fex));
+                CDCS_Util.ExceptionUtil.ExceptionExport(new BaseException(fex));
             }
             catch (Exception ex)
             {
-                MELLENOR_Util.ExceptionUtil.ExceptionExport(ex);
+                CDCS_Util.ExceptionUtil.ExceptionExport(ex);
             }
             finally
             {
@@ -292,11 +292,11 @@ namespace TorraLix
             }
             catch (System.Net.WebException fex)
             {
-                MELLENOR_Util.ExceptionUtil.ExceptionExport(new BaseException(fex));
+                CDCS_Util.ExceptionUtil.ExceptionExport(new BaseException(fex));
             }
             catch (Exception ex)
             {
-                MELLENOR_Util.ExceptionUtil.ExceptionExport(ex);
+                CDCS_Util.ExceptionUtil.ExceptionExport(ex);
             }
         }
         private void btnSelectPath_Click(object sender, RoutedEventArgs e)
@@ -315,11 +315,11 @@ namespace TorraLix
             }
             catch (System.Net.WebException fex)
             {
-                MELLENOR_Util.ExceptionUtil.ExceptionExport(new BaseException(fex));
+                CDCS_Util.ExceptionUtil.ExceptionExport(new BaseException(fex));
             }
             catch (Exception ex)
             {
-                MELLENOR_Util.ExceptionUtil.ExceptionExport(ex);
+                CDCS_Util.ExceptionUtil.ExceptionExport(ex);
             }
         }
         private void btnCancle_Click(object sender, RoutedEventArgs e)
@@ -342,11 +342,11 @@ namespace TorraLix
             }
             catch (System.Net.WebException fex)
             {
-                MELLENOR_Util.ExceptionUtil.ExceptionExport(new BaseException(fex));
+                CDCS_Util.ExceptionUtil.ExceptionExport(new BaseException(fex));
             }
             catch (Exception ex)
             {
-                MELLENOR_Util.ExceptionUtil.ExceptionExport(ex);
+                CDCS_Util.ExceptionUtil.ExceptionExport(ex);
             }
             finally
             {
@@ -367,11 +367,11 @@ namespace TorraLix
             }
             catch (System.Net.WebException fex)
             {
-                MELLENOR_Util.ExceptionUtil.ExceptionExport(new BaseException(fex));
+                CDCS_Util.ExceptionUtil.ExceptionExport(new BaseException(fex));
             }
             catch (Exception ex)
             {
-                MELLENOR_Util.ExceptionUtil.ExceptionExport(ex);
+                CDCS_Util.ExceptionUtil.ExceptionExport(ex);
             }
             finally
             {

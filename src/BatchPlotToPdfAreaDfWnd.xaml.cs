@@ -1,8 +1,8 @@
 using Autodesk.AutoCAD.ApplicationServices;
 using CDCD_JasonSerielData;
-using MELLENOR_Model;
-using MELLENOR_Static;
-using MELLENOR_Util;
+using CDCS_Model;
+using CDCS_Static;
+using CDCS_Util;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,5 +1,5 @@
 using CDCD_JasonSerielData;
-using MELLENOR_Util;
+using CDCS_Util;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

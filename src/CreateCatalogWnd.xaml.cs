@@ -5,14 +5,14 @@ namespace TorraLix
     using System.Windows;
     using System.Windows.Data;
     using System.Windows.Controls;
-    using MELLENOR_Util;
+    using CDCS_Util;
     using System.Collections.Generic;
     using Autodesk.AutoCAD.DatabaseServices;
     using System;
     using System.Linq;
-    using MELLENOR_Model;
+    using CDCS_Model;
     using CDCD_JasonSerielData;
-    using MELLENOR_Static;
+    using CDCS_Static;
 
     /// <summary>
     /// 创建图纸目录
@@ -83,28 +83,28 @@ namespace TorraLix
                 return;
             }
 
-                CDCD_JasonSerielData.StandardCheckCommonValue standardCheckCommonValue = MELLENOR_Static.ApplicationVariable.standardCheckCommonValue;
+                CDCD_JasonSerielData.StandardCheckCommonValue standardCheckCommonValue = CDCS_Static.ApplicationVariable.standardCheckCommonValue;
 
                 // 这里存在有两种情况，一是project-design和project-tz都下载一遍，dwgFileId相同，但文件相同版本号不同，那么是可以的
                 // 还一种情况，project-design有一张图纸，project-tz有相同dwgFileId的图纸，那么是在project-design下载的基础上，再进行增量下载
                 // 这种情况，一个文件被下载多次。
-                string localSpecialtyCode = MELLENOR_Util.CommonUtil.objToStr(item.specialtyCode);
-                string dwgFileId = MELLENOR_Util.CommonUtil.objToStr(item.dwgFileId);
-                string dwgFileDetailId = MELLENOR_Util.CommonUtil.objToStr(item.dwgFileDetailId);
-                string dwgFileName = MELLENOR_Util.CommonUtil.objToStr(item.dwgFileName);
+                string localSpecialtyCode = CDCS_Util.CommonUtil.objToStr(item.specialtyCode);
+                string dwgFileId = CDCS_Util.CommonUtil.objToStr(item.dwgFileId);
+                string dwgFileDetailId = CDCS_Util.CommonUtil.objToStr(item.dwgFileDetailId);
+                string dwgFileName = CDCS_Util.CommonUtil.objToStr(item.dwgFileName);
 
                 // 本地文件路径
-                string localDwgFilePath = MELLENOR_Util.CommonUtil.GetLocalDwgFilePath(projectId, packageId, subitemId, localSpecialtyCode);
+                string localDwgFilePath = CDCS_Util.CommonUtil.GetLocalDwgFilePath(projectId, packageId, subitemId, localSpecialtyCode);
                 // 本地文件物理路径
                 string localFullPathToFileName = localDwgFilePath + dwgFileName;
 
                 // 创建文件夹
-                if (MELLENOR_Util.FileUtil.CreateFolder(localDwgFilePath))
+                if (CDCS_Util.FileUtil.CreateFolder(localDwgFilePath))
                 {
                     //----------------------------------------------------
                     // 根据图纸ID生成下载url
-                    string serverDwgFileUrl = MELLENOR_Util.CommonUtil.GetServerDwgFileUrl(projectId, packageId, subitemId, localSpecialtyCode)
-                        + MELLENOR_Util.CommonUtil.GetServerDwgFileName(dwgFileId, item.currentVersion, item.temVersion);
+                    string serverDwgFileUrl = CDCS_Util.CommonUtil.GetServerDwgFileUrl(projectId, packageId, subitemId, localSpecialtyCode)
+                        + CDCS_Util.CommonUtil.GetServerDwgFileName(dwgFileId, item.currentVersion, item.temVersion);
 
                     // DownloadDwgFile takes parallel arrays. Index 0 of url, output and updateTime
                     // describes the same single file.
@@ -125,7 +125,7 @@ namespace TorraLix
                     ProjectModel projectModel = new ProjectModel();
                     // The reference relations are looked up by the single detail id of this file
                     // only.
-                    List<RefMainDrawData> refRelationList = projectModel.GetRefRelationList(projectId, detailIds, MELLENOR_Static.ApplicationVariable.tokenInfo.access_token);
+                    List<RefMainDrawData> refRelationList = projectModel.GetRefRelationList(projectId, detailIds, CDCS_Static.ApplicationVariable.tokenInfo.access_token);
 
                     if (refRelationList != null && refRelationList.Count > 0)
                     {
@@ -172,8 +172,8 @@ namespace TorraLix
                 tzSpcodes,
                 2,
                 0,
-                MELLENOR_Static.ApplicationVariable.userInfo.OBJ.userId,
-                MELLENOR_Static.ApplicationVariable.tokenInfo.access_token);
+                CDCS_Static.ApplicationVariable.userInfo.OBJ.userId,
+                CDCS_Static.ApplicationVariable.tokenInfo.access_token);
             // On a null server list nothing is downloaded, no progress bar is shown and
             // tempDesignFile is left unchanged.
             if (tmpFileList == null)
@@ -199,10 +199,10 @@ namespace TorraLix
                 // downloaded below.
                 tempDesignFile.Add(item);
 
-                string localSpecialtyCode = MELLENOR_Util.CommonUtil.objToStr(item.specialtyCode);
-                string dwgFileId = MELLENOR_Util.CommonUtil.objToStr(item.dwgFileId);
-                string dwgFileName = MELLENOR_Util.CommonUtil.objToStr(item.dwgFileName);
-                string localDwgFilePath = MELLENOR_Util.CommonUtil.GetLocalDwgFilePath(projectId, packageId, selectSubitemId, localSpecialtyCode);
+                string localSpecialtyCode = CDCS_Util.CommonUtil.objToStr(item.specialtyCode);
+                string dwgFileId = CDCS_Util.CommonUtil.objToStr(item.dwgFileId);
+                string dwgFileName = CDCS_Util.CommonUtil.objToStr(item.dwgFileName);
+                string localDwgFilePath = CDCS_Util.CommonUtil.GetLocalDwgFilePath(projectId, packageId, selectSubitemId, localSpecialtyCode);
                 string localFullPathToFileName = localDwgFilePath + dwgFileName;
 
                 // The file is downloaded when it is missing locally or when the MD5 check reports
@@ -210,7 +210,7 @@ namespace TorraLix
                 Boolean bDown = false;
                 // 判断本地文件是否存在
                 // 如果存在
-                if (MELLENOR_Util.FileUtil.IsFileExist(localFullPathToFileName))
+                if (CDCS_Util.FileUtil.IsFileExist(localFullPathToFileName))
                 {
                     // 判断该文件是否需要更新
                     int nStatus = CheckLocalFileStatusByMd5(item.md5History, localFullPathToFileName);
@@ -295,7 +295,7 @@ namespace TorraLix
             System.Data.DataTable tmpSpecialty = new System.Data.DataTable();
             tmpSpecialty.Columns.Add(new System.Data.DataColumn("spCode", typeof(String)));
             tmpSpecialty.Columns.Add(new System.Data.DataColumn("spName", typeof(String)));
-            List<UserSpecialty> usList = MELLENOR_Static.ApplicationVariable.userInfo.OBJ.userSpecialtyList;
+            List<UserSpecialty> usList = CDCS_Static.ApplicationVariable.userInfo.OBJ.userSpecialtyList;
             if (usList != null)
             {
                 for (int index = 0; index < usList.Count; index++)
@@ -338,7 +338,7 @@ namespace TorraLix
                     foreach (DrawFrame item in retList)
                     {
                         // 本地名称
-                        item.dramFrameLocalPath = MELLENOR_Util.CommonUtil.GetLocalStandardDrawFramePath() + item.drawframeFileName + ".dwg";
+                        item.dramFrameLocalPath = CDCS_Util.CommonUtil.GetLocalStandardDrawFramePath() + item.drawframeFileName + ".dwg";
                     }
                 }
             }
@@ -366,9 +366,9 @@ namespace TorraLix
         private void DownLoadCatalogFile(CDCD_JasonSerielData.DrawFrame selectItem)
         {
             // A frame file that already exists locally is used as it is and is never refreshed.
-            if (!MELLENOR_Util.FileUtil.IsFileExist(selectItem.dramFrameLocalPath))
+            if (!CDCS_Util.FileUtil.IsFileExist(selectItem.dramFrameLocalPath))
             {
-                string strServerUrl = MELLENOR_Util.CommonUtil.GetServerStandardDrawFrameUrl() + selectItem.drawframeFileId + ".dwg";
+                string strServerUrl = CDCS_Util.CommonUtil.GetServerStandardDrawFrameUrl() + selectItem.drawframeFileId + ".dwg";
 
                 string[] url = new string[1];
                 string[] output = new string[1];
@@ -377,7 +377,7 @@ namespace TorraLix
                 output[0] = selectItem.dramFrameLocalPath;
                 updateTime[0] = selectItem.createTime;
 
-                if (MELLENOR_Util.FileUtil.CreateFolder(MELLENOR_Util.CommonUtil.GetLocalStandardDrawFramePath()))
+                if (CDCS_Util.FileUtil.CreateFolder(CDCS_Util.CommonUtil.GetLocalStandardDrawFramePath()))
                 {
                     UtilModel utilModel = new UtilModel();
                     utilModel.DownloadDwgFile(url, output, updateTime);
@@ -403,18 +403,18 @@ namespace TorraLix
                     continue;
                 }
 
-                string dwgFileId = MELLENOR_Util.CommonUtil.objToStr(item.dwgFileId);
-                string dwgFileName = MELLENOR_Util.CommonUtil.objToStr(item.dwgFileName);
+                string dwgFileId = CDCS_Util.CommonUtil.objToStr(item.dwgFileId);
+                string dwgFileName = CDCS_Util.CommonUtil.objToStr(item.dwgFileName);
                 // This path must be built from the same subitem id that DownLoadDwgs used, or
                 // files that were just downloaded will not be found.
-                string localDwgFilePath = MELLENOR_Util.CommonUtil.GetLocalDwgFilePath(projectId, packageId, selectSubitemId, specialtyCode);
+                string localDwgFilePath = CDCS_Util.CommonUtil.GetLocalDwgFilePath(projectId, packageId, selectSubitemId, specialtyCode);
                 string localFullPathToFileName = localDwgFilePath + dwgFileName;
 
                 // 如果本地文件存在
-                if (MELLENOR_Util.FileUtil.IsFileExist(localFullPathToFileName))
+                if (CDCS_Util.FileUtil.IsFileExist(localFullPathToFileName))
                 {
                     // 从dwg中获取图框属性（图号，图名，子项）
-                    List<DrawFrameAttributeInfo> retList = MELLENOR_Util.CADUtil.GetDrawFrameAttributeInfoFromDwgFile_New(localFullPathToFileName);
+                    List<DrawFrameAttributeInfo> retList = CDCS_Util.CADUtil.GetDrawFrameAttributeInfoFromDwgFile_New(localFullPathToFileName);
                     // A drawing with no frame attributes adds no row. A drawing with several
                     // frames adds one row per frame, and all of those rows carry the same
                     // dwgFileName.
@@ -502,7 +502,7 @@ namespace TorraLix
             List<DrawFrameAttrDataForDwgFile> retAttrData = new List<DrawFrameAttrDataForDwgFile>();
 
             DrawFrameModel model = new DrawFrameModel();
-            List<DrawFrameAttrDataForDwgFile> tmpData = model.getDrawFrameAttrData(packageId, subitem, specialtyCode, MELLENOR_Static.ApplicationVariable.tokenInfo.access_token);
+            List<DrawFrameAttrDataForDwgFile> tmpData = model.getDrawFrameAttrData(packageId, subitem, specialtyCode, CDCS_Static.ApplicationVariable.tokenInfo.access_token);
 
             if (tmpData != null && tmpData.Count > 0)
             {
@@ -536,14 +536,14 @@ namespace TorraLix
             // fail.
             if (!IsInteger(xh))
             {
-                System.Windows.MessageBox.Show(MELLENOR_Static.MessageConstant.MESSAGE_E_260);
+                System.Windows.MessageBox.Show(CDCS_Static.MessageConstant.MESSAGE_E_260);
                 return false;
             }
 
             string ver = editVer.Text.Trim().ToString();
             if (!IsInteger(ver))
             {
-                System.Windows.MessageBox.Show(MELLENOR_Static.MessageConstant.MESSAGE_E_261);
+                System.Windows.MessageBox.Show(CDCS_Static.MessageConstant.MESSAGE_E_261);
                 return false;
             }
 
@@ -871,7 +871,7 @@ namespace TorraLix
             {
                 try
                 {
-                    string specialtyCode = MELLENOR_Util.CommonUtil.objToStr(specialtyListcomboBox.SelectedValue);
+                    string specialtyCode = CDCS_Util.CommonUtil.objToStr(specialtyListcomboBox.SelectedValue);
                     // 该专业目录下没有图纸
                     if (specialtyCode == "" || specialtyCode.Length == 0)
                     {
@@ -907,7 +907,7 @@ namespace TorraLix
                         LoadedFileDrawCode(specialtyCode, tmpFileList, drawCodeAndNameList, selectSubitemId);
 
                         // 重置排序并刷新Grid
-                        MELLENOR_Util.CommonUtil.SortDrawCodeByKey(catalogKeySortlist, drawCodeAndNameList);
+                        CDCS_Util.CommonUtil.SortDrawCodeByKey(catalogKeySortlist, drawCodeAndNameList);
                         drawCodeGrid.ItemsSource = drawCodeAndNameList;
                         MakeNewSortValueAndRefreshGrid();
                     }
@@ -986,7 +986,7 @@ namespace TorraLix
                 // drawCodeAndNameList keeps its previous rows.
                 drawCodeGrid.ItemsSource = null;
 
-                string specialtyCode = MELLENOR_Util.CommonUtil.objToStr(specialtyListcomboBox.SelectedValue);
+                string specialtyCode = CDCS_Util.CommonUtil.objToStr(specialtyListcomboBox.SelectedValue);
                 if (specialtyCode == "" || specialtyCode.Length == 0)
                 {
                     return;
@@ -1005,7 +1005,7 @@ namespace TorraLix
                 LoadedFileDrawCode(specialtyCode, tmpFileList, drawCodeAndNameList, subitemId);
 
                 // 重置排序并刷新Grid
-                MELLENOR_Util.CommonUtil.SortDrawCodeByKey(catalogKeySortlist, drawCodeAndNameList);
+                CDCS_Util.CommonUtil.SortDrawCodeByKey(catalogKeySortlist, drawCodeAndNameList);
                 drawCodeGrid.ItemsSource = drawCodeAndNameList;
                 MakeNewSortValueAndRefreshGrid();
 

@@ -1,7 +1,7 @@
-using GALTEVAN_JasonSerielData;
-using MELLENOR_Model;
-using MELLENOR_Static;
-using MELLENOR_Util;
+using CDCD_JasonSerielData;
+using CDCS_Model;
+using CDCS_Static;
+using CDCS_Util;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

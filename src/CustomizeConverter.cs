@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Data;
-using MELLENOR_Static;
-using MELLENOR_Util;
+using CDCS_Static;
+using CDCS_Util;
 
 namespace TorraLix
 {

@@ -1,9 +1,9 @@
 using Autodesk.AutoCAD.ApplicationServices;
 using CDCD_JasonSerielData;
-using MELLENOR_JsonFileUtil;
-using MELLENOR_Model;
-using MELLENOR_Static;
-using MELLENOR_Util;
+using CDCS_JsonFileUtil;
+using CDCS_Model;
+using CDCS_Static;
+using CDCS_Util;
 using System;
 using System.Collections;
 using System.Collections.Generic;

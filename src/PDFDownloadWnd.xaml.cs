@@ -1,5 +1,5 @@
-using GALTEVAN_JasonSerielData;
-using MELLENOR_Model;
+using CDCD_JasonSerielData;
+using CDCS_Model;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -92,11 +92,11 @@ namespace TorraLix
             }
             catch(System.Net.WebException ex)
             {
-                MELLENOR_Util.ExceptionUtil.ExceptionExport(new MELLENOR_Util.BaseException(ex));
+                CDCS_Util.ExceptionUtil.ExceptionExport(new CDCS_Util.BaseException(ex));
             }
             catch (Exception ex)
             {
-                MELLENOR_Util.ExceptionUtil.ExceptionExport(ex);
+                CDCS_Util.ExceptionUtil.ExceptionExport(ex);
             }
         }
         private void InitData()
@@ -122,11 +122,11 @@ namespace TorraLix
             }
             catch (System.Net.WebException ex)
             {
-                MELLENOR_Util.ExceptionUtil.ExceptionExport(new MELLENOR_Util.BaseException(ex));
+                CDCS_Util.ExceptionUtil.ExceptionExport(new CDCS_Util.BaseException(ex));
             }
             catch (Exception ex)
             {
-                MELLENOR_Util.ExceptionUtil.ExceptionExport(ex);
+                CDCS_Util.ExceptionUtil.ExceptionExport(ex);
             }
         }
         private void OnSelectPath(object sender, RoutedEventArgs e)
@@ -141,11 +141,11 @@ namespace TorraLix
             }
             catch (System.Net.WebException ex)
             {
-                MELLENOR_Util.ExceptionUtil.ExceptionExport(new MELLENOR_Util.BaseException(ex));
+                CDCS_Util.ExceptionUtil.ExceptionExport(new CDCS_Util.BaseException(ex));
             }
             catch (Exception ex)
             {
-                MELLENOR_Util.ExceptionUtil.ExceptionExport(ex);
+                CDCS_Util.ExceptionUtil.ExceptionExport(ex);
             }
         }
         private void OnOK(object sender, RoutedEventArgs e)
@@ -171,11 +171,11 @@ namespace TorraLix
             }
             catch (System.Net.WebException ex)
             {
-                MELLENOR_Util.ExceptionUtil.ExceptionExport(new MELLENOR_Util.BaseException(ex));
+                CDCS_Util.ExceptionUtil.ExceptionExport(new CDCS_Util.BaseException(ex));
             }
             catch (Exception ex)
             {
-                MELLENOR_Util.ExceptionUtil.ExceptionExport(ex);
+                CDCS_Util.ExceptionUtil.ExceptionExport(ex);
             }
         }
         private void DownloadThread()
@@ -234,11 +234,11 @@ namespace TorraLix
             }
             catch (System.Net.WebException ex)
             {
-                MELLENOR_Util.ExceptionUtil.ExceptionExport(new MELLENOR_Util.BaseException(ex));
+                CDCS_Util.ExceptionUtil.ExceptionExport(new CDCS_Util.BaseException(ex));
             }
             catch (Exception ex)
             {
-                MELLENOR_Util.ExceptionUtil.ExceptionExport(ex);
+                CDCS_Util.ExceptionUtil.ExceptionExport(ex);
             }
         }
 

@@ -1,4 +1,4 @@
-using MELLENOR_Util;
+using CDCS_Util;
 using Newtonsoft.Json;
 using System;
 using System.IO;
