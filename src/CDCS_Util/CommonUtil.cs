@@ -82,5 +82,76 @@ namespace CDCS_Util
             string url = IniUtil.ReadValue("SERVER", "URL", GetConfigFolder() + CommonConstant.CONFIGNAME);
             return url.EndsWith("/") ? url : url + "/";
         }
+    
+        /// <summary>
+        /// 服务器上设计文件的目录URL（以/结尾）
+        /// </summary>
+        public static string GetServerDwgFileUrl(string projectId, string packageId, string subitemId, string specialtyCode)
+        {
+            return GetServerUrl() + "files/dwg/" + projectId + "/" + packageId + "/" + subitemId + "/" + specialtyCode + "/";
+        }
+
+        /// <summary>
+        /// 服务器上设计文件的文件名：文件ID_版本_临时版本.dwg
+        /// </summary>
+        public static string GetServerDwgFileName(string dwgFileId, int version, int tempVersion)
+        {
+            return dwgFileId + "_" + version + "_" + tempVersion + CommonConstant.DWG_FILE_EXTENSION;
+        }
+
+        /// <summary>
+        /// 本地设计区域的目录：工作路径\DWG\设计\项目\图集\子项\专业\
+        /// </summary>
+        public static string GetLocalDwgFilePath(string projectId, string packageId, string subitemId, string specialtyCode)
+        {
+            return FileUtil.ToRealDirectory(ApplicationVariable.workSpace) + CommonConstant.WORK_SPACE_DWG + "\\" + CommonConstant.WORK_SPACE_AREA_DESIGN + "\\"
+                + projectId + "\\" + packageId + "\\" + subitemId + "\\" + specialtyCode + "\\";
+        }
+
+        /// <summary>
+        /// 本地标准模板目录
+        /// </summary>
+        public static string GetLocalStandardTemplatePath()
+        {
+            return FileUtil.ToRealDirectory(ApplicationVariable.workSpace) + CommonConstant.NAS_STANDARD_FOLD + "\\" + CommonConstant.TEMPLATE_SPALL_CODE + "\\";
+        }
+
+        /// <summary>
+        /// 系统临时目录（以分隔符结尾）
+        /// </summary>
+        public static string GetSystemTempFolder()
+        {
+            return FileUtil.ToRealDirectory(Path.GetTempPath());
+        }
+
+        /// <summary>
+        /// 两端补空格到指定宽度
+        /// </summary>
+        public static string FillBlankBothEnds(string value, int width)
+        {
+            value = value ?? "";
+            int blank = width - value.Length;
+            if (blank <= 0)
+            {
+                return value;
+            }
+            return new string(' ', blank / 2) + value + new string(' ', blank - blank / 2);
+        }
+
+        /// <summary>
+        /// 左补0到指定宽度："2" → "002"
+        /// </summary>
+        public static string ConvertStringToWidth(string value, int width)
+        {
+            return (value ?? "").PadLeft(width, '0');
+        }
+
+        /// <summary>
+        /// 进度条的当前值
+        /// </summary>
+        public static int GetCurrentProcessValue(int current, int total, int maxValue)
+        {
+            return total <= 0 ? maxValue : Math.Min(maxValue, current * maxValue / total);
+        }
     }
 }

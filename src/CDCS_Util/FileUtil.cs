@@ -1,4 +1,6 @@
+using System;
 using System.IO;
+using System.Security.Cryptography;
 
 namespace CDCS_Util
 {
@@ -17,6 +19,129 @@ namespace CDCS_Util
                 return path;
             }
             return path + Path.DirectorySeparatorChar;
+        }
+
+        /// <summary>
+        /// 以"\"拼接的路径换成本机的分隔符
+        /// </summary>
+        public static string ToLocalPath(string path)
+        {
+            return path == null ? null : path.Replace('\\', Path.DirectorySeparatorChar);
+        }
+
+        public static bool IsFileExist(string path)
+        {
+            return !string.IsNullOrEmpty(path) && File.Exists(ToLocalPath(path));
+        }
+
+        /// <summary>
+        /// 创建目录，失败时返回false
+        /// </summary>
+        public static bool CreateFolder(string path)
+        {
+            try
+            {
+                Directory.CreateDirectory(ToLocalPath(path));
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        public static bool DeleteFile(string path)
+        {
+            try
+            {
+                if (IsFileExist(path))
+                {
+                    File.Delete(ToLocalPath(path));
+                }
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// 复制文件（覆盖），目标目录不存在时创建
+        /// </summary>
+        public static bool CopyFile(string source, string target)
+        {
+            try
+            {
+                target = ToLocalPath(target);
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(target)));
+                File.Copy(ToLocalPath(source), target, true);
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// 文件的MD5（小写16进制），文件不存在时返回""
+        /// </summary>
+        public static string GetFileMD5(string path)
+        {
+            if (!IsFileExist(path))
+            {
+                return "";
+            }
+            using (FileStream stream = File.OpenRead(ToLocalPath(path)))
+            using (MD5 md5 = MD5.Create())
+            {
+                return Convert.ToHexString(md5.ComputeHash(stream)).ToLower();
+            }
+        }
+
+        public static DateTime GetFileLastWriteTime(string path)
+        {
+            return File.GetLastWriteTime(ToLocalPath(path));
+        }
+
+        public static string GetFileNameWithoutExtension(string fileName)
+        {
+            return Path.GetFileNameWithoutExtension(ToLocalPath(fileName));
+        }
+
+        /// <summary>
+        /// 在扩展名前加上时间："a.dwg" → "a_20260101120000123.dwg"
+        /// </summary>
+        public static string AddTimeInfoToFileName(string fileName)
+        {
+            return Path.GetFileNameWithoutExtension(fileName) + "_" + DateTime.Now.ToString("yyyyMMddHHmmssfff") + Path.GetExtension(fileName);
+        }
+
+        /// <summary>
+        /// 文件名检查：不能为空，不能含非法字符，不能是系统保留名
+        /// </summary>
+        public static bool IsValidFileName(string fileName, out string errMsg)
+        {
+            errMsg = "";
+            string name = fileName == null ? "" : fileName.Trim();
+            if (name.Length == 0)
+            {
+                errMsg = "文件名不能为空。";
+                return false;
+            }
+            if (name.IndexOfAny(new[] { '\\', '/', ':', '*', '?', '"', '<', '>', '|' }) >= 0)
+            {
+                errMsg = "文件名不能包含下列字符：\\ / : * ? \" < > |";
+                return false;
+            }
+            string baseName = Path.GetFileNameWithoutExtension(name).ToUpper();
+            if (Array.IndexOf(new[] { "CON", "PRN", "AUX", "NUL", "COM1", "COM2", "COM3", "COM4", "LPT1", "LPT2", "LPT3" }, baseName) >= 0)
+            {
+                errMsg = "文件名不能是系统保留名：" + baseName;
+                return false;
+            }
+            return true;
         }
     }
 }

@@ -15,7 +15,7 @@ namespace CDCS_Util
         /// </summary>
         public static string ReadValue(string section, string key, string path)
         {
-            path = LocalPath(path);
+            path = FileUtil.ToLocalPath(path);
             if (!File.Exists(path))
             {
                 return "";
@@ -45,7 +45,7 @@ namespace CDCS_Util
         /// </summary>
         public static void WriteValue(string section, string key, string value, string path)
         {
-            path = LocalPath(path);
+            path = FileUtil.ToLocalPath(path);
             List<string> lines = File.Exists(path) ? new List<string>(File.ReadAllLines(path, Encoding.UTF8)) : new List<string>();
             int sectionEnd = -1;
             bool inSection = false;
@@ -87,11 +87,6 @@ namespace CDCS_Util
             lines.Insert(sectionEnd, key + "=" + value);
             Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path)));
             File.WriteAllLines(path, lines, Encoding.UTF8);
-        }
-
-        private static string LocalPath(string path)
-        {
-            return path.Replace('\\', Path.DirectorySeparatorChar);
         }
     }
 }

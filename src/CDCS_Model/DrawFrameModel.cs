@@ -1,0 +1,9 @@
+using CDCS_Static;
+using CDCS_Util;
+
+namespace CDCS_Model
+{
+    public class DrawFrameModel
+    {
+    }
+}
