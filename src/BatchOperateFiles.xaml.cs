@@ -742,7 +742,7 @@ namespace TorraLix
                         {
                             // An entry naming the drawing itself is skipped and not looked up as a
                             // reference.
-                            if (dwgNode.localTempFile.Equals(xref.xrefName)) continue;
+                            if (FileUtil.GetFileNameWithoutExtension(dwgNode.localTempFile).Equals(xref.xrefName)) continue;
                             CommonFileNodeForBathOperateNode bindFile = GetFileNodeByFileName(xref, allFileList);
                             if (bindFile == null)
                             {
@@ -766,6 +766,7 @@ namespace TorraLix
                                 if (!bindFile.isDownLoadOK)
                                 {
                                     bindFile.errorInfo = "获取最新版异常";
+                                    bSucess = false;
                                     dwgNode.errorInfo = "下载参照文件：" + xref.xrefName + " 异常";
                                     resultObj.errorInfo = "下载参照文件：" + xref.xrefName + " 异常";
                                     break;                                            
@@ -811,7 +812,7 @@ namespace TorraLix
                         {
                             dwgNode.errorInfo = "删除" + bindPath + dwgNode.dwgFileName + "异常";
                             resultObj.errorInfo = "删除" + bindPath + dwgNode.dwgFileName + "异常";
-                            break;
+                            continue;
                         }
                         FileUtil.CreateFolder(bindPath);
                         FileUtil.CopyFile(dwgNode.localTempFile, bindPath + dwgNode.dwgFileName);
@@ -1272,7 +1273,7 @@ namespace TorraLix
                 if (!TestAllowConfirm()) return;
                 SavePathToIni();
                 // Operate type 3 is the review-office export, which returns its own result window.
-                // Every other type produces a bind result list.
+                // Type 2 downloads the PDFs and every other type binds; both produce a result list.
                 if (batchOperate.operateType == 3)
                 {
                     ExportJS();
@@ -1281,6 +1282,15 @@ namespace TorraLix
                 this.Cursor = System.Windows.Input.Cursors.Wait; 
                 List<BindDWGResultInfo> resultInfos = new List<BindDWGResultInfo>();
                 List<CommonFileNodeForBathOperateNode> selectFile = GetSelectFiles();           
+                if (batchOperate.operateType == 2)
+                {
+                    BatchDowdPDF(selectFile, batchOperate.projectName, batchOperate.fileType);
+                    foreach (CommonFileNodeForBathOperateNode item in selectFile)
+                    {
+                        resultInfos.Add(new BindDWGResultInfo { dwgFileName = item.dwgFileName, subitemName = item.subitemName, errorInfo = item.errorInfo });
+                    }
+                }
+                else
                 BindDWGXrefFiles(selectFile, allFileList, batchOperate.projectName, resultInfos);            
                 // The window closes before the result dialog opens. The results are saved to a
                 // file and read back, and the dialog shows that file's name.

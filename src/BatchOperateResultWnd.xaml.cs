@@ -216,8 +216,8 @@ namespace TorraLix
 
 
 		/// <summary>
-		/// Rows are grey when isSuccess is false and white otherwise; items that are not
-		/// CommonFileNodeForBathOperateNode keep the default background.
+		/// Rows are grey when errorInfo is set and white otherwise; items that are not
+		/// BindDWGResultInfo keep the default background.
 		/// </summary>
 		private void DataGrid_LoadRow(object sender, DataGridRowEventArgs e)
         {
@@ -227,12 +227,12 @@ namespace TorraLix
                 DataGridRow row = e.Row;
                 if (row == null) return;
 
-                CommonFileNodeForBathOperateNode node = e.Row.Item as CommonFileNodeForBathOperateNode;
+                BindDWGResultInfo node = e.Row.Item as BindDWGResultInfo;
 
                 if (node == null) return;
 
 
-                if (!node.isSuccess)
+                if (!string.IsNullOrEmpty(node.errorInfo))
                 {
                     row.Background = new SolidColorBrush(Colors.LightGray);
 

@@ -275,8 +275,7 @@ namespace TorraLix
                     return;
                 }
 
-                // TargetFilePath is set only by the browse button; typing into txtPath alone
-                // leaves it null and CreateDirectory throws.
+                TargetFilePath = txtPath.Text;
                 Directory.CreateDirectory(TargetFilePath);
                 // The trailing backslash is required because the factory joins target path and
                 // file name directly.

@@ -429,7 +429,7 @@ namespace TorraLix
                     PlotDrawFrame dd = a.PlotDrawFrames[i];
                     if (dd.TargetFileName == pdfFileName)
                     {
-                        a.PlotDrawFrames.Remove(dd);
+                        a.PlotDrawFrames.RemoveAt(i--);
                         mLogs.Add(new DwgFileLog(dd.TargetFileName, false, "不允许打印至图档区"));
                     }
                 }

@@ -427,6 +427,7 @@ namespace TorraLix
                     {
                         // New rows have no sortValue until the caller renumbers the list.
                         DwgFileWithDrawCode tmpData = new DwgFileWithDrawCode();
+                        tmpData.bSelected = true;
                         tmpData.drawCode = dataItem.drawCode;
                         tmpData.dwgFileName = dwgFileName;
 
@@ -1140,7 +1141,7 @@ namespace TorraLix
                 {
                     foreach (DwgFileWithDrawCode item in drawCodeAndNameList)
                     {
-                        ret.Add(item);
+                        if (item.bSelected) ret.Add(item);
                     }
                 }
                 return ret;

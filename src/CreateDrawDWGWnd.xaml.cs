@@ -477,12 +477,11 @@ namespace TorraLix
         {
             try
             {
-                // Removes the selected row, which the Delete button's click does not itself
-                // select; with no row selected nothing happens.
-                int idx = dataGrid.SelectedIndex;
+                // Removes the row whose Delete button was clicked.
+                int idx = fileList.IndexOf(((Button)sender).DataContext as NewDrawFileInfo);
                 if (idx > -1)
                 {
-                    NewDrawFileInfo ndfi = dataGrid.SelectedItem as NewDrawFileInfo;
+                    NewDrawFileInfo ndfi = fileList[idx];
                     fileList.Remove(ndfi);
                 }
             }

@@ -52,9 +52,7 @@ namespace TorraLix
         }
         public void SetErr(string err)
         {
-            // Writes the field directly, so no change event is raised for IsSuccessDownloaded;
-            // only Err tells the grid to refresh.
-            this.isSuccessDownloaded = false;
+            this.IsSuccessDownloaded = false;
             this.Err = err;
         }
         private bool? isSuccessDownloaded = null;
@@ -197,7 +195,7 @@ namespace TorraLix
                         }
                         // Only signFileUrl is checked, even for sealed downloads, which use
                         // signSealFileUrl.
-                        if (pdf.pdfData.signFileUrl == null)
+                        if (this.mPdfType != PdfType.kNormal && pdf.pdfData.signFileUrl == null)
                         {
                             pdf.SetErr("服务器文件不存在");
                             continue;
@@ -210,6 +208,10 @@ namespace TorraLix
                         {
                             mode.DownloadTemplate(pdf.pdfData.signSealFileUrl, this.GetSaveFilePath("[盖章版]" + pdf.pdfData.pdfFileName));
                         }
+                        else
+                        {
+                            mode.DownloadTemplate(pdf.pdfData.pdfFileUrl, this.GetSaveFilePath(pdf.pdfData.pdfFileName));
+                        }
 
                     }
                     catch (Exception e)
@@ -221,8 +223,6 @@ namespace TorraLix
                       
                         continue;
                     }
-                    // This is also reached for a PdfType other than signed or sealed, where
-                    // nothing was downloaded.
                     pdf.IsSuccessDownloaded = true;
                     pdf.Err = null;
                     // ScrollIntoView touches the grid, so it must run on the UI thread.

@@ -51,5 +51,18 @@ namespace CDCS_Model
         {
             IniUtil.WriteValue("WORKSPACE", "PATH", path, ConfigFile);
         }
+
+        /// <summary>
+        /// 批量处理（绑定下载等）的存储路径
+        /// </summary>
+        public string GetExportPath()
+        {
+            return IniUtil.ReadValue("EXPORT", "PATH", ConfigFile);
+        }
+
+        public void SaveExportPath(string path)
+        {
+            IniUtil.WriteValue("EXPORT", "PATH", path, ConfigFile);
+        }
     }
 }

@@ -19,5 +19,9 @@ namespace CDCS_Util
         {
             ErrorCode = errorCode;
         }
+
+        public BaseException(WebException ex, ERROR_CODE errorCode) : this(ex, (int)errorCode)
+        {
+        }
     }
 }

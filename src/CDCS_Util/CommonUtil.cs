@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using CDCD_JasonSerielData;
 using System.IO;
 using System.Security.Cryptography;
 using System.Text;
@@ -152,6 +155,75 @@ namespace CDCS_Util
         public static int GetCurrentProcessValue(int current, int total, int maxValue)
         {
             return total <= 0 ? maxValue : Math.Min(maxValue, current * maxValue / total);
+        }
+
+        /// <summary>
+        /// 图标文件：插件目录下的images
+        /// </summary>
+        public static string GetImagePath(string imageName)
+        {
+            return FileUtil.ToLocalPath(GetApplicationPath() + "images\\" + imageName);
+        }
+
+        /// <summary>
+        /// 本地标准图框目录
+        /// </summary>
+        public static string GetLocalStandardDrawFramePath()
+        {
+            return FileUtil.ToRealDirectory(ApplicationVariable.workSpace) + CommonConstant.NAS_STANDARD_FOLD + "\\" + CommonConstant.DRAW_FRAME_FOLD + "\\";
+        }
+
+        /// <summary>
+        /// 服务器上标准图框的目录URL（以/结尾）
+        /// </summary>
+        public static string GetServerStandardDrawFrameUrl()
+        {
+            return GetServerUrl() + "files/drawframe/";
+        }
+
+        /// <summary>
+        /// 按专业的key顺序排列目录：图号含排在前面的key的在前，都不含的在最后；同一key内按图号
+        /// </summary>
+        public static void SortDrawCodeByKey(List<CatalogKeySort> keyList, List<DwgFileWithDrawCode> drawCodeList)
+        {
+            if (keyList == null || drawCodeList == null)
+            {
+                return;
+            }
+            List<CatalogKeySort> keys = keyList.OrderBy(k => k.sortNo).ToList();
+            Func<DwgFileWithDrawCode, int> keyIndex = row =>
+            {
+                int index = keys.FindIndex(k => !string.IsNullOrEmpty(k.key) && objToStr(row.drawCode).Contains(k.key));
+                return index < 0 ? keys.Count : index;
+            };
+            List<DwgFileWithDrawCode> sorted = drawCodeList.OrderBy(keyIndex).ThenBy(row => objToStr(row.drawCode), StringComparer.Ordinal).ToList();
+            drawCodeList.Clear();
+            drawCodeList.AddRange(sorted);
+        }
+
+        /// <summary>
+        /// 本地成品区域的目录：工作路径\DWG\成品\项目\图纸包\子项\专业\
+        /// </summary>
+        public static string GetLocalDwgFinishFilePath(string projectId, string packageId, string subitemId, string specialtyCode)
+        {
+            return FileUtil.ToRealDirectory(ApplicationVariable.workSpace) + CommonConstant.WORK_SPACE_DWG + "\\" + CommonConstant.WORK_SPACE_AREA_FINISHED + "\\"
+                + projectId + "\\" + packageId + "\\" + subitemId + "\\" + specialtyCode + "\\";
+        }
+
+        /// <summary>
+        /// 服务器上图档区PDF的目录URL（以/结尾）：NAS_SERVER_PATH + pdf/项目/图集/子项/专业/
+        /// </summary>
+        public static string GetNasPdfFilePath(string projectId, string packetId, string subitemId, string specialtyCode)
+        {
+            return CommonConstant.NAS_SERVER_PATH + "pdf/" + projectId + "/" + packetId + "/" + subitemId + "/" + specialtyCode + "/";
+        }
+
+        /// <summary>
+        /// 角度 → 弧度
+        /// </summary>
+        public static double Degree2Randian(double degree)
+        {
+            return degree * Math.PI / 180.0;
         }
     }
 }

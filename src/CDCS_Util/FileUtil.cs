@@ -143,5 +143,70 @@ namespace CDCS_Util
             }
             return true;
         }
+
+        /// <summary>
+        /// 文件所在的目录（不以分隔符结尾）："D:\a\b.dwg" → "D:\a"
+        /// </summary>
+        public static string GetDirPath(string path)
+        {
+            if (string.IsNullOrEmpty(path))
+            {
+                return path;
+            }
+            int idx = Math.Max(path.LastIndexOf('\\'), path.LastIndexOf('/'));
+            return idx < 0 ? "" : path.Substring(0, idx);
+        }
+
+        /// <summary>
+        /// 本地设计区域中一个子项、专业的目录
+        /// </summary>
+        public static string GetLocalDesignMajorPath(string projectId, string packetId, string subitemId, string specialtyCode)
+        {
+            return ToLocalPath(CommonUtil.GetLocalDwgFilePath(projectId, packetId, subitemId, specialtyCode));
+        }
+
+        /// <summary>
+        /// 文件是否被其他程序占用（无法独占打开）
+        /// </summary>
+        public static bool IsFileInUse(string path)
+        {
+            if (!IsFileExist(path))
+            {
+                return false;
+            }
+            try
+            {
+                using (File.Open(ToLocalPath(path), FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                {
+                }
+                return false;
+            }
+            catch (IOException)
+            {
+                return true;
+            }
+        }
+
+        public static bool IsFileReadOnly(string path)
+        {
+            return (File.GetAttributes(ToLocalPath(path)) & FileAttributes.ReadOnly) == FileAttributes.ReadOnly;
+        }
+
+        /// <summary>
+        /// 去掉只读属性：(成功与否, 失败的原因)
+        /// </summary>
+        public static Tuple<bool, string> RemoveFileReadOnly(string path)
+        {
+            try
+            {
+                string local = ToLocalPath(path);
+                File.SetAttributes(local, File.GetAttributes(local) & ~FileAttributes.ReadOnly);
+                return new Tuple<bool, string>(true, "");
+            }
+            catch (Exception ex)
+            {
+                return new Tuple<bool, string>(false, ex.Message);
+            }
+        }
     }
 }

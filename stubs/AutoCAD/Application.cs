@@ -18,9 +18,31 @@ namespace Autodesk.AutoCAD.ApplicationServices
             formToShow.Show();
         }
 
+        public static void ShowModelessDialog(System.Windows.Forms.Form formToShow)
+        {
+            formToShow.Show();
+        }
+
         public static void ShowAlertDialog(string message)
         {
             MessageBox.Show(message, "AutoCAD");
+        }
+
+        /// <summary>The system variables the plug-in reads; ROAMABLEROOTPREFIX is the user's AutoCAD folder.</summary>
+        private static readonly System.Collections.Generic.Dictionary<string, object> systemVariables = new System.Collections.Generic.Dictionary<string, object>(System.StringComparer.OrdinalIgnoreCase)
+        {
+            { "ROAMABLEROOTPREFIX", System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), "Autodesk", "AutoCAD", "enu") + System.IO.Path.DirectorySeparatorChar }
+        };
+
+        public static object GetSystemVariable(string name)
+        {
+            object value;
+            return systemVariables.TryGetValue(name, out value) ? value : null;
+        }
+
+        public static void SetSystemVariable(string name, object value)
+        {
+            systemVariables[name] = value;
         }
     }
 }

@@ -16,6 +16,25 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
         public string Name { get; private set; }
 
+        private DatabaseServices.Database database;
+        private EditorInput.Editor editor;
+
+        /// <summary>The drawing of the document; its file name is the document's name.</summary>
+        public DatabaseServices.Database Database
+        {
+            get { return database ??= new DatabaseServices.Database(true, false); }
+        }
+
+        public EditorInput.Editor Editor
+        {
+            get { return editor ??= new EditorInput.Editor(Database); }
+        }
+
+        public DocumentLock LockDocument()
+        {
+            return new DocumentLock();
+        }
+
         public void SendStringToExecute(string command, bool activate, bool wrapUpInactiveDoc, bool echoCommand)
         {
             foreach (string name in command.Split(new[] { ' ', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries))

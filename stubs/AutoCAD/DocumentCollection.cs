@@ -15,5 +15,15 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public Document MdiActiveDocument { get { return documents.Count == 0 ? null : documents[documents.Count - 1]; } }
 
         public int Count { get { return documents.Count; } }
+
+        /// <summary>
+        /// Opens the drawing file as a new active document.
+        /// </summary>
+        public Document Open(string fileName, bool forReadOnly = false)
+        {
+            Document document = new Document(fileName);
+            documents.Add(document);
+            return document;
+        }
     }
 }

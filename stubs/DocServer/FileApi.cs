@@ -1,6 +1,7 @@
 // Stand-in for the document server: files moved by URL, kept in the files folder.
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
+using Newtonsoft.Json.Linq;
 
 namespace DocServer
 {
@@ -16,6 +17,7 @@ namespace DocServer
                 {
                     await context.Request.Body.CopyToAsync(file);
                 }
+                FileHistoryApi.RecordUpload(store, path, local, (JObject)context.Items["user"]);
                 return Results.Ok();
             });
             app.MapGet("/files/{**path}", (string path) =>

@@ -19,6 +19,20 @@ namespace DocServer
             Api.UseToken(app, store);
             LoginApi.Map(app, store);
             FileApi.Map(app, store);
+            ProjectApi.Map(app, store);
+            BaseLineApi.Map(app, store);
+            TemplateApi.Map(app, store);
+            FileHistoryApi.Map(app, store);
+            ProvideApi.Map(app, store);
+            BatchOperateApi.Map(app, store);
+            FinishedApi.Map(app, store);
+            DesignApi.Map(app, store);
+            PdfAreaApi.Map(app, store);
+            KeyApi.Map(app, store);
+            LaytransApi.Map(app, store);
+            DrawFrameApi.Map(app, store);
+            StandardCheckApi.Map(app, store);
+            DwgRecordApi.Map(app, store);
             return app;
         }
     }

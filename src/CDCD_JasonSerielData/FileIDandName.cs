@@ -1,0 +1,8 @@
+namespace CDCD_JasonSerielData
+{
+    public class FileIDandName
+    {
+        public string dwgFileId { get; set; }
+        public string dwgFileName { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace CDCD_JasonSerielData
+{
+    public class FinishedDrawInfo
+    {
+        public bool bFinished { get; set; }
+    }
+}

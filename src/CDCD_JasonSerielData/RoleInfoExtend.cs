@@ -1,0 +1,6 @@
+namespace CDCD_JasonSerielData
+{
+    public class RoleInfoExtend
+    {
+    }
+}

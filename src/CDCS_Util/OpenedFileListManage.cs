@@ -1,0 +1,66 @@
+using System;
+using System.Collections.Generic;
+using CDCD_JasonSerielData;
+
+namespace CDCS_Util
+{
+    /// <summary>
+    /// 插件打开的图纸列表（type：0成品文件，1设计文件）
+    /// </summary>
+    public class OpenedFileListManage
+    {
+        private readonly List<OpenFileInfo> openFileList = new List<OpenFileInfo>();
+
+        /// <summary>
+        /// 登记打开的图纸；同一路径已登记时替换
+        /// </summary>
+        public void addFile(string projectId, string packetId, string subitemId, string specialtyCode, string dwgFileId, string localPath, string userId, int partsFlag, int type)
+        {
+            lock (openFileList)
+            {
+                openFileList.RemoveAll(f => SamePath(f.localPath, localPath));
+                openFileList.Add(new OpenFileInfo
+                {
+                    projectId = projectId,
+                    packetID = packetId,
+                    subitemId = subitemId,
+                    specialtyCode = specialtyCode,
+                    dwgFileId = dwgFileId,
+                    localPath = localPath,
+                    userId = userId,
+                    partsFlag = partsFlag,
+                    type = type
+                });
+            }
+        }
+
+        public bool isFileIdInOpenList(string dwgFileId, int type)
+        {
+            return GetOpenFileInfoByFileID(dwgFileId, type) != null;
+        }
+
+        /// <summary>
+        /// 按本地路径取得；不是插件打开的图纸时返回null
+        /// </summary>
+        public OpenFileInfo GetOpenFileInfoByFileName(string localPath)
+        {
+            lock (openFileList)
+            {
+                return openFileList.Find(f => SamePath(f.localPath, localPath));
+            }
+        }
+
+        public OpenFileInfo GetOpenFileInfoByFileID(string dwgFileId, int type)
+        {
+            lock (openFileList)
+            {
+                return openFileList.Find(f => f.dwgFileId == dwgFileId && f.type == type);
+            }
+        }
+
+        private static bool SamePath(string a, string b)
+        {
+            return a != null && b != null && string.Equals(FileUtil.ToLocalPath(a), FileUtil.ToLocalPath(b), StringComparison.OrdinalIgnoreCase);
+        }
+    }
+}

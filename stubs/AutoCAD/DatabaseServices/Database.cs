@@ -1,0 +1,164 @@
+// Stand-in for AutoCAD's Autodesk.AutoCAD.DatabaseServices.Database: a drawing held in memory.
+// No DWG parsing: the file's bytes are kept as read and written back as they were read; the
+// external references are the ones attached in memory (none for a drawing read from a file).
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace Autodesk.AutoCAD.DatabaseServices
+{
+    public class Database : IDisposable
+    {
+        private byte[] content = new byte[0];
+
+        /// <summary>External references of this drawing: block name and stored path.</summary>
+        internal List<XrefGraphNode> Xrefs { get; } = new List<XrefGraphNode>();
+
+        public Database(bool buildDefaultDrawing, bool noDocument)
+        {
+        }
+
+        public string Filename { get; private set; } = "";
+
+        /// <summary>The version the drawing was read in; no DWG parsing, so the current one.</summary>
+        public DwgVersion OriginalFileVersion { get; private set; } = DwgVersion.Current;
+
+        public void ReadDwgFile(string fileName, FileOpenMode mode, bool allowCPConversion, string password)
+        {
+            content = File.ReadAllBytes(fileName);
+            Filename = Path.GetFullPath(fileName);
+        }
+
+        /// <summary>Resolves each reference against its stored path, then beside the drawing.</summary>
+        public void ResolveXrefs(bool useThreadEngine, bool doNewOnly)
+        {
+            foreach (XrefGraphNode node in Xrefs)
+            {
+                string path = node.PathName ?? "";
+                if (!File.Exists(path) && Filename.Length > 0)
+                {
+                    path = Path.Combine(Path.GetDirectoryName(Filename), Path.GetFileName(path));
+                }
+                node.XrefStatus = File.Exists(path) ? XrefStatus.Resolved : XrefStatus.FileNotFound;
+                node.Database = null;
+                if (node.XrefStatus == XrefStatus.Resolved)
+                {
+                    node.Database = new Database(false, true);
+                    node.Database.ReadDwgFile(path, FileOpenMode.OpenForReadAndAllShare, true, "");
+                }
+            }
+        }
+
+        public XrefGraph GetHostDwgXrefGraph(bool includeGhosts)
+        {
+            List<XrefGraphNode> nodes = new List<XrefGraphNode> { new XrefGraphNode { Name = Path.GetFileNameWithoutExtension(Filename), Database = this } };
+            nodes.AddRange(Xrefs);
+            return new XrefGraph(nodes);
+        }
+
+        /// <summary>The bound references become part of the drawing: they are no longer references.</summary>
+        public void BindXrefs(ObjectIdCollection xrefIds, bool insertBind)
+        {
+            Xrefs.RemoveAll(node => xrefIds.Contains(node.BlockTableRecordId));
+        }
+
+        public void SaveAs(string fileName, DwgVersion version)
+        {
+            File.WriteAllBytes(fileName, content);
+            Filename = Path.GetFullPath(fileName);
+        }
+
+        public void Dispose()
+        {
+        }
+
+        private BlockTable blockTable;
+
+        /// <summary>The block table in memory: model space, paper space and the blocks added in this session.</summary>
+        public ObjectId BlockTableId
+        {
+            get
+            {
+                if (blockTable == null)
+                {
+                    blockTable = new BlockTable();
+                }
+                return blockTable.ObjectId;
+            }
+        }
+
+        public TransactionManager TransactionManager { get; } = new TransactionManager();
+
+        private string currentSpace = BlockTableRecord.ModelSpace;
+
+        /// <summary>Model space, or paper space while a layout is current.</summary>
+        public ObjectId CurrentSpaceId { get { return ((BlockTable)BlockTableId.Target)[currentSpace]; } }
+
+        internal void SetCurrentSpace(string spaceName)
+        {
+            currentSpace = spaceName;
+        }
+
+        /// <summary>
+        /// Defines the block blockName from the source drawing: its model space entities, copied by
+        /// reference (no DWG parsing: a drawing read from a file brings none).
+        /// </summary>
+        public ObjectId Insert(string blockName, Database source, bool preserveSourceDatabase)
+        {
+            BlockTable table = (BlockTable)BlockTableId.Target;
+            if (table.Has(blockName))
+            {
+                return table[blockName];
+            }
+            BlockTableRecord record = new BlockTableRecord { Name = blockName };
+            BlockTableRecord sourceSpace = (BlockTableRecord)((BlockTable)source.BlockTableId.Target)[BlockTableRecord.ModelSpace].Target;
+            foreach (ObjectId id in sourceSpace)
+            {
+                record.AppendEntity((Entity)id.Target);
+            }
+            return table.Add(record);
+        }
+
+        /// <summary>An external reference to the drawing at path, as the block blockName.</summary>
+        public ObjectId AttachXref(string fileName, string blockName)
+        {
+            return AddXref(fileName, blockName, false);
+        }
+
+        public ObjectId OverlayXref(string fileName, string blockName)
+        {
+            return AddXref(fileName, blockName, true);
+        }
+
+        private ObjectId AddXref(string fileName, string blockName, bool overlay)
+        {
+            BlockTable table = (BlockTable)BlockTableId.Target;
+            BlockTableRecord record = new BlockTableRecord { Name = blockName, PathName = fileName, IsFromExternalReference = true, IsFromOverlayReference = overlay };
+            ObjectId id = table.Add(record);
+            Xrefs.Add(new XrefGraphNode { Name = blockName, BlockTableRecordId = id, PathName = fileName, XrefStatus = File.Exists(fileName) ? XrefStatus.Resolved : XrefStatus.FileNotFound });
+            return id;
+        }
+
+        private List<Layout> layouts;
+
+        /// <summary>The layouts of the drawing: "Model" (model space) and "布局1" (paper space).</summary>
+        internal List<Layout> Layouts
+        {
+            get
+            {
+                if (layouts == null)
+                {
+                    BlockTable table = (BlockTable)BlockTableId.Target;
+                    layouts = new List<Layout>
+                    {
+                        new Layout("Model", table[BlockTableRecord.ModelSpace], true),
+                        new Layout("布局1", table[BlockTableRecord.PaperSpace], false)
+                    };
+                }
+                return layouts;
+            }
+        }
+
+        internal string CurrentLayoutName { get; set; } = "Model";
+    }
+}

@@ -1,0 +1,9 @@
+// Stand-in for AutoCAD's Autodesk.AutoCAD.DatabaseServices.Entity: a drawn object, held in memory.
+namespace Autodesk.AutoCAD.DatabaseServices
+{
+    public abstract class Entity : DBObject
+    {
+        /// <summary>No geometry is computed: the box is the one the entity was given.</summary>
+        public virtual Extents3d GeometricExtents { get; set; }
+    }
+}

@@ -1,0 +1,17 @@
+// Stand-in for AutoCAD's Autodesk.AutoCAD.DatabaseServices.Extents3d: a bounding box.
+using Autodesk.AutoCAD.Geometry;
+
+namespace Autodesk.AutoCAD.DatabaseServices
+{
+    public struct Extents3d
+    {
+        public Extents3d(Point3d min, Point3d max)
+        {
+            MinPoint = min;
+            MaxPoint = max;
+        }
+
+        public Point3d MinPoint { get; }
+        public Point3d MaxPoint { get; }
+    }
+}

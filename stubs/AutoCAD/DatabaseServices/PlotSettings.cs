@@ -1,0 +1,20 @@
+// Stand-in for AutoCAD's Autodesk.AutoCAD.DatabaseServices.PlotSettings: the settings of one plot, in memory.
+namespace Autodesk.AutoCAD.DatabaseServices
+{
+    public class PlotSettings : DBObject
+    {
+        public PlotSettings(bool modelType)
+        {
+            ModelType = modelType;
+        }
+
+        public bool ModelType { get; private set; }
+        public string PlotConfigurationName { get; internal set; }
+        public string CanonicalMediaName { get; internal set; }
+        public Extents2d PlotWindowArea { get; internal set; }
+        public PlotType PlotType { get; internal set; }
+        public StdScaleType StdScaleType { get; internal set; }
+        public bool PlotCentered { get; internal set; }
+        public string CurrentStyleSheet { get; internal set; }
+    }
+}

@@ -1,0 +1,98 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using CDCD_JasonSerielData;
+using CDCS_Model;
+using CDCS_Static;
+using CDCS_Util;
+using Xunit;
+
+namespace TorraLix.Tests
+{
+    [Collection("server")]
+    public class BatchOperateTests
+    {
+        private readonly ServerFixture server;
+
+        public BatchOperateTests(ServerFixture server)
+        {
+            this.server = server;
+        }
+
+        [Fact]
+        public void BasePdfOfADrawingDownloadsFromItsUrl()
+        {
+            server.Login();
+            byte[] pdf = { 37, 80, 68, 70, 1, 2, 3 };
+            string local = Path.Combine(server.Root, "upload.pdf");
+            File.WriteAllBytes(local, pdf);
+            new UtilModel().UploadDwgFile(CommonConstant.NAS_SERVER_PATH + "pdf/P001/D101/", "基础平面图.pdf", local);
+
+            List<DownPDFData> list = new ProjectModel().getBasePDFInfo("P001", "D101", "DD101", server.Token);
+            Assert.Equal("基础平面图.dwg", Assert.Single(list).dwgFileName);
+            string target = Path.Combine(server.Root, "out", "基础平面图.pdf");
+            new CreateDWGModel().DownloadTemplate(list[0].pdfFileUrl, target);
+            Assert.Equal(pdf, File.ReadAllBytes(target));
+        }
+
+        [Fact]
+        public void SignedPdfIsItsOwnFileAndADrawingWithoutPdfHasNone()
+        {
+            server.Login();
+            ProjectModel model = new ProjectModel();
+            Assert.EndsWith("pdf/P001/D101/基础平面图_签名.pdf", Assert.Single(model.getQMPDFInfo("P001", "D101", "DD101", server.Token)).pdfFileUrl);
+            Assert.Empty(model.getBasePDFInfo("P001", "D102", "DD102", server.Token));
+            Assert.Empty(model.getQMPDFInfo("P001", "D102", "DD102", server.Token));
+            Assert.ThrowsAny<Exception>(() => model.getBasePDFInfo("P001", "NONE", "", server.Token));
+        }
+
+        [Fact]
+        public void LeaderGetsTheSubitemsHeLeadsADesignerTheOnesHeWorksIn()
+        {
+            server.Login("lisi", "654321");
+            GetResponsibleSubitemParaRequestData leader = new ProjectModel().GetResponsibleSubitemInfo("P001", "PK001");
+            Assert.Equal(CommonConstant.ATTR_PROFESSIONAL_MAIN_LEADER_CODE, leader.data.OBJ);
+            Assert.Equal("JG", leader.data.OBJ2);
+            Assert.Equal("S001", Assert.Single(leader.data.LIST).projectSubitemId);
+
+            server.Login();
+            Assert.Equal(new[] { "S001" }, new ProjectModel().getRelateSubitemList("P001", "PK001", server.Token).Select(s => s.projectSubitemId));
+            Assert.Empty(new ProjectModel().getRelateSubitemList("P001", "PK002", server.Token));
+        }
+
+        [Fact]
+        public void ExportFolderSavedIsReadBack()
+        {
+            IniManageModel ini = new IniManageModel();
+            string folder = Path.Combine(server.Root, "export") + Path.DirectorySeparatorChar;
+            ini.SaveExportPath(folder);
+            Assert.Equal(folder, ini.GetExportPath());
+        }
+
+        [Fact]
+        public void BindResultFileIsWrittenAndReadBack()
+        {
+            BindResultInfoFile file = new BindResultInfoFile();
+            try
+            {
+                List<BindDWGResultInfo> results = new List<BindDWGResultInfo>
+                {
+                    new BindDWGResultInfo { dwgFileName = "基础平面图.dwg", subitemName = "1#楼" },
+                    new BindDWGResultInfo { dwgFileName = "结构设计说明.dwg", subitemName = "1#楼", errorInfo = "找不到参照文件：轴网" }
+                };
+                file.SaveResultToFile(results);
+                List<BindDWGResultInfo> read = new List<BindDWGResultInfo> { new BindDWGResultInfo() };
+                file.ReadDataToList(read);
+                Assert.Equal(2, read.Count);
+                Assert.Null(read[0].errorInfo);
+                Assert.Equal("找不到参照文件：轴网", read[1].errorInfo);
+                Assert.Equal("结构设计说明.dwg", read[1].dwgFileName);
+            }
+            finally
+            {
+                File.Delete(file.FileName);
+            }
+        }
+    }
+}
