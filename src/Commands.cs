@@ -1,9 +1,12 @@
+using System;
 using System.Collections.Generic;
+using System.Windows.Threading;
 using System.Linq;
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
+using Autodesk.AutoCAD.Windows;
 using CDCD_JasonSerielData;
 using CDCS_Model;
 using CDCS_Static;
@@ -46,7 +49,23 @@ namespace TorraLix.Com
                 ini.SetLoginName(ApplicationVariable.username);
                 ini.SetLoginUserPassToSecretINI(ApplicationVariable.username, ApplicationVariable.password, CommonUtil.GetConfigFolder() + CommonConstant.SECRET_INI_NAME);
             }
+
+            if (paletteSet == null)
+            {
+                mainPage = new MainPage();
+                paletteSet = new PaletteSet("TorraLix");
+                paletteSet.AddVisual("TorraLix", mainPage);
+            }
+            paletteSet.Visible = true;
+            // 选项卡加载时会清空内容，所以在加载之后读取数据
+            mainPage.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(mainPage.LoadData));
         }
+
+        /// <summary>
+        /// 主画面的面板
+        /// </summary>
+        private static PaletteSet paletteSet;
+        private static MainPage mainPage;
 
         /// <summary>
         /// 上传图层转换标准（登录后）

@@ -636,10 +636,6 @@ namespace TorraLix
                         return;
                     }
 
-                    // Every new drawing is stored under the user's first specialty, whatever
-                    // specialty was chosen in the dialog.
-                    string spCode = spCodes[0];
-                    string spname = spNames[0];
 
                     List<DesignAreaFile> listFileReferred = new List<DesignAreaFile>();
 
@@ -649,6 +645,9 @@ namespace TorraLix
 
                     foreach (NewDrawFileInfo newDrawFile in listFileInfo)
                     {
+                        // Each new drawing is stored under the specialty chosen on its row.
+                        string spCode = newDrawFile.specialtyCode;
+                        string spname = spNames[Array.IndexOf(spCodes, spCode)];
                         string strFileName = newDrawFile.drawDwgFileName + ".dwg";
                         string strDir = CommonUtil.GetLocalDwgFilePath(strProjectid, gPackageId, gSubItemId, spCode);
                         string strDest = strDir + strFileName;

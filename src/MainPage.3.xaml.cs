@@ -423,7 +423,7 @@ namespace TorraLix
                 #region 获取导入文件类型（正稿图、零件图）
                 // IsChecked is a nullable bool, so this cast throws if it is null. When the normal
                 // radio button is not checked, the parts drawing type is used.
-                ImportDrawType importDrawType = (bool)rdoNormal.IsChecked ? ImportDrawType.NormalDrawingData : ImportDrawType.PartsDrawingData;
+                ImportDrawType importDrawType = (bool)rdoNormal.IsChecked ? ImportDrawType.NotParts : ImportDrawType.Parts;
                 #endregion
 
                 #region 导入文件
@@ -625,7 +625,7 @@ namespace TorraLix
                         string strTmpRelationUUID = "";
                         // Two values come back from this call. The relation UUID is used later
                         // when the new file's reference relation is uploaded.
-                        createDWGModel.CreateDwgFileToDB(createFileMap, ApplicationVariable.tokenInfo.access_token, out strDwgFileId, out strTmpRelationUUID);
+                        createDWGModel.CreateDwgFileToDB(createFileMap, ApplicationVariable.tokenInfo.access_token, ref strDwgFileId, ref strTmpRelationUUID);
                         // A null, empty or "0" id means the database record was not created. In
                         // that case nothing is uploaded.
                         if (strDwgFileId != null && !"".Equals(strDwgFileId) && !strDwgFileId.Equals("0"))
@@ -958,7 +958,7 @@ namespace TorraLix
                         else
                         {
                             // 本人设计的文件，取临时版本
-                            FileHistoryVer ver = CommonUtil.GetLastestVerFromHistoryList(fileTempHistoryVerList);
+                            FileHistoryVer ver = CommonUtil.GetLastestVerFromHistoryList(fileTempHistoryVerList) ?? CommonUtil.GetLastestVerFromHistoryList(fileHistoryVerList);
                             string fileUrlPath = CommonUtil.GetServerDwgFileUrl(projectID, selectedPacketID, selectedSubItemID, specialtyCode);
                             string[] fileUrls = new string[] { fileUrlPath + CommonUtil.GetServerDwgFileName(dwgFileId, ver.currentVersion, ver.temVersion) };
                             if (!FileUtil.IsFileExist(operateFileName))

@@ -200,7 +200,7 @@ namespace TorraLix
                             string nextUserName = wnd.userName;
                             // A dialog that returns true but has no chosen user is treated as a
                             // cancel.
-                            if (nextUserId == null)
+                            if (string.IsNullOrEmpty(nextUserId))
                             {
                                 return;
                             }
@@ -899,7 +899,7 @@ namespace TorraLix
                 {
                     //检查当前人是否有删除权限：目前只允许条件专业主负责人可删除
                     GetCurUserIdIsProfessionalLeader(packageId, projectId, userInfo.OBJ.userId,
-                        subitemId, out isSpecialtyFileCoreUser, out isSpecialtyFileReviewer);
+                        subitemId, ref isSpecialtyFileCoreUser, ref isSpecialtyFileReviewer);
 
                     if (isSpecialtyFileCoreUser)
                     {

@@ -524,6 +524,7 @@ namespace TorraLix
                     ProjectId = selectProjectView.ProjectId;
                     projectNameLabel.Content = selectProjectView.ProjectName;
                     mCurProject = selectProjectView.prData;
+                    ProjectPhaseName = mCurProject.phaseName;
                     //每次打开项目都更新收藏记录，以防删除操作
                     IniManageModel model = new IniManageModel();
                     model.SetProjectID(ApplicationVariable.userInfo.OBJ.userId, ProjectId);

@@ -337,6 +337,7 @@ namespace TorraLix
                 file.currentVersion = data.currentVersion;
 
                 file.dwgFileUpdateTime = data.dwgFileUpdateTime;
+                file.md5History = data.md5History;
                 files.Add(file);
             }
             return files;

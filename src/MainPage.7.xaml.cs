@@ -714,6 +714,10 @@ namespace TorraLix
             {
                 ExceptionUtil.ExceptionExport(ex);
             }
+            finally
+            {
+                CommonConstant.processBarForceCloseFlag = true;
+            }
         }
         
         #region File helpers

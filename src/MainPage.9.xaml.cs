@@ -983,7 +983,6 @@ namespace TorraLix
                         r = false;
                     }
                 }
-                break;
             }
             return r;
         }

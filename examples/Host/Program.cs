@@ -14,7 +14,14 @@ namespace Host
         {
             string plugin = args.Length > 0 ? args[0] : Path.Combine("src", "bin", "Debug", "net10.0-windows", "TorraLix.dll");
             Assembly.LoadFrom(Path.GetFullPath(plugin));
+            System.Windows.Application app = new System.Windows.Application { ShutdownMode = System.Windows.ShutdownMode.OnExplicitShutdown };
             Application.DocumentManager.MdiActiveDocument.SendStringToExecute("TorraLix ", true, false, false);
+            // AutoCAD's own message loop: runs while the palette is open.
+            if (app.Windows.Count > 0)
+            {
+                app.ShutdownMode = System.Windows.ShutdownMode.OnLastWindowClose;
+                app.Run();
+            }
         }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace CDCD_JasonSerielData
@@ -22,6 +23,16 @@ namespace CDCD_JasonSerielData
         public List<DrawFrameAttributeInfo> drawFrameAttributeInfoList { get; set; } = new List<DrawFrameAttributeInfo>();
         public List<string> errorList { get; set; } = new List<string>();
         public List<string> warningList { get; set; } = new List<string>();
+        /// <summary>
+        /// 服务器各版本的MD5，最新的在前
+        /// </summary>
+        public List<string> md5History { get; set; } = new List<string>();
+        public DateTime dwgFileUpdateTime { get; set; }
+        public bool bDownloadSuceess { get; set; } = true;
+        /// <summary>
+        /// 图纸中对象所在的图层
+        /// </summary>
+        public List<string> layerList { get; set; } = new List<string>();
 
         /// <summary>
         /// 图纸种类：2为OTHER文件夹下的图纸（不查图框），否则为1

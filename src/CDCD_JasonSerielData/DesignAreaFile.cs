@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Windows;
+using System.Windows.Media;
 
 namespace CDCD_JasonSerielData
 {
@@ -29,6 +31,30 @@ namespace CDCD_JasonSerielData
         /// </summary>
         public int referenceFlag { get; set; }
         public string referenceContent { get; set; }
+        public string md5 { get; set; }
+        /// <summary>
+        /// 1：构件 2：图纸
+        /// </summary>
+        public int partsFlag { get; set; }
+        public int assembleType { get; set; }
+        /// <summary>
+        /// 1：已校审
+        /// </summary>
+        public int dwgProofreadFlag { get; set; }
+        public bool pdfExist { get; set; }
+        public bool standardCheck { get; set; }
+
+        // 以下为画面上的状态
+        public bool folderFlag { get; set; }
+        public bool isOpened { get; set; }
+        public Visibility showFileFlag { get; set; }
+        public Visibility showFolderFlag { get; set; }
+        public Color FgColor { get; set; }
+        public string iconPathData { get; set; }
+        public string iconPathFill { get; set; }
+        public string imageIndex { get; set; }
+        public string pdfImageIndex { get; set; }
+        public string standardCheckImageIndex { get; set; }
         private bool _BSelected;
         public event PropertyChangedEventHandler PropertyChanged;
         public bool BSelected

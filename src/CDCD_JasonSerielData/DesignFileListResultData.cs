@@ -16,6 +16,7 @@ namespace CDCD_JasonSerielData
         public string projectPacketId { get; set; }
         public string projectSubitemId { get; set; }
         public string designerUserId { get; set; }
+        public string designerUserName { get; set; }
         public int dwgFileVer { get; set; }
         public int dwgFileTmpVer { get; set; }
         public DateTime dwgFileUpdateTime { get; set; }
@@ -55,5 +56,8 @@ namespace CDCD_JasonSerielData
         // 批量处理用：专业名、是否有PDF
         public string specialtyName { get; set; }
         public bool pdfExist { get; set; }
+        // 主画面用：版本、临时版本
+        public int currentVersion { get; set; }
+        public int temVersion { get; set; }
     }
 }

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace CDCD_JasonSerielData
 {
     /// <summary>
@@ -20,5 +22,18 @@ namespace CDCD_JasonSerielData
         public string signatureDrainageUserName { get; set; }
         public string signatureHeatingUserName { get; set; }
         public string signatureElectricalUserName { get; set; }
+        /// <summary>
+        /// 图框的块名（标准检查用）
+        /// </summary>
+        public string drawFrameName { get; set; }
+        /// <summary>
+        /// 图框的全部属性：标记 → 值（标准检查用）
+        /// </summary>
+        public Dictionary<string, string> attributes { get; set; } = new Dictionary<string, string>();
+        /// <summary>
+        /// 标准检查查出的该图框的错误和警告
+        /// </summary>
+        public List<string> errorList { get; set; } = new List<string>();
+        public List<string> warningList { get; set; } = new List<string>();
     }
 }

@@ -1,3 +1,6 @@
+using System.Windows;
+using System.Windows.Media;
+
 namespace CDCD_JasonSerielData
 {
     /// <summary>
@@ -17,5 +20,15 @@ namespace CDCD_JasonSerielData
         /// </summary>
         public string signFileUrl { get; set; }
         public string signSealFileUrl { get; set; }
+        public string specialtyName { get; set; }
+
+        // 以下为画面上的状态
+        public bool folderFlag { get; set; }
+        public bool isOpened { get; set; }
+        public Visibility showFileFlag { get; set; }
+        public Visibility showFolderFlag { get; set; }
+        public Color FgColor { get; set; }
+        public string iconPathData { get; set; }
+        public string iconPathFill { get; set; }
     }
 }

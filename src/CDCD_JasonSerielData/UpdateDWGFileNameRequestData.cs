@@ -6,5 +6,6 @@ namespace CDCD_JasonSerielData
     public class UpdateDWGFileNameRequestData
     {
         public string code { get; set; }
+        public RequestMsgData data { get; set; }
     }
 }

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using CDCD_JasonSerielData;
+using CDCS_Model;
 using CDCS_Static;
 using CDCS_Util;
 using Newtonsoft.Json;
@@ -71,6 +72,50 @@ namespace CDCS_JsonFileUtil
             {
                 item.isGetFileId = !string.IsNullOrEmpty(item.refDwgFileId);
             }
+        }
+
+        /// <summary>
+        /// 按参照的文件名（设计区域内的参照）从服务器取得文件ID，写入参照关系并保存
+        /// </summary>
+        public static void UpdateFileIDByFileName(List<RefMainDrawData> refInfoList, string projectId, string packageId)
+        {
+            if (refInfoList == null || refInfoList.Count == 0)
+            {
+                return;
+            }
+            List<string> names = new List<string>();
+            foreach (RefMainDrawData main in refInfoList)
+            {
+                foreach (RefDrawData item in main.refList ?? new List<RefDrawData>())
+                {
+                    if (item.pathType == 0 && !names.Contains(item.refFileName))
+                    {
+                        names.Add(item.refFileName);
+                    }
+                }
+            }
+            if (names.Count == 0)
+            {
+                return;
+            }
+            List<FileIDandName> idList = new ProjectModel().GetFileIDByFileName(projectId, packageId, names, ApplicationVariable.tokenInfo.access_token);
+            if (idList == null)
+            {
+                return;
+            }
+            foreach (RefMainDrawData main in refInfoList)
+            {
+                foreach (RefDrawData item in main.refList ?? new List<RefDrawData>())
+                {
+                    FileIDandName found = idList.Find(f => !string.IsNullOrEmpty(f.dwgFileId) && f.dwgFileName == item.refFileName);
+                    if (found != null)
+                    {
+                        item.refDwgFileId = found.dwgFileId;
+                    }
+                }
+                UpdateFileIdStatus(main);
+            }
+            new RefRelationManage().insertOrUpdateRefRelation(projectId, packageId, refInfoList);
         }
     }
 }

@@ -67,5 +67,14 @@ namespace CDCS_Model
             dwgFileId = CommonUtil.objToStr(reply["data"]["OBJ"]["dwgFileId"]);
             relationUUID = CommonUtil.objToStr(reply["data"]["OBJ"]["relationUUID"]);
         }
+
+        /// <summary>
+        /// 取消新图纸的登记（文件未能上传时）
+        /// </summary>
+        public bool DeleteDwgFileInfoByDwgFileID(string dwgFileId)
+        {
+            JObject reply = HttpUtil.Post("api/design/deleteDwgFileInfoByDwgFileID", new { dwgFileId = dwgFileId }, ApplicationVariable.tokenInfo.access_token);
+            return CommonConstant.REQ_STATUS_CODE_OK.Equals((string)reply["code"]);
+        }
     }
 }

@@ -10,7 +10,7 @@ namespace CDCS_Model
     public class DesignAreaModel
     {
         /// <summary>
-        /// 上传设计文件为新版本（版本newVer，临时版本取自serverFileName），并保存参照关系；
+        /// 上传设计文件为新版本（版本、临时版本取自serverFileName；重命名后的调用方在newVer中给出旧版本），并保存参照关系和文件名；
         /// partsFlag 2：作为成品提交（已提交） 1：构件成品（已成品） 0：不是成品提交；
         /// signatureList不为null时为标准检查通过后的上传。成功时返回UPLOAD_SUCCESS_FLAG，否则返回服务器的信息
         /// </summary>
@@ -24,7 +24,8 @@ namespace CDCS_Model
                 projectId = file.projectId,
                 projectPacketId = file.projectPacketId,
                 dwgFileId = file.dwgFileId,
-                currentVersion = newVer,
+                dwgFileName = file.dwgFileName,
+                currentVersion = int.Parse(names[names.Length - 2]),
                 temVersion = int.Parse(names[names.Length - 1]),
                 md5 = FileUtil.GetFileMD5(file.localPath),
                 dwgFileUpdateTime = lastWriteTime.ToString("yyyy-MM-dd HH:mm:ss"),
@@ -89,6 +90,45 @@ namespace CDCS_Model
                 return null;
             }
             return reply["data"]["LIST"].ToObject<List<ProjectSpecialty>>();
+        }
+
+        /// <summary>
+        /// 项目的图纸包
+        /// </summary>
+        public List<ProjectPacket> getProjectPacketByProjectID(string projectId, string token)
+        {
+            JObject reply = HttpUtil.Post("api/design/getProjectPacketByProjectID", new { projectId = projectId }, token);
+            if (!CommonConstant.REQ_STATUS_CODE_OK.Equals((string)reply["code"]))
+            {
+                return null;
+            }
+            return reply["data"]["LIST"].ToObject<List<ProjectPacket>>();
+        }
+
+        /// <summary>
+        /// 子项类型
+        /// </summary>
+        public List<SubitemType> GetSubitemType(string token)
+        {
+            JObject reply = HttpUtil.Post("api/design/getSubitemType", new { }, token);
+            if (!CommonConstant.REQ_STATUS_CODE_OK.Equals((string)reply["code"]))
+            {
+                return null;
+            }
+            return reply["data"]["LIST"].ToObject<List<SubitemType>>();
+        }
+
+        /// <summary>
+        /// 图纸的最新版本；没有时返回空列表
+        /// </summary>
+        public List<NewestDwgFile> getNewestDWGFile(string projectId, string[] dwgFileIds, string token)
+        {
+            JObject reply = HttpUtil.Post("api/design/getNewestDWGFile", new { projectId = projectId, dwgFileIds = dwgFileIds }, token);
+            if (!CommonConstant.REQ_STATUS_CODE_OK.Equals((string)reply["code"]))
+            {
+                return new List<NewestDwgFile>();
+            }
+            return reply["data"]["LIST"].ToObject<List<NewestDwgFile>>();
         }
     }
 }

@@ -296,5 +296,140 @@ namespace CDCS_Model
             }
             return reply["data"]["LIST"].ToObject<List<DesignFileListResultData>>();
         }
+
+        /// <summary>
+        /// 删除图档区的PDF（ID以逗号分隔）
+        /// </summary>
+        public bool BatchRemovePdf(string projectId, string pdfFileIds)
+        {
+            JObject reply = HttpUtil.Post("api/pdfarea/batchRemove", new { projectId = projectId, pdfFileIds = pdfFileIds }, ApplicationVariable.tokenInfo.access_token);
+            return CommonConstant.REQ_STATUS_CODE_OK.Equals((string)reply["code"]);
+        }
+
+        /// <summary>
+        /// 保存图纸版本（dwgFileDetailId，新建图纸时为登记时返回的ID）的参照关系
+        /// </summary>
+        public bool CreateDwgFileExternalReferenceRelation(RefMainDrawData data, string dwgFileDetailId, string projectId, string token)
+        {
+            JObject reply = HttpUtil.Post("api/project/createDwgFileExternalReferenceRelation", new { projectId = projectId, dwgFileDetailId = dwgFileDetailId, dwgFileId = data.dwgFileId, md5 = data.md5, refList = data.refList }, token);
+            if (!CommonConstant.REQ_STATUS_CODE_OK.Equals((string)reply["code"]))
+            {
+                throw new Exception(CommonUtil.objToStr(reply["data"]["MSG"]));
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// 当前用户能否删除图纸：bError为true时图纸不存在，bAllow为是否允许
+        /// </summary>
+        public void GetAllowLogicalDel(string projectId, string dwgFileId, string userId, out bool bError, out bool bAllow)
+        {
+            JObject reply = HttpUtil.Post("api/project/getAllowLogicalDel", new { projectId = projectId, dwgFileId = dwgFileId, userId = userId }, ApplicationVariable.tokenInfo.access_token);
+            bError = !CommonConstant.REQ_STATUS_CODE_OK.Equals((string)reply["code"]);
+            bAllow = !bError && (bool)reply["data"]["allowFlag"];
+        }
+
+        /// <summary>
+        /// 删除图纸（逻辑删除）
+        /// </summary>
+        public UpdateDWGFileNameRequestData LogicallyDelDWG(string projectId, string dwgFileId)
+        {
+            return HttpUtil.Post("api/project/logicallyDelDWG", new { projectId = projectId, dwgFileId = dwgFileId }, ApplicationVariable.tokenInfo.access_token).ToObject<UpdateDWGFileNameRequestData>();
+        }
+
+        /// <summary>
+        /// 图纸（当前版本dwgFileDetailId）能否改为新的文件名（带扩展名）
+        /// </summary>
+        public AllowRenameDWGFileNameRequestData getAllowRenameDWGFile(string projectId, string dwgFileDetailId, string newFileName)
+        {
+            return HttpUtil.Post("api/project/getAllowRenameDWGFile", new { projectId = projectId, dwgFileDetailId = dwgFileDetailId, dwgFileName = newFileName },
+                ApplicationVariable.tokenInfo.access_token).ToObject<AllowRenameDWGFileNameRequestData>();
+        }
+
+        /// <summary>
+        /// 设计区的图纸及其参照的图纸：自己的为当前版本，他人的为最新正式版本；失败时返回null
+        /// </summary>
+        public List<DesignAreaFile> GetDesignXrefInfoList(string projectId, string userId, List<string> dwgFileIds)
+        {
+            JObject reply = HttpUtil.Post("api/design/getDesignXrefInfoList", new { projectId = projectId, userId = userId, dwgFileIds = dwgFileIds }, ApplicationVariable.tokenInfo.access_token);
+            if (!CommonConstant.REQ_STATUS_CODE_OK.Equals((string)reply["code"]))
+            {
+                return null;
+            }
+            return reply["data"]["LIST"].ToObject<List<DesignAreaFile>>();
+        }
+
+        /// <summary>
+        /// 成品图纸及其参照的成品图纸（最新的成品版本）；失败时返回null
+        /// </summary>
+        public List<FinishedDwgFileData> GetFormalXrefInfoList(string projectId, string userId, List<string> dwgFileIds)
+        {
+            JObject reply = HttpUtil.Post("api/project/getFormalXrefInfoList", new { projectId = projectId, userId = userId, dwgFileIds = dwgFileIds }, ApplicationVariable.tokenInfo.access_token);
+            if (!CommonConstant.REQ_STATUS_CODE_OK.Equals((string)reply["code"]))
+            {
+                return null;
+            }
+            return reply["data"]["LIST"].ToObject<List<FinishedDwgFileData>>();
+        }
+
+        /// <summary>
+        /// 子项的成品图纸（最新的成品版本，按专业排列）；partsFlag 2：图纸 1：构件
+        /// </summary>
+        public List<FinishedDwgFileData> GetFinishedFileList(string subitemId, string[] specialtyCodes, int partsFlag, string token)
+        {
+            JObject reply = HttpUtil.Post("api/project/getFinishedFileList", new { projectSubitemId = subitemId, specialtyCodes = specialtyCodes, partsFlag = partsFlag }, token);
+            if (!CommonConstant.REQ_STATUS_CODE_OK.Equals((string)reply["code"]))
+            {
+                return null;
+            }
+            return reply["data"]["LIST"].ToObject<List<FinishedDwgFileData>>();
+        }
+
+        /// <summary>
+        /// 子项的图档区PDF放入list（地址补全为下载地址），roleCode为用户在子项中的角色；没有PDF时noPdfDrawFileFlg为true
+        /// </summary>
+        public void GetFileListForPdfArea(List<PDFDrawFileData> list, string subitemId, string token, ref bool noPdfDrawFileFlg, ref string roleCode)
+        {
+            JObject reply = HttpUtil.Post("api/pdfarea/list", new { projectSubitemId = subitemId }, token);
+            if (!CommonConstant.REQ_STATUS_CODE_OK.Equals((string)reply["code"]))
+            {
+                throw new Exception(CommonUtil.objToStr(reply["data"]["MSG"]));
+            }
+            foreach (PDFDrawFileData pdf in reply["data"]["LIST"].ToObject<List<PDFDrawFileData>>())
+            {
+                pdf.pdfFileUrl = CommonConstant.NAS_SERVER_PATH + pdf.pdfFileUrl;
+                pdf.signFileUrl = pdf.signFileUrl == null ? null : CommonConstant.NAS_SERVER_PATH + pdf.signFileUrl;
+                pdf.signSealFileUrl = pdf.signSealFileUrl == null ? null : CommonConstant.NAS_SERVER_PATH + pdf.signSealFileUrl;
+                list.Add(pdf);
+            }
+            noPdfDrawFileFlg = list.Count == 0;
+            roleCode = CommonUtil.objToStr(reply["data"]["OBJ"]);
+        }
+
+        /// <summary>
+        /// 专业（data.sps，逗号分隔）中用户在子项担任data.roleCode的专业
+        /// </summary>
+        public List<string> GetSubitemSpecialtyDynamicRoleExist(SubitemSpecialtyDynamicRoleExistRequestData data, string token)
+        {
+            JObject reply = HttpUtil.Post("api/project/getSubitemSpecialtyDynamicRoleExist", new { projectId = data.projectId, subitemId = data.subitemId, roleCode = data.roleCode, userId = data.userId, sps = data.sps }, token);
+            if (!CommonConstant.REQ_STATUS_CODE_OK.Equals((string)reply["code"]))
+            {
+                throw new Exception(CommonUtil.objToStr(reply["data"]["MSG"]));
+            }
+            return reply["data"]["LIST"].ToObject<List<string>>();
+        }
+
+        /// <summary>
+        /// 用户在项目中的全部角色；失败时返回null
+        /// </summary>
+        public List<UserProjectRoleData> GetUserProjectRoleList(string projectId, string userId, string token)
+        {
+            JObject reply = HttpUtil.Post("api/project/getUserProjectRoleList", new { projectId = projectId, userId = userId }, token);
+            if (!CommonConstant.REQ_STATUS_CODE_OK.Equals((string)reply["code"]))
+            {
+                return null;
+            }
+            return reply["data"]["LIST"].ToObject<List<UserProjectRoleData>>();
+        }
     }
 }

@@ -50,5 +50,14 @@ namespace CDCS_Static
         /// 批量处理的参数：主界面设置，命令BatchOperateFiles读取
         /// </summary>
         public static BatchOperateFileVariable batchOperateFileVariable;
+        /// <summary>
+        /// 上传设计区的图纸（由主画面指定）
+        /// </summary>
+        public delegate void FunctionEmptyParam(bool bNeedRefreshFileList, string projectId, string packageid, string subitemid, List<DesignAreaFile> uploadFileList);
+        public static FunctionEmptyParam UploadDwgFile;
+        /// <summary>
+        /// 生成PDF的对象（主画面设置，CreatePDFModel读取）
+        /// </summary>
+        public static CreatePDFInfo createPDFInfo;
     }
 }

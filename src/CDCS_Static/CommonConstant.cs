@@ -39,8 +39,8 @@ namespace CDCS_Static
         /// <summary>
         /// 专业负责人、专业副负责人
         /// </summary>
-        public const string ATTR_PROFESSIONAL_MAIN_LEADER_CODE = "ZYFZR";
-        public const string ATTR_PROFESSIONAL_MINOR_LEADER_CODE = "ZYFZRF";
+        public const string ATTR_PROFESSIONAL_MAIN_LEADER_CODE = "RD008";
+        public const string ATTR_PROFESSIONAL_MINOR_LEADER_CODE = "RD021";
         public const string DRAW_FRAME_FOLD = "DRAWFRAME";
         /// <summary>
         /// 目录的比例：比例文字 → 插入图框的比例
@@ -90,5 +90,33 @@ namespace CDCS_Static
         public const string UNKNOWN_DRAW_SIZE_KEY = "未知图幅";
         public const string NAS_STANDARD_DRAWFRAME_FOLD = "DRAWFRAME";
         public const string WORK_SPACE_AREA_FINISHED = "FINISHED";
+        public const string WORK_SPACE_PDF = "PDF";
+        /// <summary>
+        /// 设计区的图标：本人的参照图纸、他人的参照图纸、已校审的图纸；专业文件夹行的图标
+        /// </summary>
+        public const string IMAGE_NAME_MY_REFERENCE_ASSEMBLY_EXAM = "my_reference_assembly_exam.png";
+        public const string IMAGE_NAME_MY_REFERENCE_EXAM = "my_reference_exam.png";
+        public const string IMAGE_NAME_MY_REFERENCE_ASSEMBLY = "my_reference_assembly.png";
+        public const string IMAGE_NAME_MY_REFERENCE = "my_reference.png";
+        public const string IMAGE_NAME_OTHER_REFERENCE_ASSEMBLY = "other_reference_assembly.png";
+        public const string IMAGE_NAME_OTHER_REFERENCE = "other_reference.png";
+        public const string IMAGE_NAME_ASSEMBLY_EXAM = "assembly_exam.png";
+        public const string IMAGE_NAME_GENERAL_EXAM = "general_exam.png";
+        public const string IMAGE_NAME_SPECIALTY = "specialty.png";
+        /// <summary>
+        /// 未选择项目时主画面显示的项目名
+        /// </summary>
+        public const string TXT_MAINPAGE_INIT_PROJECT = "请选择项目";
+        /// <summary>
+        /// 服务器上没有该文件时，下载异常中含有的文字
+        /// </summary>
+        public const string NAS_FILE_NOT_EXIST = "(404)";
+        /// <summary>
+        /// 在浏览器中显示PDF的页面
+        /// </summary>
+        public static string SHOW_PDF_URL
+        {
+            get { return CDCS_Util.CommonUtil.GetServerUrl() + "pdf/show"; }
+        }
     }
 }

@@ -245,5 +245,100 @@ namespace CDCS_Util
             }
             return ret;
         }
+
+        /// <summary>
+        /// 活动文档；没有时返回null
+        /// </summary>
+        public static Autodesk.AutoCAD.ApplicationServices.Document GetActiveDoc()
+        {
+            return Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument;
+        }
+
+        /// <summary>
+        /// 打开图纸并设为活动文档（已打开时切换到该文档）；失败时返回false
+        /// </summary>
+        public static bool OpenFile(string path, bool bReadOnly = false)
+        {
+            if (SetActiveFile(path))
+            {
+                return true;
+            }
+            if (!FileUtil.IsFileExist(path))
+            {
+                return false;
+            }
+            try
+            {
+                Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.Open(FileUtil.ToLocalPath(path), bReadOnly);
+                return true;
+            }
+            catch (System.Exception ex)
+            {
+                ExceptionUtil.ExceptionExport(ex);
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// 把已打开的图纸设为活动文档；没有打开时返回false
+        /// </summary>
+        public static bool SetActiveFile(string path)
+        {
+            Autodesk.AutoCAD.ApplicationServices.Document doc = GetOpenDocument(path);
+            if (doc == null)
+            {
+                return false;
+            }
+            Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument = doc;
+            return true;
+        }
+
+        /// <summary>
+        /// 活动文档是否有未保存的修改
+        /// </summary>
+        public static bool GetCurdocIsEdited()
+        {
+            return Convert.ToInt32(Autodesk.AutoCAD.ApplicationServices.Application.GetSystemVariable("DBMOD")) != 0;
+        }
+
+        /// <summary>
+        /// 关闭已打开的图纸：saveFlag为true时保存后关闭，否则放弃修改
+        /// </summary>
+        public static void CloseFileWithSaveFlag(string path, bool saveFlag)
+        {
+            Autodesk.AutoCAD.ApplicationServices.Document doc = GetOpenDocument(path);
+            if (doc == null)
+            {
+                return;
+            }
+            if (saveFlag)
+            {
+                doc.CloseAndSave(doc.Name);
+            }
+            else
+            {
+                doc.CloseAndDiscard();
+            }
+        }
+
+        /// <summary>
+        /// PDF打印的配置文件（DWG To PDF.pc3）是否在AutoCAD的Plotters目录中
+        /// </summary>
+        public static bool ExistPc3File()
+        {
+            return FileUtil.IsFileExist(GetLocalUserPath() + @"Plotters\DWG To PDF.pc3");
+        }
+
+        private static Autodesk.AutoCAD.ApplicationServices.Document GetOpenDocument(string path)
+        {
+            foreach (Autodesk.AutoCAD.ApplicationServices.Document doc in Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager)
+            {
+                if (string.Equals(FileUtil.ToLocalPath(doc.Name), FileUtil.ToLocalPath(path), StringComparison.OrdinalIgnoreCase))
+                {
+                    return doc;
+                }
+            }
+            return null;
+        }
     }
 }

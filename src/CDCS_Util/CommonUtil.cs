@@ -225,5 +225,84 @@ namespace CDCS_Util
         {
             return degree * Math.PI / 180.0;
         }
+
+        /// <summary>
+        /// 本地PDF的目录：工作路径\PDF\项目\图纸包\子项\专业\
+        /// </summary>
+        public static string GetLocalPdfFilePath(string projectId, string packageId, string subitemId, string specialtyCode)
+        {
+            return FileUtil.ToRealDirectory(ApplicationVariable.workSpace) + CommonConstant.WORK_SPACE_PDF + "\\"
+                + projectId + "\\" + packageId + "\\" + subitemId + "\\" + specialtyCode + "\\";
+        }
+
+        /// <summary>
+        /// 在资源管理器中打开目录；文件存在时选中该文件
+        /// </summary>
+        public static void OpenFolder(string folder, string fileName)
+        {
+            string dir = FileUtil.ToLocalPath(FileUtil.ToRealDirectory(folder));
+            if (!string.IsNullOrEmpty(fileName) && File.Exists(dir + fileName))
+            {
+                System.Diagnostics.Process.Start("explorer.exe", "/select,\"" + dir + fileName + "\"");
+            }
+            else
+            {
+                System.Diagnostics.Process.Start("explorer.exe", "\"" + dir + "\"");
+            }
+        }
+
+        /// <summary>
+        /// 服务器上标准模板的根目录URL（以/结尾），其下按专业分目录
+        /// </summary>
+        public static string GetServerStandardTemplateUrl()
+        {
+            return GetServerUrl() + "files/standard/";
+        }
+
+        /// <summary>
+        /// URL的目录以/结尾："JG" → "JG/"
+        /// </summary>
+        public static string ToRealURL(string path)
+        {
+            path = objToStr(path);
+            return path.EndsWith("/") ? path : path + "/";
+        }
+
+        /// <summary>
+        /// 历史版本中最新的（版本、临时版本最大的）；没有时返回null
+        /// </summary>
+        public static FileHistoryVer GetLastestVerFromHistoryList(List<FileHistoryVer> verList)
+        {
+            if (verList == null || verList.Count == 0)
+            {
+                return null;
+            }
+            return verList.OrderByDescending(v => v.currentVersion).ThenByDescending(v => v.temVersion).First();
+        }
+
+        /// <summary>
+        /// md5是否为历史版本中最新的版本
+        /// </summary>
+        public static bool IsLastestVerInHistoryList(string md5, List<FileHistoryVer> verList)
+        {
+            FileHistoryVer latest = GetLastestVerFromHistoryList(verList);
+            return latest != null && !string.IsNullOrEmpty(md5) && md5.Equals(latest.md5);
+        }
+
+        /// <summary>
+        /// 本地文件（md5）的版本状态：0 旧版本，1 最新版本，2 不是服务器上的版本（本地修改过）
+        /// </summary>
+        public static int AnalyseFileVerStatus(string md5, List<FileHistoryVer> verList)
+        {
+            if (IsLastestVerInHistoryList(md5, verList))
+            {
+                return 1;
+            }
+            if (verList != null && !string.IsNullOrEmpty(md5) && verList.Exists(v => md5.Equals(v.md5)))
+            {
+                return 0;
+            }
+            return 2;
+        }
     }
 }

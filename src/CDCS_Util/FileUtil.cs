@@ -208,5 +208,29 @@ namespace CDCS_Util
                 return new Tuple<bool, string>(false, ex.Message);
             }
         }
+
+        /// <summary>
+        /// 文件改名（移动），失败时返回false
+        /// </summary>
+        public static bool RenameFileName(string oldPath, string newPath)
+        {
+            try
+            {
+                File.Move(ToLocalPath(oldPath), ToLocalPath(newPath));
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// 路径中的文件名："D:\a\b.dwg" → "b.dwg"
+        /// </summary>
+        public static string GetFileName(string path)
+        {
+            return Path.GetFileName(ToLocalPath(path));
+        }
     }
 }

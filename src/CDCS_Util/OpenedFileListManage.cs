@@ -10,6 +10,7 @@ namespace CDCS_Util
     public class OpenedFileListManage
     {
         private readonly List<OpenFileInfo> openFileList = new List<OpenFileInfo>();
+        private bool watchingClose;
 
         /// <summary>
         /// 登记打开的图纸；同一路径已登记时替换
@@ -18,6 +19,11 @@ namespace CDCS_Util
         {
             lock (openFileList)
             {
+                if (!watchingClose)
+                {
+                    Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.DocumentDestroyed += DocumentDestroyed;
+                    watchingClose = true;
+                }
                 openFileList.RemoveAll(f => SamePath(f.localPath, localPath));
                 openFileList.Add(new OpenFileInfo
                 {
@@ -61,6 +67,17 @@ namespace CDCS_Util
         private static bool SamePath(string a, string b)
         {
             return a != null && b != null && string.Equals(FileUtil.ToLocalPath(a), FileUtil.ToLocalPath(b), StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>
+        /// 关闭的图纸从列表中去掉
+        /// </summary>
+        private void DocumentDestroyed(object sender, Autodesk.AutoCAD.ApplicationServices.DocumentDestroyedEventArgs e)
+        {
+            lock (openFileList)
+            {
+                openFileList.RemoveAll(f => SamePath(f.localPath, e.FileName));
+            }
         }
     }
 }

@@ -28,10 +28,11 @@ namespace Autodesk.AutoCAD.ApplicationServices
             MessageBox.Show(message, "AutoCAD");
         }
 
-        /// <summary>The system variables the plug-in reads; ROAMABLEROOTPREFIX is the user's AutoCAD folder.</summary>
+        /// <summary>The system variables the plug-in reads; ROAMABLEROOTPREFIX is the user's AutoCAD folder, DBMOD 0: nothing is edited in memory.</summary>
         private static readonly System.Collections.Generic.Dictionary<string, object> systemVariables = new System.Collections.Generic.Dictionary<string, object>(System.StringComparer.OrdinalIgnoreCase)
         {
-            { "ROAMABLEROOTPREFIX", System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), "Autodesk", "AutoCAD", "enu") + System.IO.Path.DirectorySeparatorChar }
+            { "ROAMABLEROOTPREFIX", System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), "Autodesk", "AutoCAD", "enu") + System.IO.Path.DirectorySeparatorChar },
+            { "DBMOD", (short)0 }
         };
 
         public static object GetSystemVariable(string name)

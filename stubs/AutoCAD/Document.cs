@@ -35,6 +35,19 @@ namespace Autodesk.AutoCAD.ApplicationServices
             return new DocumentLock();
         }
 
+        /// <summary>
+        /// Closes the document. No DWG writing: the file on disk stays the drawing as it was opened.
+        /// </summary>
+        public void CloseAndSave(string fileName)
+        {
+            Application.DocumentManager.Close(this);
+        }
+
+        public void CloseAndDiscard()
+        {
+            Application.DocumentManager.Close(this);
+        }
+
         public void SendStringToExecute(string command, bool activate, bool wrapUpInactiveDoc, bool echoCommand)
         {
             foreach (string name in command.Split(new[] { ' ', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries))

@@ -1,9 +1,10 @@
 // Stand-in for AutoCAD's DocumentCollection: the open documents, held in memory.
+using System.Collections;
 using System.Collections.Generic;
 
 namespace Autodesk.AutoCAD.ApplicationServices
 {
-    public class DocumentCollection
+    public class DocumentCollection : IEnumerable
     {
         private readonly List<Document> documents = new List<Document>();
 
@@ -12,7 +13,20 @@ namespace Autodesk.AutoCAD.ApplicationServices
             documents.Add(new Document("Drawing1.dwg"));
         }
 
-        public Document MdiActiveDocument { get { return documents.Count == 0 ? null : documents[documents.Count - 1]; } }
+        /// <summary>
+        /// The active document is the last of the list; setting it moves that document to the end.
+        /// </summary>
+        public Document MdiActiveDocument
+        {
+            get { return documents.Count == 0 ? null : documents[documents.Count - 1]; }
+            set
+            {
+                if (value != null && documents.Remove(value))
+                {
+                    documents.Add(value);
+                }
+            }
+        }
 
         public int Count { get { return documents.Count; } }
 
@@ -24,6 +38,24 @@ namespace Autodesk.AutoCAD.ApplicationServices
             Document document = new Document(fileName);
             documents.Add(document);
             return document;
+        }
+
+        public event DocumentDestroyedEventHandler DocumentDestroyed;
+
+        public IEnumerator GetEnumerator()
+        {
+            return documents.ToArray().GetEnumerator();
+        }
+
+        /// <summary>
+        /// Removes a closed document and tells the listeners its file name.
+        /// </summary>
+        internal void Close(Document document)
+        {
+            if (documents.Remove(document) && DocumentDestroyed != null)
+            {
+                DocumentDestroyed(this, new DocumentDestroyedEventArgs(document.Name));
+            }
         }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for the document server: the design area: uploads of new drawing versions with their
-// references, batches, the subitems of a batch and the drawings of a subitem.
+// references, packets, batches, subitem types, the subitems of a batch, the drawings of a subitem,
+// the newest version of drawings and the drawings they reference.
 using Microsoft.AspNetCore.Builder;
 using Newtonsoft.Json.Linq;
 
@@ -10,7 +11,7 @@ namespace DocServer
         public static void Map(WebApplication app, Store store)
         {
             // After the file's PUT (which records the version): the version's references, its finished state
-            // (partsFlag 2 submitted, 1 finished) and, with signatures, the passed standard check.
+            // (partsFlag 2 submitted, 1 finished), the drawing's name (after a rename) and, with signatures, the passed standard check.
             Api.Post(app, "/api/design/uploadDesignFile", (p, user) =>
             {
                 JObject file = store.Find("dwgFiles", ("projectId", (string)p["projectId"]), ("dwgFileId", (string)p["dwgFileId"] ?? "-")).FirstOrDefault();
@@ -24,21 +25,10 @@ namespace DocServer
                 {
                     return Api.Fail("上传的文件不完整。");
                 }
-                JArray refList = p["refList"] as JArray ?? new JArray();
-                version["refList"] = refList;
-                foreach (JObject old in store.Find("dwgRefs", ("dwgFileDetailId", (string)version["dwgFileDetailId"])).ToList())
+                SetRefs(store, version, p["refList"] as JArray);
+                if (!string.IsNullOrEmpty((string)p["dwgFileName"]))
                 {
-                    store.Table("dwgRefs").Remove(old);
-                }
-                foreach (JToken r in refList.Where(r => !string.IsNullOrEmpty((string)r["refDwgFileId"])))
-                {
-                    JObject refFile = store.Find("dwgFiles", ("dwgFileId", (string)r["refDwgFileId"])).FirstOrDefault();
-                    store.Table("dwgRefs").Add(new JObject
-                    {
-                        ["dwgFileDetailId"] = version["dwgFileDetailId"],
-                        ["refDwgFileId"] = r["refDwgFileId"],
-                        ["refDwgFileDetailId"] = refFile?["dwgFileDetailId"]
-                    });
+                    file["dwgFileName"] = p["dwgFileName"];
                 }
                 int partsFlag = (int?)p["partsFlag"] ?? 0;
                 FinishedApi.SetFlag(store, (string)file["projectId"], (string)version["dwgFileDetailId"], partsFlag == 2 ? 2 : partsFlag == 1 ? 1 : 0);
@@ -74,6 +64,72 @@ namespace DocServer
                         .Select(f => FinishedApi.Row(store, f)))
                 });
             });
+
+            Api.Post(app, "/api/design/getProjectPacketByProjectID", (p, _) => Api.Ok(new JObject
+            {
+                ["LIST"] = new JArray(store.Find("packets", ("projectId", (string)p["projectId"] ?? "-")))
+            }));
+
+            Api.Post(app, "/api/design/getSubitemType", (p, _) => Api.Ok(new JObject { ["LIST"] = new JArray(store.Find("subitemTypes")) }));
+
+            // The current version of each drawing given.
+            Api.Post(app, "/api/design/getNewestDWGFile", (p, _) => Api.Ok(new JObject
+            {
+                ["LIST"] = new JArray((p["dwgFileIds"] as JArray ?? new JArray()).Select(id => string.IsNullOrEmpty((string)id) ? null
+                        : store.Find("dwgFiles", ("projectId", (string)p["projectId"] ?? "-"), ("dwgFileId", (string)id)).FirstOrDefault(f => (int?)f["deleteFlag"] != 1))
+                    .Where(f => f != null).Select(f => FinishedApi.Row(store, f)))
+            }));
+
+            // Takes back the record of a new drawing whose file did not reach the server: the designer's, with its versions.
+            Api.Post(app, "/api/design/deleteDwgFileInfoByDwgFileID", (p, user) =>
+            {
+                JObject file = string.IsNullOrEmpty((string)p["dwgFileId"]) ? null : store.Find("dwgFiles", ("dwgFileId", (string)p["dwgFileId"])).FirstOrDefault();
+                if (file == null || (string)file["designerUserId"] != (string)user["userId"])
+                {
+                    return Api.Fail("图纸不存在。");
+                }
+                foreach (JObject version in store.Find("dwgVersions", ("dwgFileId", (string)file["dwgFileId"])).ToList())
+                {
+                    SetRefs(store, version, null);
+                    store.Table("dwgVersions").Remove(version);
+                }
+                store.Table("dwgFiles").Remove(file);
+                return Api.Ok(null);
+            });
+
+            // The given drawings and the drawings their versions reference: the user's own at the current version,
+            // the others' at their latest formal version (the current one while they have none).
+            Api.Post(app, "/api/design/getDesignXrefInfoList", (p, _) => Api.Ok(new JObject
+            {
+                ["LIST"] = new JArray(FinishedApi.WithReferences(store, (string)p["projectId"], p["dwgFileIds"], f =>
+                {
+                    Func<JObject, bool> formal = v => (int)v["temVersion"] == 0;
+                    JObject version = (string)f["designerUserId"] == (string)p["userId"] ? null : store.Find("dwgVersions", ("dwgFileId", (string)f["dwgFileId"])).Where(formal)
+                        .OrderByDescending(v => (int)v["currentVersion"]).FirstOrDefault();
+                    return version == null ? FinishedApi.Row(store, f) : FinishedApi.VersionRow(store, f, version, formal);
+                }))
+            }));
+        }
+
+        /// <summary>The references of a version (null: none), kept with it and as one record per referenced drawing.</summary>
+        public static void SetRefs(Store store, JObject version, JArray refList)
+        {
+            refList = refList ?? new JArray();
+            version["refList"] = refList;
+            foreach (JObject old in store.Find("dwgRefs", ("dwgFileDetailId", (string)version["dwgFileDetailId"])).ToList())
+            {
+                store.Table("dwgRefs").Remove(old);
+            }
+            foreach (JToken r in refList.Where(r => !string.IsNullOrEmpty((string)r["refDwgFileId"])))
+            {
+                JObject refFile = store.Find("dwgFiles", ("dwgFileId", (string)r["refDwgFileId"])).FirstOrDefault();
+                store.Table("dwgRefs").Add(new JObject
+                {
+                    ["dwgFileDetailId"] = version["dwgFileDetailId"],
+                    ["refDwgFileId"] = r["refDwgFileId"],
+                    ["refDwgFileDetailId"] = refFile?["dwgFileDetailId"]
+                });
+            }
         }
     }
 }

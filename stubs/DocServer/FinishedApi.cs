@@ -1,5 +1,6 @@
 // Stand-in for the document server: finished-product submit and the leader's confirm, the references
-// between drawings, the subitems a user is responsible for, and the catalogue frames and key orders.
+// between drawings, the subitems a user is responsible for, the catalogue frames and key orders, and the
+// finished drawings of a subitem with those they reference.
 using Microsoft.AspNetCore.Builder;
 using Newtonsoft.Json.Linq;
 
@@ -8,7 +9,7 @@ namespace DocServer
     public static class FinishedApi
     {
         /// <summary>The role codes of a specialty leader (main, minor).</summary>
-        public static readonly string[] LeaderRoles = { "ZYFZR", "ZYFZRF" };
+        public static readonly string[] LeaderRoles = { "RD008", "RD021" };
 
         public static void Map(WebApplication app, Store store)
         {
@@ -117,6 +118,92 @@ namespace DocServer
             {
                 ["LIST"] = new JArray(store.Find("catalogKeySorts", ("specialtyCode", (string)p["specialtyCode"] ?? "-")).OrderBy(k => (int)k["sortNo"]))
             }));
+
+            // The finished drawings of a subitem (specialties given or all; partsFlag 0: drawings and components)
+            // at their latest finished version, grouped by specialty.
+            Api.Post(app, "/api/project/getFinishedFileList", (p, _) =>
+            {
+                List<string> codes = (p["specialtyCodes"] as JArray ?? new JArray()).Select(c => (string)c).ToList();
+                int partsFlag = (int?)p["partsFlag"] ?? 0;
+                return Api.Ok(new JObject
+                {
+                    ["LIST"] = new JArray(store.Find("dwgFiles", ("projectSubitemId", (string)p["projectSubitemId"] ?? "-"))
+                        .Where(f => (int?)f["deleteFlag"] != 1 && (codes.Count == 0 || codes.Contains((string)f["specialtyCode"])) && (partsFlag == 0 || (int?)f["partsFlag"] == partsFlag))
+                        .Select(f => FinishedRow(store, f)).Where(r => r != null).OrderBy(r => (string)r["specialtyCode"]).ThenBy(r => (string)r["dwgFileName"]))
+                });
+            });
+
+            // The given finished drawings and, through the references of their finished versions, the finished drawings they reference.
+            Api.Post(app, "/api/project/getFormalXrefInfoList", (p, _) => Api.Ok(new JObject
+            {
+                ["LIST"] = new JArray(WithReferences(store, (string)p["projectId"], p["dwgFileIds"], f => FinishedRow(store, f)))
+            }));
+        }
+
+        /// <summary>
+        /// A drawing at one of its versions: that version's numbers and time, and the MD5s of the versions
+        /// that kind picks, newest first.
+        /// </summary>
+        public static JObject VersionRow(Store store, JObject file, JObject version, Func<JObject, bool> kind)
+        {
+            JObject row = Row(store, file);
+            foreach (string field in new[] { "dwgFileDetailId", "currentVersion", "temVersion", "md5", "dwgFileUpdateTime", "dwgFinishedFlag" })
+            {
+                row[field] = version[field] ?? row[field];
+            }
+            row["dwgFileVer"] = version["currentVersion"];
+            row["dwgFileTmpVer"] = version["temVersion"];
+            row["md5History"] = new JArray(store.Find("dwgVersions", ("dwgFileId", (string)file["dwgFileId"])).Where(kind)
+                .OrderByDescending(v => (int)v["currentVersion"]).ThenByDescending(v => (int)v["temVersion"]).Select(v => v["md5"]));
+            return row;
+        }
+
+        /// <summary>
+        /// A drawing at its latest finished version (null when none is finished), with the state of the drawings
+        /// that version references (0 latest, 1 a newer version not finished, 2 not finished) and whether it has PDFs.
+        /// </summary>
+        public static JObject FinishedRow(Store store, JObject file)
+        {
+            Func<JObject, bool> finished = v => (int?)v["dwgFinishedFlag"] == 1;
+            JObject version = store.Find("dwgVersions", ("dwgFileId", (string)file["dwgFileId"] ?? "-")).Where(finished)
+                .OrderByDescending(v => (int)v["currentVersion"]).ThenByDescending(v => (int)v["temVersion"]).FirstOrDefault();
+            if (version == null)
+            {
+                return null;
+            }
+            JObject row = VersionRow(store, file, version, finished);
+            List<int> states = store.Find("dwgRefs", ("dwgFileDetailId", (string)version["dwgFileDetailId"])).Select(rel => ProjectApi.RefStatus(store, (string)file["projectId"], rel)).Where(s => s >= 0).ToList();
+            row["refExist"] = states.Count > 0;
+            row["referencePartStatus"] = states.Count == 0 ? 0 : states.Max();
+            row["pdfExist"] = store.Find("pdfFiles", ("projectId", (string)file["projectId"]), ("dwgFileId", (string)file["dwgFileId"])).Any();
+            return row;
+        }
+
+        /// <summary>
+        /// The rows of the given drawings of a project and of the drawings their rows' versions reference, each once;
+        /// a drawing without a row (deleted, or rowOf answers null) is left out.
+        /// </summary>
+        public static List<JObject> WithReferences(Store store, string projectId, JToken dwgFileIds, Func<JObject, JObject> rowOf)
+        {
+            List<JObject> rows = new List<JObject>();
+            Queue<string> ids = new Queue<string>((dwgFileIds as JArray ?? new JArray()).Select(id => (string)id));
+            HashSet<string> seen = new HashSet<string>();
+            while (ids.Count > 0)
+            {
+                string id = ids.Dequeue();
+                JObject file = string.IsNullOrEmpty(id) || !seen.Add(id) ? null : store.Find("dwgFiles", ("projectId", projectId ?? "-"), ("dwgFileId", id)).FirstOrDefault(f => (int?)f["deleteFlag"] != 1);
+                JObject row = file == null ? null : rowOf(file);
+                if (row == null)
+                {
+                    continue;
+                }
+                rows.Add(row);
+                foreach (JObject rel in store.Find("dwgRefs").Where(r => !string.IsNullOrEmpty((string)row["dwgFileDetailId"]) && (string)r["dwgFileDetailId"] == (string)row["dwgFileDetailId"]))
+                {
+                    ids.Enqueue((string)rel["refDwgFileId"]);
+                }
+            }
+            return rows;
         }
 
         /// <summary>The drawings of a subitem that are not deleted.</summary>

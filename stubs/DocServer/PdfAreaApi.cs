@@ -1,4 +1,5 @@
-// Stand-in for the document server: the PDF area (图档区), the PDFs plotted from finished drawings.
+// Stand-in for the document server: the PDF area (图档区), the PDFs plotted from finished drawings:
+// plotting them in, listing a subitem's and removing them.
 using Microsoft.AspNetCore.Builder;
 using Newtonsoft.Json.Linq;
 
@@ -65,6 +66,63 @@ namespace DocServer
                 record["pdfFileUpdateTime"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                 return Api.Ok(new JObject { ["pdfFileId"] = record["pdfFileId"] });
             });
+
+            // The PDFs of a subitem by specialty and name, and the user's role in the subitem (a leader role first).
+            Api.Post(app, "/api/pdfarea/list", (p, user) =>
+            {
+                string subitemId = (string)p["projectSubitemId"] ?? "-";
+                JArray list = new JArray(store.Table("pdfFiles").OfType<JObject>().Select(r => Row(store, r)).Where(r => (string)r["projectSubitemId"] == subitemId)
+                    .OrderBy(r => (string)r["specialtyCode"]).ThenBy(r => (string)r["pdfFileName"]));
+                List<string> roles = store.Find("projectUsers", ("projectSubitemId", subitemId), ("userId", (string)user["userId"])).Select(u => (string)u["roleCode"]).ToList();
+                return Api.Ok(new JObject { ["LIST"] = list, ["OBJ"] = roles.FirstOrDefault(r => FinishedApi.LeaderRoles.Contains(r)) ?? roles.FirstOrDefault() ?? "" });
+            });
+
+            // pdfFileIds (comma separated): each the user designed or leads the specialty of in its subitem; records and files go.
+            Api.Post(app, "/api/pdfarea/batchRemove", (p, user) =>
+            {
+                List<JObject> pdfs = ((string)p["pdfFileIds"] ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)
+                    .Select(id => store.Find("pdfFiles", ("projectId", (string)p["projectId"] ?? "-"), ("pdfFileId", id)).FirstOrDefault()).ToList();
+                if (pdfs.Count == 0 || pdfs.Contains(null))
+                {
+                    return Api.Fail("PDF文件不存在。");
+                }
+                foreach (JObject row in pdfs.Select(r => Row(store, r)))
+                {
+                    if ((string)row["designerUserId"] != (string)user["userId"] && !store.Find("projectUsers", ("projectId", (string)row["projectId"]), ("projectSubitemId", (string)row["projectSubitemId"] ?? "-"),
+                        ("specialtyCode", (string)row["specialtyCode"] ?? "-"), ("userId", (string)user["userId"])).Any(u => FinishedApi.LeaderRoles.Contains((string)u["roleCode"])))
+                    {
+                        return Api.Fail("没有删除" + row["pdfFileName"] + "的权限。");
+                    }
+                }
+                foreach (JObject pdf in pdfs)
+                {
+                    foreach (string url in new[] { "pdfFileUrl", "signFileUrl", "signSealFileUrl" }.Select(f => (string)pdf[f]).Where(u => !string.IsNullOrEmpty(u)))
+                    {
+                        File.Delete(FileApi.LocalPath(store, url));
+                    }
+                    store.Table("pdfFiles").Remove(pdf);
+                }
+                return Api.Ok(null);
+            });
+        }
+
+        /// <summary>A PDF with what its drawing knows of it: packet, subitem, designer, specialty and its name.</summary>
+        private static JObject Row(Store store, JObject pdf)
+        {
+            JObject row = (JObject)pdf.DeepClone();
+            JObject dwg = store.Find("dwgFiles", ("dwgFileId", (string)pdf["dwgFileId"] ?? "-")).FirstOrDefault();
+            foreach (string field in new[] { "projectPacketId", "projectSubitemId", "designerUserId", "designerUserName", "specialtyCode", "specialtyName" })
+            {
+                if (string.IsNullOrEmpty((string)row[field]))
+                {
+                    row[field] = dwg?[field];
+                }
+            }
+            if (string.IsNullOrEmpty((string)row["specialtyName"]))
+            {
+                row["specialtyName"] = store.Find("specialties", ("specialtyCode", (string)row["specialtyCode"] ?? "-")).FirstOrDefault()?["specialtyName"];
+            }
+            return row;
         }
     }
 }

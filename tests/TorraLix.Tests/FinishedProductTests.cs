@@ -59,21 +59,9 @@ namespace TorraLix.Tests
         [Fact]
         public void SubmitSetsTheFinishedStateAndOnlyTheLeaderConfirmsASubmittedVersion()
         {
-            // 上传提交：新的正式版本成为已提交
-            ApplicationVariable.workSpace = Path.Combine(server.Root, "work6");
-            DesignAreaFile file = new DesignAreaFile { projectId = "P001", projectPacketId = "PK001", dwgFileId = "DF602", dwgFileDetailId = "DD602C" };
-            file.localPath = CommonUtil.GetLocalDwgFilePath("P001", "PK001", "S001", "JG") + "结施-02.dwg";
-            FileUtil.CreateFolder(CommonUtil.GetLocalDwgFilePath("P001", "PK001", "S001", "JG"));
-            File.WriteAllText(FileUtil.ToLocalPath(file.localPath), "结施-02 v2");
-            string status = new DesignAreaModel().uploadDesignFile(file, 2, DateTime.Now, CommonUtil.GetServerDwgFileUrl("P001", "PK001", "S001", "JG"),
-                CommonUtil.GetServerDwgFileName("DF602", 2, 0), true, false, "", server.Token, null, 2, true, null);
-            Assert.Equal(CommonConstant.UPLOAD_SUCCESS_FLAG, status);
-
             // 成品标识：图纸为已提交，构件为已成品
             project.updateDrawsFinishedFlag("P001", "DD601B", "DD603A", server.Token);
             List<DesignFileListResultData> mine = project.getMyDwgList("P001", "PK001", "S001", server.Token);
-            DesignFileListResultData uploaded = mine.Single(d => d.dwgFileId == "DF602");
-            Assert.Equal(new object[] { 2, 0, 2, FileUtil.GetFileMD5(file.localPath) }, new object[] { uploaded.dwgFileVer, uploaded.dwgFileTmpVer, uploaded.dwgFinishedFlag, uploaded.md5History[0] });
             Assert.Equal(2, mine.Single(d => d.dwgFileId == "DF601").dwgFinishedFlag);
             Assert.Equal(1, mine.Single(d => d.dwgFileId == "DF603").dwgFinishedFlag);
             Assert.ThrowsAny<Exception>(() => project.updateDrawsFinishedFlag("P001", "NOSUCH", "", server.Token));

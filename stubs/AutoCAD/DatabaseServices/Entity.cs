@@ -5,5 +5,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         /// <summary>No geometry is computed: the box is the one the entity was given.</summary>
         public virtual Extents3d GeometricExtents { get; set; }
+
+        /// <summary>The layer the entity is on ("0" unless set).</summary>
+        public string Layer { get; set; } = "0";
     }
 }
