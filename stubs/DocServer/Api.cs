@@ -14,7 +14,7 @@ namespace DocServer
         /// <summary>One call at a time works on the records.</summary>
         public static readonly object Sync = new object();
 
-        /// <summary>Every call but the login carries the token that the login returned.</summary>
+        /// <summary>Every call but the login and the browser's PDF view carries the token that the login returned.</summary>
         public static void UseToken(WebApplication app, Store store)
         {
             app.Use(async (context, next) =>
@@ -28,7 +28,7 @@ namespace DocServer
                         store.Tokens.TryGetValue(token, out user);
                     }
                 }
-                if (user == null && context.Request.Path != "/api/login")
+                if (user == null && context.Request.Path != "/api/login" && context.Request.Path != "/pdf/show")
                 {
                     context.Response.StatusCode = StatusCodes.Status401Unauthorized;
                     return;

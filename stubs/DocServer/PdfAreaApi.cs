@@ -1,6 +1,7 @@
 // Stand-in for the document server: the PDF area (图档区), the PDFs plotted from finished drawings:
-// plotting them in, listing a subitem's and removing them.
+// plotting them in, listing a subitem's, showing one and removing them.
 using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
 using Newtonsoft.Json.Linq;
 
 namespace DocServer
@@ -9,6 +10,18 @@ namespace DocServer
     {
         public static void Map(WebApplication app, Store store)
         {
+            // The browser's view of a PDF: by its id, or the newest PDF of a drawing.
+            app.MapGet("/pdf/show", (string projectId, string pdfFileId, string dwgFileId) =>
+            {
+                JObject pdf;
+                lock (Api.Sync)
+                {
+                    pdf = store.Find("pdfFiles", ("projectId", projectId ?? "-"), ("pdfFileId", pdfFileId), ("dwgFileId", dwgFileId)).LastOrDefault();
+                }
+                string local = pdf == null ? null : FileApi.LocalPath(store, (string)pdf["pdfFileUrl"]);
+                return local != null && File.Exists(local) ? Results.File(File.ReadAllBytes(local), "application/pdf") : Results.NotFound();
+            });
+
             // A PDF name belongs to one drawing in a project's PDF area: a frame whose PDF name is
             // already held by another drawing is refused; the drawing's own PDF may be plotted again.
             Api.Post(app, "/api/pdfarea/isAllowedPlot", (p, _) =>

@@ -15,9 +15,27 @@ namespace DocServer
             Directory.CreateDirectory(filesFolder);
         }
 
+        /// <summary>
+        /// The records of dataFile; the files of the folder "files" beside it (templates, frames)
+        /// are put into filesFolder where it has none of that name yet.
+        /// </summary>
         public static Store Load(string dataFile, string filesFolder)
         {
-            return new Store(JObject.Parse(File.ReadAllText(dataFile)), filesFolder);
+            Store store = new Store(JObject.Parse(File.ReadAllText(dataFile)), filesFolder);
+            string seed = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(dataFile)), "files");
+            if (Directory.Exists(seed))
+            {
+                foreach (string file in Directory.GetFiles(seed, "*", SearchOption.AllDirectories))
+                {
+                    string target = Path.Combine(filesFolder, Path.GetRelativePath(seed, file));
+                    if (!File.Exists(target))
+                    {
+                        Directory.CreateDirectory(Path.GetDirectoryName(target));
+                        File.Copy(file, target);
+                    }
+                }
+            }
+            return store;
         }
 
         /// <summary>Folder of the uploaded files.</summary>
