@@ -227,6 +227,7 @@ namespace DocServer
             row["preDwgFileVerJoin"] = pre == null ? 0 : (int)pre["currentVersion"];
             row["preDwgFinishedFlag"] = pre == null ? 0 : (int)pre["dwgFinishedFlag"];
             row["preDwgFileDetailId"] = pre?["dwgFileDetailId"];
+            row["pdfExist"] = store.Find("pdfFiles", ("projectId", (string)file["projectId"] ?? "-"), ("dwgFileId", (string)file["dwgFileId"])).Any();
             if (string.IsNullOrEmpty((string)row["dwgFileUpdateTime"]))
             {
                 row.Remove("dwgFileUpdateTime");
