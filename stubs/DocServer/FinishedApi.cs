@@ -11,6 +11,13 @@ namespace DocServer
         /// <summary>The role codes of a specialty leader (main, minor).</summary>
         public static readonly string[] LeaderRoles = { "RD008", "RD021" };
 
+        /// <summary>Whether the user leads the specialty of the record (a drawing or a PDF) in its subitem.</summary>
+        public static bool Leads(Store store, JObject record, string userId)
+        {
+            return store.Find("projectUsers", ("projectId", (string)record["projectId"]), ("projectSubitemId", (string)record["projectSubitemId"] ?? "-"),
+                ("specialtyCode", (string)record["specialtyCode"] ?? "-"), ("userId", userId)).Any(u => LeaderRoles.Contains((string)u["roleCode"]));
+        }
+
         public static void Map(WebApplication app, Store store)
         {
             Api.Post(app, "/api/project/getMyDwgList", (p, user) => Api.Ok(new JObject
@@ -67,9 +74,7 @@ namespace DocServer
                 {
                     JObject version = Version(store, (string)p["projectId"], (string)id);
                     JObject file = version == null ? null : store.Find("dwgFiles", ("dwgFileId", (string)version["dwgFileId"])).First();
-                    bool ok = version != null && ((int?)version["dwgFinishedFlag"] ?? 0) == 2
-                        && store.Find("projectUsers", ("projectId", (string)file["projectId"]), ("projectPacketId", (string)file["projectPacketId"]), ("projectSubitemId", (string)file["projectSubitemId"]),
-                            ("specialtyCode", (string)file["specialtyCode"]), ("userId", (string)user["userId"])).Any(u => LeaderRoles.Contains((string)u["roleCode"]));
+                    bool ok = version != null && ((int?)version["dwgFinishedFlag"] ?? 0) == 2 && Leads(store, file, (string)user["userId"]);
                     if (ok)
                     {
                         SetFlag(store, (string)p["projectId"], (string)id, 1);

@@ -101,8 +101,7 @@ namespace DocServer
                 }
                 foreach (JObject row in pdfs.Select(r => Row(store, r)))
                 {
-                    if ((string)row["designerUserId"] != (string)user["userId"] && !store.Find("projectUsers", ("projectId", (string)row["projectId"]), ("projectSubitemId", (string)row["projectSubitemId"] ?? "-"),
-                        ("specialtyCode", (string)row["specialtyCode"] ?? "-"), ("userId", (string)user["userId"])).Any(u => FinishedApi.LeaderRoles.Contains((string)u["roleCode"])))
+                    if ((string)row["designerUserId"] != (string)user["userId"] && !FinishedApi.Leads(store, row, (string)user["userId"]))
                     {
                         return Api.Fail("没有删除" + row["pdfFileName"] + "的权限。");
                     }

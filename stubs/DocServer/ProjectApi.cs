@@ -191,8 +191,7 @@ namespace DocServer
             {
                 return (string)file["designerUserId"] == userId;
             }
-            return store.Find("projectUsers", ("projectId", (string)file["projectId"]), ("projectPacketId", (string)file["projectPacketId"]), ("projectSubitemId", (string)file["projectSubitemId"]),
-                ("specialtyCode", (string)file["specialtyCode"]), ("userId", userId)).Any(u => FinishedApi.LeaderRoles.Contains((string)u["roleCode"]));
+            return FinishedApi.Leads(store, file, userId);
         }
     }
 }
