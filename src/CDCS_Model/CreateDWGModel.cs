@@ -18,8 +18,6 @@ namespace CDCS_Model
         /// </summary>
         public bool DownloadTemplate(string url, string localFile)
         {
-            localFile = FileUtil.ToLocalPath(localFile);
-            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(localFile)));
             HttpUtil.DownloadFile(url, localFile, ApplicationVariable.tokenInfo.access_token);
             return true;
         }

@@ -19,7 +19,6 @@ namespace CDCS_Model
             for (int i = 0; i < urls.Length; i++)
             {
                 string localFile = FileUtil.ToLocalPath(localFiles[i]);
-                Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(localFile)));
                 HttpUtil.DownloadFile(urls[i], localFile, ApplicationVariable.tokenInfo.access_token);
                 DateTime updateTime;
                 if (updateTimes != null && i < updateTimes.Length

@@ -32,8 +32,13 @@ namespace CDCS_Util
             }
         }
 
+        /// <summary>
+        /// 下载到本地文件（覆盖），目录不存在时创建
+        /// </summary>
         public static void DownloadFile(string url, string localFile, string token)
         {
+            localFile = FileUtil.ToLocalPath(localFile);
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(localFile)));
             using (WebClient client = CreateClient(token))
             {
                 client.DownloadFile(url, localFile);
