@@ -66,7 +66,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             File.WriteAllBytes(fileName, content);
             Filename = Path.GetFullPath(fileName);
+            SaveComplete?.Invoke(this, new DatabaseIOEventArgs(Filename));
         }
+
+        /// <summary>Raised after each save, with the file saved to.</summary>
+        public event DatabaseIOEventHandler SaveComplete;
 
         public void Dispose()
         {
