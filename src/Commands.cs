@@ -47,14 +47,23 @@ namespace TorraLix.Com
             if (loginWnd.IsSave)
             {
                 ini.SetLoginName(ApplicationVariable.username);
-                ini.SetLoginUserPassToSecretINI(ApplicationVariable.username, ApplicationVariable.password, CommonUtil.GetConfigFolder() + CommonConstant.SECRET_INI_NAME);
             }
+            // 不记住密码时清除保存的密码
+            ini.SetLoginUserPassToSecretINI(ApplicationVariable.username, loginWnd.IsSave ? ApplicationVariable.password : "", CommonUtil.GetConfigFolder() + CommonConstant.SECRET_INI_NAME);
 
             if (paletteSet == null)
             {
                 mainPage = new MainPage();
                 paletteSet = new PaletteSet("TorraLix");
                 paletteSet.AddVisual("TorraLix", mainPage);
+                // 面板隐藏时保存各区域选择的图纸包和子项，下次启动时选中
+                mainPage.IsVisibleChanged += (sender, e) =>
+                {
+                    if (!mainPage.IsVisible)
+                    {
+                        mainPage.WritePacketAndSubitemToIni();
+                    }
+                };
             }
             paletteSet.Visible = true;
             // 选项卡加载时会清空内容，所以在加载之后读取数据

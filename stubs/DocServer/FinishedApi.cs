@@ -181,6 +181,7 @@ namespace DocServer
             row["refExist"] = states.Count > 0;
             row["referencePartStatus"] = states.Count == 0 ? 0 : states.Max();
             row["pdfExist"] = store.Find("pdfFiles", ("projectId", (string)file["projectId"]), ("dwgFileId", (string)file["dwgFileId"])).Any();
+            row["finishedTime"] = version["finishedTime"];
             return row;
         }
 
@@ -256,6 +257,10 @@ namespace DocServer
         {
             JObject version = Version(store, projectId, detailId);
             version["dwgFinishedFlag"] = flag;
+            if (flag == 1)
+            {
+                version["finishedTime"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+            }
             foreach (JObject file in store.Find("dwgFiles", ("dwgFileId", (string)version["dwgFileId"]), ("dwgFileDetailId", detailId)))
             {
                 file["dwgFinishedFlag"] = flag;

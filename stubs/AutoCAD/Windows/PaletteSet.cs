@@ -15,6 +15,12 @@ namespace Autodesk.AutoCAD.Windows
             Name = name;
             window.Title = name;
             window.Content = tabs;
+            // A palette hides when the user closes it, and can be shown again.
+            window.Closing += (sender, e) =>
+            {
+                e.Cancel = true;
+                window.Hide();
+            };
         }
 
         public string Name { get; set; }
