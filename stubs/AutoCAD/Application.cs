@@ -28,17 +28,42 @@ namespace Autodesk.AutoCAD.ApplicationServices
             MessageBox.Show(message, "AutoCAD");
         }
 
-        /// <summary>The system variables the plug-in reads; ROAMABLEROOTPREFIX is the user's AutoCAD folder, DBMOD 0: nothing is edited in memory.</summary>
+        /// <summary>
+        /// The system variables the plug-in reads; ROAMABLEROOTPREFIX is the stand-in's user folder
+        /// (under the local application data), DBMOD 0: nothing is edited in memory.
+        /// </summary>
         private static readonly System.Collections.Generic.Dictionary<string, object> systemVariables = new System.Collections.Generic.Dictionary<string, object>(System.StringComparer.OrdinalIgnoreCase)
         {
-            { "ROAMABLEROOTPREFIX", System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), "Autodesk", "AutoCAD", "enu") + System.IO.Path.DirectorySeparatorChar },
+            { "ROAMABLEROOTPREFIX", System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), "TorraLix CAD stand-in") + System.IO.Path.DirectorySeparatorChar },
             { "DBMOD", (short)0 }
         };
 
         public static object GetSystemVariable(string name)
         {
             object value;
-            return systemVariables.TryGetValue(name, out value) ? value : null;
+            if (!systemVariables.TryGetValue(name, out value))
+            {
+                return null;
+            }
+            if (string.Equals(name, "ROAMABLEROOTPREFIX", System.StringComparison.OrdinalIgnoreCase))
+            {
+                FillUserFolder((string)value);
+            }
+            return value;
+        }
+
+        /// <summary>The user folder as a fresh install has it: the PDF plotter and its plot style, blank placeholders.</summary>
+        private static void FillUserFolder(string folder)
+        {
+            foreach (string file in new[] { System.IO.Path.Combine("Plotters", "DWG To PDF.pc3"), System.IO.Path.Combine("Plotters", "Plot Styles", "monochrome.ctb") })
+            {
+                string path = System.IO.Path.Combine(folder, file);
+                if (!System.IO.File.Exists(path))
+                {
+                    System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(path));
+                    System.IO.File.WriteAllBytes(path, new byte[0]);
+                }
+            }
         }
 
         public static void SetSystemVariable(string name, object value)

@@ -1,5 +1,5 @@
-// Stand-in for AutoCAD's Document: a drawing held in memory. SendStringToExecute runs the
-// [CommandMethod] of that name from the loaded plug-ins.
+// Stand-in for AutoCAD's Document: a drawing held in memory, saved through its Database when
+// closed with saving. SendStringToExecute runs the [CommandMethod] of that name from the loaded plug-ins.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -36,10 +36,11 @@ namespace Autodesk.AutoCAD.ApplicationServices
         }
 
         /// <summary>
-        /// Closes the document. No DWG writing: the file on disk stays the drawing as it was opened.
+        /// Saves the drawing to fileName (Database.SaveAs, so SaveComplete is raised), then closes the document.
         /// </summary>
         public void CloseAndSave(string fileName)
         {
+            Database.SaveAs(fileName, DatabaseServices.DwgVersion.Current);
             Application.DocumentManager.Close(this);
         }
 

@@ -1,4 +1,5 @@
-// Stand-in for AutoCAD's DocumentCollection: the open documents, held in memory.
+// Stand-in for AutoCAD's DocumentCollection: the open documents, held in memory; a drawing opened
+// is read from its file into the document's Database.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -31,11 +32,12 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public int Count { get { return documents.Count; } }
 
         /// <summary>
-        /// Opens the drawing file as a new active document.
+        /// Opens the drawing file as a new active document, its Database read from the file.
         /// </summary>
         public Document Open(string fileName, bool forReadOnly = false)
         {
             Document document = new Document(fileName);
+            document.Database.ReadDwgFile(fileName, DatabaseServices.FileOpenMode.OpenForReadAndAllShare, true, "");
             documents.Add(document);
             return document;
         }

@@ -1,4 +1,6 @@
 // Stand-in for AutoCAD's Autodesk.AutoCAD.DatabaseServices.BlockReference: an inserted block, in memory.
+using System;
+using System.Linq;
 using Autodesk.AutoCAD.Geometry;
 
 namespace Autodesk.AutoCAD.DatabaseServices
@@ -9,7 +11,26 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             Position = position;
             BlockTableRecord = blockTableRecord;
-            GeometricExtents = new Extents3d(position, position);
+        }
+
+        /// <summary>No rendering: the block's extents scaled, rotated and moved to the position.</summary>
+        public override Extents3d GeometricExtents
+        {
+            get
+            {
+                Extents3d? bounds = BlockTableRecord.Target is BlockTableRecord record ? record.Bounds : null;
+                if (bounds == null)
+                {
+                    return new Extents3d(Position, Position);
+                }
+                Point3d min = bounds.Value.MinPoint, max = bounds.Value.MaxPoint;
+                double cos = Math.Cos(Rotation), sin = Math.Sin(Rotation);
+                return Extents3d.Of(new[] { (min.X, min.Y), (max.X, min.Y), (min.X, max.Y), (max.X, max.Y) }.Select(c =>
+                {
+                    double x = c.Item1 * ScaleFactors.X, y = c.Item2 * ScaleFactors.Y;
+                    return new Point3d(Position.X + x * cos - y * sin, Position.Y + x * sin + y * cos, Position.Z);
+                }));
+            }
         }
 
         public Point3d Position { get; set; }

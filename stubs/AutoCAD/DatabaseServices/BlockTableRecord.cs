@@ -1,6 +1,8 @@
 // Stand-in for AutoCAD's Autodesk.AutoCAD.DatabaseServices.BlockTableRecord: a block (or a space) and its entities, in memory.
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
+using Autodesk.AutoCAD.Geometry;
 
 namespace Autodesk.AutoCAD.DatabaseServices
 {
@@ -38,5 +40,31 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool IsFromExternalReference { get; internal set; }
 
         public bool IsFromOverlayReference { get; internal set; }
+
+        /// <summary>The extents the drawing file gives the block (a frame's sheet), if any.</summary>
+        internal Extents3d? Extents { get; set; }
+
+        /// <summary>No rendering: the given extents, else the box of the entities' positions and boxes.</summary>
+        internal Extents3d? Bounds
+        {
+            get
+            {
+                if (Extents != null)
+                {
+                    return Extents;
+                }
+                List<Point3d> points = new List<Point3d>();
+                foreach (Entity entity in entities)
+                {
+                    switch (entity)
+                    {
+                        case AttributeDefinition d: points.Add(d.Position); break;
+                        case DBText t: points.Add(t.Position); break;
+                        case BlockReference r: points.Add(r.GeometricExtents.MinPoint); points.Add(r.GeometricExtents.MaxPoint); break;
+                    }
+                }
+                return points.Count == 0 ? null : Extents3d.Of(points);
+            }
+        }
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for AutoCAD's Autodesk.AutoCAD.DatabaseServices.Database: a drawing held in memory.
-// No DWG parsing: the file's bytes are kept as read and written back as they were read; the
-// external references are the ones attached in memory (none for a drawing read from a file).
+// No DWG format: SaveAs writes, and ReadDwgFile reads back, what the drawing holds in the
+// stand-in's own plain form (DrawingFile): blocks with their entities, model and paper space,
+// external references. A file not in that form (a blank template) reads as an empty drawing.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -9,8 +10,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 {
     public class Database : IDisposable
     {
-        private byte[] content = new byte[0];
-
         /// <summary>External references of this drawing: block name and stored path.</summary>
         internal List<XrefGraphNode> Xrefs { get; } = new List<XrefGraphNode>();
 
@@ -25,7 +24,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public void ReadDwgFile(string fileName, FileOpenMode mode, bool allowCPConversion, string password)
         {
-            content = File.ReadAllBytes(fileName);
+            DrawingFile.Read(this, fileName);
             Filename = Path.GetFullPath(fileName);
         }
 
@@ -56,15 +55,29 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return new XrefGraph(nodes);
         }
 
-        /// <summary>The bound references become part of the drawing: they are no longer references.</summary>
+        /// <summary>
+        /// The bound references become part of the drawing: each one's block takes the model space
+        /// of its resolved drawing and is no longer a reference.
+        /// </summary>
         public void BindXrefs(ObjectIdCollection xrefIds, bool insertBind)
         {
+            foreach (XrefGraphNode node in Xrefs.FindAll(n => xrefIds.Contains(n.BlockTableRecordId)))
+            {
+                BlockTableRecord record = (BlockTableRecord)node.BlockTableRecordId.Target;
+                if (node.Database != null)
+                {
+                    TakeContent(record, node.Database);
+                }
+                record.PathName = "";
+                record.IsFromExternalReference = false;
+                record.IsFromOverlayReference = false;
+            }
             Xrefs.RemoveAll(node => xrefIds.Contains(node.BlockTableRecordId));
         }
 
         public void SaveAs(string fileName, DwgVersion version)
         {
-            File.WriteAllBytes(fileName, content);
+            DrawingFile.Write(this, fileName);
             Filename = Path.GetFullPath(fileName);
             SaveComplete?.Invoke(this, new DatabaseIOEventArgs(Filename));
         }
@@ -103,10 +116,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             currentSpace = spaceName;
         }
 
-        /// <summary>
-        /// Defines the block blockName from the source drawing: its model space entities, copied by
-        /// reference (no DWG parsing: a drawing read from a file brings none).
-        /// </summary>
+        /// <summary>Defines the block blockName from the source drawing's model space.</summary>
         public ObjectId Insert(string blockName, Database source, bool preserveSourceDatabase)
         {
             BlockTable table = (BlockTable)BlockTableId.Target;
@@ -115,12 +125,32 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 return table[blockName];
             }
             BlockTableRecord record = new BlockTableRecord { Name = blockName };
-            BlockTableRecord sourceSpace = (BlockTableRecord)((BlockTable)source.BlockTableId.Target)[BlockTableRecord.ModelSpace].Target;
+            TakeContent(record, source);
+            return table.Add(record);
+        }
+
+        /// <summary>
+        /// Appends the source's model space entities (by reference) to record, with its extents,
+        /// and adds the source's blocks this drawing lacks.
+        /// </summary>
+        private void TakeContent(BlockTableRecord record, Database source)
+        {
+            BlockTable table = (BlockTable)BlockTableId.Target;
+            BlockTable sourceTable = (BlockTable)source.BlockTableId.Target;
+            foreach (ObjectId id in sourceTable)
+            {
+                BlockTableRecord block = (BlockTableRecord)id.Target;
+                if (!block.Name.StartsWith("*") && !block.IsFromExternalReference && block.Name != record.Name && !table.Has(block.Name))
+                {
+                    table.Add(block);
+                }
+            }
+            BlockTableRecord sourceSpace = (BlockTableRecord)sourceTable[BlockTableRecord.ModelSpace].Target;
             foreach (ObjectId id in sourceSpace)
             {
                 record.AppendEntity((Entity)id.Target);
             }
-            return table.Add(record);
+            record.Extents = sourceSpace.Bounds;
         }
 
         /// <summary>An external reference to the drawing at path, as the block blockName.</summary>
@@ -134,7 +164,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return AddXref(fileName, blockName, true);
         }
 
-        private ObjectId AddXref(string fileName, string blockName, bool overlay)
+        internal ObjectId AddXref(string fileName, string blockName, bool overlay)
         {
             BlockTable table = (BlockTable)BlockTableId.Target;
             BlockTableRecord record = new BlockTableRecord { Name = blockName, PathName = fileName, IsFromExternalReference = true, IsFromOverlayReference = overlay };

@@ -3,7 +3,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 {
     public abstract class Entity : DBObject
     {
-        /// <summary>No geometry is computed: the box is the one the entity was given.</summary>
+        /// <summary>No geometry is computed: the box is the one the entity was given (a block reference computes its own).</summary>
         public virtual Extents3d GeometricExtents { get; set; }
 
         /// <summary>The layer the entity is on ("0" unless set).</summary>
