@@ -1,7 +1,10 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text;
+using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using CDCD_JasonSerielData;
 using CDCS_Model;
@@ -43,6 +46,13 @@ namespace TorraLix.Tests
             return local;
         }
 
+        /// <summary>A seeded drawing of 1#楼/结构 (version 1_0) downloaded from the server to local.</summary>
+        private static string Download(string dwgFileId, string local)
+        {
+            Assert.True(new UtilModel().DownloadDwgFile(new[] { CommonUtil.GetServerDwgFileUrl("P001", "PK001", "S001", "JG") + CommonUtil.GetServerDwgFileName(dwgFileId, 1, 0) }, new[] { local }));
+            return local;
+        }
+
         [Fact]
         public void AFrameInsertedAndSavedIsReadBackWithItsValues()
         {
@@ -53,6 +63,78 @@ namespace TorraLix.Tests
             PlotDrawFrame plot = Assert.Single(BatchPlotFactory.GetPlotDrawFramesInDwg(local));
             Assert.Equal(("A3标准图框", "A3", "结施-11.pdf"), (plot.DrawFrameName, plot.DrawFrameSizeName, plot.TargetFileName));
             Assert.Equal((1000.0, 0.0, 1420.0, 297.0), (plot.PlotWindow.MinPoint.X, plot.PlotWindow.MinPoint.Y, plot.PlotWindow.MaxPoint.X, plot.PlotWindow.MaxPoint.Y));
+        }
+
+        [Fact]
+        public void EachFrameIsPlottedToItsOwnPdfHoldingItsDrawCodeUploadedAndListed()
+        {
+            BatchPlotFactory factory = new BatchPlotFactory { TargetPath = Path.Combine(server.Root, "pdf12") + Path.DirectorySeparatorChar };
+            Directory.CreateDirectory(factory.TargetPath);
+            string[] ids = { "DF601", "DF602" };
+            foreach (string id in ids)
+            {
+                string local = Download(id, CommonUtil.GetLocalDwgFilePath("P001", "PK001", "S001", "JG") + id + ".dwg");
+                PlotDwgFile file = new PlotDwgFile(FileUtil.ToLocalPath(local));
+                file.PlotDrawFrames.AddRange(BatchPlotFactory.GetPlotDrawFramesInDwg(local));
+                factory.PlotDwgFiles.Add(file);
+            }
+            factory.DoBantchPlot();
+
+            // uploaded and recorded as CreatePDFModel.UploadAndInsertPdf does
+            string nasPath = CommonUtil.GetNasPdfFilePath("P001", "PK001", "S001", "JG");
+            for (int i = 0; i < ids.Length; i++)
+            {
+                PlotDrawFrame frame = Assert.Single(factory.PlotDwgFiles[i].PlotDrawFrames);
+                Assert.True(frame.IsSuccess);
+                string localPdf = factory.TargetPath + frame.TargetFileName;
+                string pdfName = new DrawFrameModel().getPrimaryKeyId() + ".pdf";
+                Assert.True(new UtilModel().UploadDwgFile(nasPath, pdfName, localPdf));
+                Assert.True(ProjectModel.InsertToDbAfterPlotedToPdfAaea(new DataOfDwgPlotedToPDFArea
+                {
+                    projectId = "P001", dwgFileId = ids[i], pdfFileName = frame.TargetFileName, drawingFrame = frame.DrawFrameName, drawingFrameSize = frame.DrawFrameSizeName,
+                    specialtyCode = "JG", drawCode = frame.DrawCode, drawMd5code = FileUtil.GetFileMD5(localPdf), pdfFileUrl = nasPath.Substring(CommonConstant.NAS_SERVER_PATH.Length) + pdfName
+                }));
+
+                DownPDFData listed = new ProjectModel().getBasePDFInfo("P001", ids[i], "", server.Token).Single(p => p.pdfFileUrl.EndsWith(pdfName));
+                string down = Path.Combine(server.Root, "down12", pdfName);
+                new CreateDWGModel().DownloadTemplate(listed.pdfFileUrl, down);
+                Assert.Contains(Convert.ToHexString(Encoding.BigEndianUnicode.GetBytes(frame.DrawCode)), File.ReadAllText(down));
+            }
+            Assert.Equal(new[] { "结施-01.pdf", "结施-02.pdf" }, factory.PlotDwgFiles.Select(f => f.PlotDrawFrames[0].TargetFileName));
+        }
+
+        [Fact]
+        public void TheStandardCheckReadsTheFramesRefusingADesignerNotAssignedAndPassingTheRightOne()
+        {
+            StandardCheckModel model = new StandardCheckModel();
+            DesignFileListResultData seeded = new ProjectModel().getMyDwgList("P001", "PK001", "S001", server.Token).Single(d => d.dwgFileId == "DF601");
+            string local = DrawingWithFrame("结施-12.dwg", new Hashtable { { "图号", "结施-12" }, { "图纸名称", "楼梯详图" }, { "设计", "王五" } });
+            DesignFileListResultData edited = new DesignFileListResultData { projectId = "P001", projectPacketId = "PK001", projectSubitemId = "S001", specialtyCode = "JG", dwgFileId = "SC12", dwgFileName = "结施-12.dwg", dwgFileVer = 1, partsFlag = 2 };
+            List<CheckData> all = new List<CheckData>();
+            model.InitDataList(all, new List<DesignFileListResultData> { seeded, edited });
+            List<CheckData> needDown = new List<CheckData>();
+            model.GetNeedDownList(all, needDown);
+            model.DownLoadDrawFiles(needDown);
+            model.ReadDwgAttrList(all);
+            model.ChechDwgList(all, model.DownLoadStandardCheckConfigs(), "P001", "PK001", "S001");
+
+            Assert.Equal("结施-01", Assert.Single(all[0].drawFrameAttributeInfoList).drawCode);
+            Assert.Empty(all[0].errorList);
+            Assert.Contains("图号结施-12：设计“王五”不是指定的人员", all[1].errorList);
+        }
+
+        [Fact]
+        public void ADrawingIsBoundWithItsReferenceFoundBesideIt()
+        {
+            string folder = Path.Combine(server.Root, "bind12") + Path.DirectorySeparatorChar;
+            string main = Download("DF601", folder + "结施-01.dwg");
+            Assert.Equal("梁构件", Assert.Single(CADUtil.GetDwgXrefFielList(main)).xrefName);
+            Assert.Equal("参照文件未找到：梁构件", CADUtil.BindXrefFiles(main, folder + "out.dwg", DwgVersion.AC1027));
+
+            Download("DF603", folder + "梁构件.dwg");
+            Assert.Equal("", CADUtil.BindXrefFiles(main, folder + "out.dwg", DwgVersion.AC1027));
+            Assert.Empty(CADUtil.GetDwgXrefFielList(folder + "out.dwg"));
+            Assert.Equal("结施-01", Assert.Single(CADUtil.GetDrawFrameAttributeInfoFromDwgFile_New(folder + "out.dwg")).drawCode);
         }
     }
 }
