@@ -957,8 +957,9 @@ namespace TorraLix
                         }
                         else
                         {
-                            // 本人设计的文件，取临时版本
-                            FileHistoryVer ver = CommonUtil.GetLastestVerFromHistoryList(fileTempHistoryVerList) ?? CommonUtil.GetLastestVerFromHistoryList(fileHistoryVerList);
+                            // 本人设计的文件，取正式和临时版本中最新的版本
+                            fileTempHistoryVerList.AddRange(fileHistoryVerList);
+                            FileHistoryVer ver = CommonUtil.GetLastestVerFromHistoryList(fileTempHistoryVerList);
                             string fileUrlPath = CommonUtil.GetServerDwgFileUrl(projectID, selectedPacketID, selectedSubItemID, specialtyCode);
                             string[] fileUrls = new string[] { fileUrlPath + CommonUtil.GetServerDwgFileName(dwgFileId, ver.currentVersion, ver.temVersion) };
                             if (!FileUtil.IsFileExist(operateFileName))

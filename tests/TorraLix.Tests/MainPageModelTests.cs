@@ -153,6 +153,27 @@ namespace TorraLix.Tests
         }
 
         [Fact]
+        public void OwnDrawingsLatestIsJudgedOverItsFormalAndTemporaryVersions()
+        {
+            (string id, _, string local) = Register("结施-获取新版.dwg", true);
+            string url = CommonUtil.GetServerDwgFileUrl("P001", "PK001", "S002", "JG");
+            string v10 = FileUtil.GetFileMD5(local);
+            File.WriteAllText(local, "v1 temp 1");
+            new UtilModel().UploadDwgFile(url, CommonUtil.GetServerDwgFileName(id, 1, 1), local);
+            string v11 = FileUtil.GetFileMD5(local);
+            File.WriteAllText(local, "v2");
+            new UtilModel().UploadDwgFile(url, CommonUtil.GetServerDwgFileName(id, 2, 0), local);
+
+            // as MainPage's 获取新版 joins them for the user's own drawing
+            FileHistoryModel history = new FileHistoryModel();
+            List<FileHistoryVer> versions = history.getFileTempHistoryVerList("P001", id, server.Token);
+            versions.AddRange(history.getFileHistoryVerList("P001", id, server.Token));
+            FileHistoryVer latest = CommonUtil.GetLastestVerFromHistoryList(versions);
+            Assert.Equal((2, 0), (latest.currentVersion, latest.temVersion));
+            Assert.Equal(new[] { 0, 0, 1, 2 }, new[] { v10, v11, latest.md5, "edited" }.Select(md5 => CommonUtil.AnalyseFileVerStatus(md5, versions)));
+        }
+
+        [Fact]
         public void ARegistrationWhoseFileDidNotArriveIsTakenBack()
         {
             (string id, _, _) = Register("结施-未上传.dwg", false);
