@@ -944,10 +944,8 @@ namespace TorraLix
 
                     //本地文件删除
                     string absoluteFileNeedDel = dwgFilePath + dwgFileName;//实际的绝对路径(用于系统执行)
-                    // delSucc only becomes true when the file exists and FileUtil.DeleteFile
-                    // reports success. A drawing with no local copy therefore stops here as a
-                    // failed local delete, and the server call is not made.
-                    bool delSucc = false;
+                    // A drawing with no local copy has nothing to delete here.
+                    bool delSucc = true;
                     if (FileUtil.IsFileExist(absoluteFileNeedDel))
                     {
                         delSucc = FileUtil.DeleteFile(absoluteFileNeedDel);
