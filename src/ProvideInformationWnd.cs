@@ -152,6 +152,7 @@ namespace TorraLix
                 }
                 provideDrawsDataGrid.ItemsSource = null;
                 provideDrawsDataGrid.ItemsSource = sourceLists;
+                InitDefaultSelectAll();
             }
             catch (WebException ex)
             {
@@ -194,11 +195,6 @@ namespace TorraLix
                     {
                         continue;
                     }
-                    //不是选中专业的资料
-                    if (!designAreaFile.specialtyCode.Equals(selectSpecialtyCode))
-                    {
-                        continue;
-                    }
                     if (designAreaFile.referenceFlag == 0)
                     {
                         designAreaFile.referenceContent = "未提";
@@ -214,6 +210,11 @@ namespace TorraLix
                     else if (designAreaFile.referenceFlag == 3)
                     {
                         designAreaFile.referenceContent = "终转2";
+                    }
+                    //不是选中专业的资料
+                    if (!designAreaFile.specialtyCode.Equals(selectSpecialtyCode))
+                    {
+                        continue;
                     }
                     sourceLists.Add(designAreaFile);
                 }
