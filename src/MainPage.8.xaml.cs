@@ -991,10 +991,12 @@ namespace TorraLix
             catch (System.Net.WebException wex)
             {
                 ExceptionUtil.ExceptionExport(new BaseException(wex, 0));
+                return;
             }
             catch (Exception e)
             {
                 ExceptionUtil.ExceptionExport(e);
+                return;
             }
             finally
             {
@@ -1005,9 +1007,6 @@ namespace TorraLix
             // DD9 - 子画面获得的数据作为DD7的参数生成PDF文件
             try
             {
-                // This block runs even when the preparation above failed or returned early through
-                // the MD5 check. In those cases ApplicationVariable.createPDFInfo keeps whatever
-                // value it already had.
                 bool hasWarning = false;
                 List<NameandError> ownerErrorList = new List<NameandError>();
                 CreatePDFModel.CreatePdfFile(ref hasWarning, ownerErrorList);
