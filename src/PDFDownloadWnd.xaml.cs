@@ -193,9 +193,7 @@ namespace TorraLix
                         {
                             continue;
                         }
-                        // Only signFileUrl is checked, even for sealed downloads, which use
-                        // signSealFileUrl.
-                        if (this.mPdfType != PdfType.kNormal && pdf.pdfData.signFileUrl == null)
+                        if (this.mPdfType != PdfType.kNormal && (this.mPdfType == PdfType.kSigned ? pdf.pdfData.signFileUrl : pdf.pdfData.signSealFileUrl) == null)
                         {
                             pdf.SetErr("服务器文件不存在");
                             continue;
