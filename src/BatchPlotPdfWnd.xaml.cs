@@ -69,8 +69,7 @@ namespace TorraLix
         private BatchPlotFactory mBatchPlotFactory = null;
         /// <summary>
         /// Builds the tree from DWG files found under each stage's local folder; stages whose
-        /// folder is missing, or that yield no stage at all, are skipped, and with nothing left the
-        /// tree is not rebuilt.
+        /// folder is missing are skipped, and with nothing left the tree is emptied.
         /// </summary>
         private void InitData()
         {
@@ -98,8 +97,6 @@ namespace TorraLix
                 ReadDrawFramesInDwgs(folder, itemModel);
                 subItemModels.Add(itemModel);
             }
-
-            if (subItemModels.Count == 0) return;
 
             CreateTree(subItemModels);
         }
@@ -187,7 +184,7 @@ namespace TorraLix
         /// </summary>
         private void CreateTree(List<SubItemModel> subs)
         {
-            if (subs == null || subs.Count == 0) return;
+            if (subs == null) return;
 
             List<TreeNode> nodes = new List<TreeNode>();
             int subitenId = 1;
@@ -211,9 +208,8 @@ namespace TorraLix
                 }
                 subitenId++;
             }
-            // subs is non-empty here and each stage adds its node first, so nodes[0] is always the
-            // first stage node.
-            nodes[0].IsChecked = true;
+            // Each stage adds its node first, so nodes[0] is the first stage node.
+            if (nodes.Count > 0) nodes[0].IsChecked = true;
 
             // 加这个判断是为了防止txt这个节点列表为空时，会抛异常，所以要进行该判断
             if (this.commonTreeView != null)
