@@ -179,7 +179,7 @@ namespace TorraLix
         private string CteatePDFTargetName(DownPDFData pdfNode)
         {
             string targetFileName = "";
-            targetFileName = FileUtil.GetFileNameWithoutExtension(pdfNode.dwgFileName) + ".pdf";          
+            targetFileName = pdfNode.pdfFileName;
             return targetFileName;
         }
         /// <summary>

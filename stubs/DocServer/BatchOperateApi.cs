@@ -36,7 +36,7 @@ namespace DocServer
             }
             JArray list = new JArray(store.Find("pdfFiles", ("projectId", (string)p["projectId"]), ("dwgFileId", (string)p["dwgFileId"]))
                 .Where(r => !string.IsNullOrEmpty((string)r[urlField]))
-                .Select(r => new JObject { ["dwgFileName"] = dwg["dwgFileName"], ["pdfFileUrl"] = r[urlField] }));
+                .Select(r => new JObject { ["dwgFileName"] = dwg["dwgFileName"], ["pdfFileName"] = r["pdfFileName"], ["pdfFileUrl"] = r[urlField] }));
             return Api.Ok(new JObject { ["LIST"] = list });
         }
     }
