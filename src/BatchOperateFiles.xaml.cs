@@ -728,8 +728,6 @@ namespace TorraLix
                 if (bSucess)
                 {
                     string bindPath = CreateTargetFielPath(dwgNode, projectName, selectPath, targetPathType);
-                    // Overwritten for every drawing, so ExportJS ends up with the folder of the
-                    // last one.
                     JsDestinationPath = bindPath;
                     FileUtil.CreateFolder(bindPath);
                     // References are read from the temp copy. That copy must already exist, which
@@ -1185,12 +1183,13 @@ namespace TorraLix
             CommonConstant.PROCESS_BAR_MAX_VALUE = selectFile.Count;
             CommonConstant.processBarCurrentValue = 0;
             Autodesk.AutoCAD.ApplicationServices.Application.ShowModelessDialog(frmProcess);
-            // Signing covers all selected files, including any whose bind step failed.
-            SignatureFactory signatureFactory = new SignatureFactory(JsDestinationPath, selectFile);
+            // Signing covers all selected files, including any whose bind step failed, each in its own folder.
+            List<SignatureFactory> signatureFactories = selectFile.GroupBy(f => CreateTargetFielPath(f, batchOperate.projectName, pathText.Text.Trim(), GetTargetPathType()))
+                .Select(g => new SignatureFactory(g.Key, g.ToList())).ToList();
             // The window closes before signing starts. The results appear in a separate modeless
             // window.
             this.Close();            
-            BatchPlotPdfResultWnd resultPlotPdfWnd = new BatchPlotPdfResultWnd(signatureFactory.DoSign());
+            BatchPlotPdfResultWnd resultPlotPdfWnd = new BatchPlotPdfResultWnd(signatureFactories.SelectMany(s => s.DoSign()).ToList());
             Autodesk.AutoCAD.ApplicationServices.Application.ShowModelessWindow(resultPlotPdfWnd);            
         }
 
