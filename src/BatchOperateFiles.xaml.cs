@@ -592,6 +592,7 @@ namespace TorraLix
         /// </summary>
         private string CreateTargetFielPath(CommonFileNodeForBathOperateNode item,string projectName,string selectPath,int targetPathType)
         {
+            selectPath = FileUtil.ToRealDirectory(selectPath);
             if (targetPathType == 0)
             {
                 return FileUtil.ToRealDirectory(selectPath + projectName) + item.specialtyName + "\\" + item.subitemName + "\\";               
