@@ -257,13 +257,16 @@ namespace TorraLix.Com
                 List<CommonFileNodeForBathOperateNode> allFileList = new List<CommonFileNodeForBathOperateNode>();
                 foreach (KeyValuePair<string, string> subitem in subitemNames)
                 {
-                    foreach (DesignFileListResultData dwg in projectModel.getSubitemDwgList(batchOperate.projectId, batchOperate.packageId, subitem.Key, token))
-                    {
-                        // 成品文件只取已成品的图纸
-                        if (batchOperate.fileType == 0 && dwg.dwgFinishedFlag != 1)
+                    // 成品文件取成品区所列的图纸，即其最新的成品版本
+                    List<DesignFileListResultData> dwgList = batchOperate.fileType != 0
+                        ? projectModel.getSubitemDwgList(batchOperate.projectId, batchOperate.packageId, subitem.Key, token)
+                        : projectModel.GetFinishedFileList(subitem.Key, null, 0, token).Select(f => new DesignFileListResultData
                         {
-                            continue;
-                        }
+                            dwgFileId = f.dwgFileId, dwgFileName = f.dwgFileName, dwgFileDetailId = f.dwgFileDetailId, specialtyCode = f.specialtyCode, specialtyName = f.specialtyName, projectSubitemId = f.projectSubitemId,
+                            designerUserId = f.designerUserId, partsFlag = f.partsFlag, pdfExist = f.pdfExist, dwgFileVer = f.currentVersion, dwgFileTmpVer = f.temVersion, md5History = f.md5History
+                        }).ToList();
+                    foreach (DesignFileListResultData dwg in dwgList)
+                    {
                         allFileList.Add(CreateBatchOperateNode(batchOperate, dwg, subitem.Value));
                     }
                 }
