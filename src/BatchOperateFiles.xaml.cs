@@ -1291,7 +1291,9 @@ namespace TorraLix
                     }
                 }
                 else
-                BindDWGXrefFiles(selectFile, allFileList, batchOperate.projectName, resultInfos);            
+                {
+                    BindDWGXrefFiles(selectFile, allFileList, batchOperate.projectName, resultInfos);
+                }
                 // The window closes before the result dialog opens. The results are saved to a
                 // file and read back, and the dialog shows that file's name.
                 this.Close();

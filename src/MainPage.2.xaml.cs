@@ -636,7 +636,6 @@ namespace TorraLix
                         return;
                     }
 
-
                     List<DesignAreaFile> listFileReferred = new List<DesignAreaFile>();
 
                     CADUtil.StartBarProgress("正在创建图纸文件", listFileInfo.Count, 0);
