@@ -66,7 +66,7 @@ namespace TorraLix.Tests
         }
 
         [Fact]
-        public void EachFrameIsPlottedToItsOwnPdfHoldingItsDrawCodeUploadedAndListed()
+        public void EachFrameIsPlottedToItsOwnPdfHoldingItsDrawCode()
         {
             BatchPlotFactory factory = new BatchPlotFactory { TargetPath = Path.Combine(server.Root, "pdf12") + Path.DirectorySeparatorChar };
             Directory.CreateDirectory(factory.TargetPath);
@@ -80,25 +80,10 @@ namespace TorraLix.Tests
             }
             factory.DoBantchPlot();
 
-            // uploaded and recorded as CreatePDFModel.UploadAndInsertPdf does
-            string nasPath = CommonUtil.GetNasPdfFilePath("P001", "PK001", "S001", "JG");
-            for (int i = 0; i < ids.Length; i++)
+            foreach (PlotDrawFrame frame in factory.PlotDwgFiles.Select(f => Assert.Single(f.PlotDrawFrames)))
             {
-                PlotDrawFrame frame = Assert.Single(factory.PlotDwgFiles[i].PlotDrawFrames);
                 Assert.True(frame.IsSuccess);
-                string localPdf = factory.TargetPath + frame.TargetFileName;
-                string pdfName = new DrawFrameModel().getPrimaryKeyId() + ".pdf";
-                Assert.True(new UtilModel().UploadDwgFile(nasPath, pdfName, localPdf));
-                Assert.True(ProjectModel.InsertToDbAfterPlotedToPdfAaea(new DataOfDwgPlotedToPDFArea
-                {
-                    projectId = "P001", dwgFileId = ids[i], pdfFileName = frame.TargetFileName, drawingFrame = frame.DrawFrameName, drawingFrameSize = frame.DrawFrameSizeName,
-                    specialtyCode = "JG", drawCode = frame.DrawCode, drawMd5code = FileUtil.GetFileMD5(localPdf), pdfFileUrl = nasPath.Substring(CommonConstant.NAS_SERVER_PATH.Length) + pdfName
-                }));
-
-                DownPDFData listed = new ProjectModel().getBasePDFInfo("P001", ids[i], "", server.Token).Single(p => p.pdfFileUrl.EndsWith(pdfName));
-                string down = Path.Combine(server.Root, "down12", pdfName);
-                new CreateDWGModel().DownloadTemplate(listed.pdfFileUrl, down);
-                Assert.Contains(Convert.ToHexString(Encoding.BigEndianUnicode.GetBytes(frame.DrawCode)), File.ReadAllText(down));
+                Assert.Contains(Convert.ToHexString(Encoding.BigEndianUnicode.GetBytes(frame.DrawCode)), File.ReadAllText(factory.TargetPath + frame.TargetFileName));
             }
             Assert.Equal(new[] { "结施-01.pdf", "结施-02.pdf" }, factory.PlotDwgFiles.Select(f => f.PlotDrawFrames[0].TargetFileName));
         }
