@@ -2,6 +2,7 @@
 // command through the AutoCAD stand-in. WPF windows need Windows.
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Autodesk.AutoCAD.ApplicationServices;
 
@@ -16,10 +17,18 @@ namespace Host
             Assembly.LoadFrom(Path.GetFullPath(plugin));
             System.Windows.Application app = new System.Windows.Application { ShutdownMode = System.Windows.ShutdownMode.OnExplicitShutdown };
             Application.DocumentManager.MdiActiveDocument.SendStringToExecute("TorraLix ", true, false, false);
-            // AutoCAD's own message loop: runs while the palette is open.
+            // AutoCAD's own message loop: runs while a window is shown (a closed palette only hides).
             if (app.Windows.Count > 0)
             {
-                app.ShutdownMode = System.Windows.ShutdownMode.OnLastWindowClose;
+                System.Windows.Threading.DispatcherTimer timer = new System.Windows.Threading.DispatcherTimer { Interval = TimeSpan.FromSeconds(1) };
+                timer.Tick += (sender, e) =>
+                {
+                    if (!app.Windows.Cast<System.Windows.Window>().Any(w => w.IsVisible))
+                    {
+                        app.Shutdown();
+                    }
+                };
+                timer.Start();
                 app.Run();
             }
         }
