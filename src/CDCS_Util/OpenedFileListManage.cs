@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using CDCD_JasonSerielData;
+using CDCS_JsonFileUtil;
 
 namespace CDCS_Util
 {
@@ -37,6 +38,39 @@ namespace CDCS_Util
                     partsFlag = partsFlag,
                     type = type
                 });
+            }
+            foreach (Autodesk.AutoCAD.ApplicationServices.Document doc in Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager)
+            {
+                if (SamePath(doc.Name, localPath))
+                {
+                    doc.Database.SaveComplete -= DatabaseSaved;
+                    doc.Database.SaveComplete += DatabaseSaved;
+                }
+            }
+        }
+
+        /// <summary>
+        /// 插件打开的设计文件保存后，本地参照关系更新为保存的文件的MD5和外部参照（上传时按文件名取得文件ID）
+        /// </summary>
+        private void DatabaseSaved(object sender, Autodesk.AutoCAD.DatabaseServices.DatabaseIOEventArgs e)
+        {
+            OpenFileInfo info = GetOpenFileInfoByFileName(e.FileName);
+            if (info == null || info.type != (int)CDCS_Variable.DwgFileTypeEnum.DesignFile)
+            {
+                return;
+            }
+            try
+            {
+                RefMainDrawData data = new RefMainDrawData { dwgFileId = info.dwgFileId, md5 = FileUtil.GetFileMD5(e.FileName), refList = new List<RefDrawData>() };
+                foreach (XrefData xref in CADUtil.GetDwgXrefFielList(e.FileName))
+                {
+                    data.refList.Add(new RefDrawData { refFileName = xref.xrefName + ".dwg", pathType = 0 });
+                }
+                new RefRelationManage().insertOrUpdateRefRelation(info.projectId, info.packetID, new List<RefMainDrawData> { data });
+            }
+            catch (Exception ex)
+            {
+                ExceptionUtil.ExceptionExport(ex);
             }
         }
 
