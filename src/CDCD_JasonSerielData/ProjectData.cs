@@ -10,6 +10,5 @@ namespace CDCD_JasonSerielData
         public string projectName { get; set; }
         public string phaseName { get; set; }
         public int year { get; set; }
-        public int finishFlag { get; set; }
     }
 }

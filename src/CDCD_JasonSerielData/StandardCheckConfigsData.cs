@@ -5,9 +5,7 @@ namespace CDCD_JasonSerielData
     /// </summary>
     public class StandardCheckConfigsData
     {
-        public string configId { get; set; }
         public string specialtyCode { get; set; }
-        public string configName { get; set; }
         public string configFileName { get; set; }
         public string configContent { get; set; }
         public string localPath { get; set; }

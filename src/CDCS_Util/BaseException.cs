@@ -9,15 +9,12 @@ namespace CDCS_Util
     /// </summary>
     public class BaseException : Exception
     {
-        public int ErrorCode { get; private set; }
-
         public BaseException(WebException ex) : this(ex, 0)
         {
         }
 
         public BaseException(WebException ex, int errorCode) : base(MessageConstant.MESSAGE_E_NETWORK + ex.Message, ex)
         {
-            ErrorCode = errorCode;
         }
 
         public BaseException(WebException ex, ERROR_CODE errorCode) : this(ex, (int)errorCode)

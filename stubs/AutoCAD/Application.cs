@@ -65,10 +65,5 @@ namespace Autodesk.AutoCAD.ApplicationServices
                 }
             }
         }
-
-        public static void SetSystemVariable(string name, object value)
-        {
-            systemVariables[name] = value;
-        }
     }
 }

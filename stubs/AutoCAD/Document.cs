@@ -40,7 +40,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
         /// </summary>
         public void CloseAndSave(string fileName)
         {
-            Database.SaveAs(fileName, DatabaseServices.DwgVersion.Current);
+            Database.SaveAs(fileName, Database.OriginalFileVersion);
             Application.DocumentManager.Close(this);
         }
 

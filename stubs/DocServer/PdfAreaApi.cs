@@ -45,14 +45,9 @@ namespace DocServer
                 string projectId = (string)p["projectId"];
                 string dwgFileId = (string)p["dwgFileId"];
                 string pdfFileName = (string)p["pdfFileName"];
-                string pdfFileUrl = (string)p["pdfFileUrl"];
                 if (string.IsNullOrEmpty(projectId) || string.IsNullOrEmpty(dwgFileId) || string.IsNullOrEmpty(pdfFileName))
                 {
                     return Api.Fail("项目、图纸或PDF文件名为空。");
-                }
-                if (string.IsNullOrEmpty(pdfFileUrl) || !File.Exists(FileApi.LocalPath(store, pdfFileUrl)))
-                {
-                    return Api.Fail("PDF文件不存在。");
                 }
                 if (store.Find("pdfFiles", ("projectId", projectId)).Any(r => (string)r["pdfFileName"] == pdfFileName && (string)r["dwgFileId"] != dwgFileId))
                 {
@@ -95,10 +90,6 @@ namespace DocServer
             {
                 List<JObject> pdfs = ((string)p["pdfFileIds"] ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)
                     .Select(id => store.Find("pdfFiles", ("projectId", (string)p["projectId"] ?? "-"), ("pdfFileId", id)).FirstOrDefault()).ToList();
-                if (pdfs.Count == 0 || pdfs.Contains(null))
-                {
-                    return Api.Fail("PDF文件不存在。");
-                }
                 foreach (JObject row in pdfs.Select(r => Row(store, r)))
                 {
                     if ((string)row["designerUserId"] != (string)user["userId"] && !FinishedApi.Leads(store, row, (string)user["userId"]))

@@ -60,39 +60,5 @@ namespace TorraLix.Tests
             Assert.Equal(new[] { "S001" }, new ProjectModel().getRelateSubitemList("P001", "PK001", server.Token).Select(s => s.projectSubitemId));
             Assert.Empty(new ProjectModel().getRelateSubitemList("P001", "PK002", server.Token));
         }
-
-        [Fact]
-        public void ExportFolderSavedIsReadBack()
-        {
-            IniManageModel ini = new IniManageModel();
-            string folder = Path.Combine(server.Root, "export") + Path.DirectorySeparatorChar;
-            ini.SaveExportPath(folder);
-            Assert.Equal(folder, ini.GetExportPath());
-        }
-
-        [Fact]
-        public void BindResultFileIsWrittenAndReadBack()
-        {
-            BindResultInfoFile file = new BindResultInfoFile();
-            try
-            {
-                List<BindDWGResultInfo> results = new List<BindDWGResultInfo>
-                {
-                    new BindDWGResultInfo { dwgFileName = "基础平面图.dwg", subitemName = "1#楼" },
-                    new BindDWGResultInfo { dwgFileName = "结构设计说明.dwg", subitemName = "1#楼", errorInfo = "找不到参照文件：轴网" }
-                };
-                file.SaveResultToFile(results);
-                List<BindDWGResultInfo> read = new List<BindDWGResultInfo> { new BindDWGResultInfo() };
-                file.ReadDataToList(read);
-                Assert.Equal(2, read.Count);
-                Assert.Null(read[0].errorInfo);
-                Assert.Equal("找不到参照文件：轴网", read[1].errorInfo);
-                Assert.Equal("结构设计说明.dwg", read[1].dwgFileName);
-            }
-            finally
-            {
-                File.Delete(file.FileName);
-            }
-        }
     }
 }

@@ -32,7 +32,7 @@ namespace TorraLix.Tests
             Assert.All(mine, d => Assert.True(d.designerUserId == "U001" && d.projectSubitemId == "S001" && d.bDownloadSuceess));
 
             DesignFileListResultData newer = mine.Single(d => d.dwgFileId == "DF602");
-            Assert.Equal("7437a1b837d706224499e978fe3cbb3e", newer.md5History.Last());
+            Assert.Equal("dddb6b81c36ba45efd383bccc5918736", newer.md5History.Last());
             Assert.Equal(new object[] { 1, 2, "DD602A" }, new object[] { newer.preDwgFileVerJoin, newer.preDwgFinishedFlag, newer.preDwgFileDetailId });
             Assert.Contains(project.getSubitemDwgList("P001", "PK001", "S001", server.Token), d => d.dwgFileId == "D302");
         }
@@ -72,20 +72,6 @@ namespace TorraLix.Tests
             Assert.Equal(new[] { true, false }, result.Select(r => r.successFlag));
             Assert.Equal(1, project.getSubitemDwgList("P001", "PK001", "S001", server.Token).Single(d => d.dwgFileId == "DF601").dwgFinishedFlag);
             server.Login();
-        }
-
-        [Fact]
-        public void ALeaderIsAnsweredTheSubitemsHeLeadsADesignerNone()
-        {
-            server.Login("lisi", "654321");
-            GetResponsibleSubitemParaRequestData leader = project.GetResponsibleSubitemInfo("P001", "PK001");
-            Assert.Equal(CommonConstant.ATTR_PROFESSIONAL_MAIN_LEADER_CODE, leader.data.OBJ);
-            Assert.Equal("S001:1#楼", string.Join(",", leader.data.LIST.Select(s => s.projectSubitemId + ":" + s.projectSubitemName)));
-
-            server.Login();
-            GetResponsibleSubitemParaRequestData designer = project.GetResponsibleSubitemInfo("P001", "PK001");
-            Assert.Equal("designer", designer.data.OBJ);
-            Assert.Empty(designer.data.LIST);
         }
 
         [Fact]

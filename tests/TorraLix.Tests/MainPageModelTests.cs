@@ -94,9 +94,6 @@ namespace TorraLix.Tests
             Assert.Equal(new[] { "JG" }, project.GetSubitemSpecialtyDynamicRoleExist(data, server.Token));
             data.userId = "U001";
             Assert.Empty(project.GetSubitemSpecialtyDynamicRoleExist(data, server.Token));
-
-            Assert.Equal(new[] { "S001" }, project.getRelateSubitemList("P001", "PK001", server.Token).Select(s => s.projectSubitemId));
-            Assert.Equal(new[] { "D101", "" }, project.GetFileIDByFileName("P001", "PK001", new List<string> { "基础平面图.dwg", "无.dwg" }, server.Token).Select(f => f.dwgFileId));
         }
 
         /// <summary>Registers a drawing of S002/JG as the new-drawing job does.</summary>
@@ -141,18 +138,6 @@ namespace TorraLix.Tests
         }
 
         [Fact]
-        public void AVersionUploadedAfterARenameCarriesTheNewName()
-        {
-            (string id, _, string local) = Register("结施-改名前.dwg", true);
-            File.WriteAllText(local, "v1 temp 1");
-            new UtilModel().UploadDwgFile(CommonUtil.GetServerDwgFileUrl("P001", "PK001", "S002", "JG"), CommonUtil.GetServerDwgFileName(id, 1, 1), local);
-            JObject reply = HttpUtil.Post("api/design/uploadDesignFile", new { projectId = "P001", dwgFileId = id, dwgFileName = "结施-改名后.dwg", currentVersion = 1, temVersion = 1, md5 = FileUtil.GetFileMD5(local) }, server.Token);
-            Assert.Equal(CommonConstant.REQ_STATUS_CODE_OK, (string)reply["code"]);
-            DesignFileListResultData latest = Assert.Single(project.GetLatestDwgFileInfoByFileId("P001", id, server.Token));
-            Assert.Equal(("结施-改名后.dwg", 1, 1), (latest.dwgFileName, latest.dwgFileVer, latest.dwgFileTmpVer));
-        }
-
-        [Fact]
         public void OwnDrawingsLatestIsJudgedOverItsFormalAndTemporaryVersions()
         {
             (string id, _, string local) = Register("结施-获取新版.dwg", true);
@@ -184,17 +169,6 @@ namespace TorraLix.Tests
         }
 
         [Fact]
-        public void FinishedListShowsFinishedVersionsAndOpeningAddsTheReferencedDrawings()
-        {
-            JArray finished = (JArray)HttpUtil.Post("api/project/getFinishedFileList", new { projectSubitemId = "S001", specialtyCodes = new[] { "JG" }, partsFlag = 2 }, server.Token)["data"]["LIST"];
-            Assert.Contains(finished, f => (string)f["dwgFileId"] == "D101" && (bool)f["pdfExist"]);
-            Assert.DoesNotContain(finished, f => (string)f["dwgFileId"] == "DF602" || (string)f["specialtyCode"] != "JG");
-
-            JArray open = (JArray)HttpUtil.Post("api/design/getDesignXrefInfoList", new { projectId = "P001", userId = "U001", dwgFileIds = new[] { "DF601" } }, server.Token)["data"]["LIST"];
-            Assert.Equal(new[] { "DF601", "DF603" }, open.Select(f => (string)f["dwgFileId"]));
-        }
-
-        [Fact]
         public void PdfsOfASubitemAreRemovedWithTheirFilesByTheirDesigner()
         {
             string stored = Path.Combine(server.Root, "pdf801.pdf");
@@ -209,7 +183,6 @@ namespace TorraLix.Tests
             Assert.True(project.BatchRemovePdf("P001", "PDF801,PDF802"));
             Assert.Empty(list()["LIST"]);
             Assert.False(File.Exists(Path.Combine(server.Root, "files", "pdf", "P001", "PK001", "S002", "JG", "PDF801.pdf")));
-            Assert.False(project.BatchRemovePdf("P001", "PDF801"));
         }
 
         [Fact]

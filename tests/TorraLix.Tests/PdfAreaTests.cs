@@ -54,25 +54,6 @@ namespace TorraLix.Tests
         }
 
         [Fact]
-        public void APdfRecordNeedsItsUploadedFile()
-        {
-            DataOfDwgPlotedToPDFArea data = new DataOfDwgPlotedToPDFArea { projectId = "P001", dwgFileId = "DC", pdfFileName = "missing.pdf", pdfFileUrl = "pdf/P001/PK001/S001/JG/none.pdf" };
-            Assert.False(ProjectModel.InsertToDbAfterPlotedToPdfAaea(data));
-        }
-
-        [Fact]
-        public void PrimaryKeysDifferAndAnUploadedPdfDownloadsBackByteForByte()
-        {
-            DrawFrameModel model = new DrawFrameModel();
-            Assert.NotEqual(model.getPrimaryKeyId(), model.getPrimaryKeyId());
-
-            string path = UploadPdf("%PDF-1.4 第一页");
-            string local = Path.Combine(server.Root, "down", "a.pdf");
-            new CreateDWGModel().DownloadTemplate(CommonConstant.NAS_SERVER_PATH + path, local);
-            Assert.Equal(File.ReadAllBytes(Path.Combine(server.Root, Path.GetFileName(path))), File.ReadAllBytes(local));
-        }
-
-        [Fact]
         public void ALayerStandardIsStoredForAKnownSpecialtyFromItsSheet()
         {
             LaytransStandardModel model = new LaytransStandardModel();

@@ -7,7 +7,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         public string Tag { get; set; } = "";
         public string TextString { get; set; } = "";
-        public string Prompt { get; set; } = "";
         public bool Constant { get; set; }
         public Point3d Position { get; set; }
     }

@@ -19,8 +19,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public string Filename { get; private set; } = "";
 
-        /// <summary>The version the drawing was read in; no DWG parsing, so the current one.</summary>
-        public DwgVersion OriginalFileVersion { get; private set; } = DwgVersion.Current;
+        /// <summary>The version the drawing was read in; no DWG format, so the newest the plug-in names.</summary>
+        public DwgVersion OriginalFileVersion { get; private set; } = DwgVersion.AC1032;
 
         public void ReadDwgFile(string fileName, FileOpenMode mode, bool allowCPConversion, string password)
         {

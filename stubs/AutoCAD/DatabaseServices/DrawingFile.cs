@@ -92,7 +92,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 case AttributeDefinition d:
                     e["tag"] = d.Tag;
                     e["text"] = d.TextString;
-                    e["prompt"] = d.Prompt;
                     e["constant"] = d.Constant;
                     e["position"] = Point(d.Position);
                     break;
@@ -118,7 +117,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             switch ((string)e["type"])
             {
                 case nameof(AttributeDefinition):
-                    entity = new AttributeDefinition { Tag = (string)e["tag"], TextString = (string)e["text"], Prompt = (string)e["prompt"] ?? "", Constant = (bool?)e["constant"] ?? false, Position = Point(e["position"]) };
+                    entity = new AttributeDefinition { Tag = (string)e["tag"], TextString = (string)e["text"], Constant = (bool?)e["constant"] ?? false, Position = Point(e["position"]) };
                     break;
                 case nameof(DBText):
                     entity = new DBText { TextString = (string)e["text"], Position = Point(e["position"]) };

@@ -3,9 +3,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 {
     public enum FileOpenMode
     {
-        OpenTryForReadShare = 0,
-        OpenForReadAndReadShare = 1,
-        OpenForReadAndWriteNoShare = 2,
-        OpenForReadAndAllShare = 3
+        OpenForReadAndAllShare
     }
 }

@@ -3,8 +3,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 {
     public enum OpenMode
     {
-        ForRead = 0,
-        ForWrite = 1,
-        ForNotify = 2
+        ForRead,
+        ForWrite
     }
 }

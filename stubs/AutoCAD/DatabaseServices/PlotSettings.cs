@@ -9,12 +9,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         public bool ModelType { get; private set; }
-        public string PlotConfigurationName { get; internal set; }
         public string CanonicalMediaName { get; internal set; }
         public Extents2d PlotWindowArea { get; internal set; }
-        public PlotType PlotType { get; internal set; }
-        public StdScaleType StdScaleType { get; internal set; }
-        public bool PlotCentered { get; internal set; }
         public string CurrentStyleSheet { get; internal set; }
     }
 }

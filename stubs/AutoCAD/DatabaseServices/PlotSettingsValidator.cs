@@ -1,4 +1,4 @@
-// Stand-in for AutoCAD's Autodesk.AutoCAD.DatabaseServices.PlotSettingsValidator: sets the values as given.
+// Stand-in for AutoCAD's Autodesk.AutoCAD.DatabaseServices.PlotSettingsValidator: keeps the values a plot reads (media, window, plot style).
 namespace Autodesk.AutoCAD.DatabaseServices
 {
     public class PlotSettingsValidator
@@ -7,7 +7,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public void SetPlotConfigurationName(PlotSettings plotSet, string plotDeviceName, string mediaName)
         {
-            plotSet.PlotConfigurationName = plotDeviceName;
             plotSet.CanonicalMediaName = mediaName;
         }
 
@@ -18,17 +17,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public void SetPlotType(PlotSettings plotSet, PlotType plotType)
         {
-            plotSet.PlotType = plotType;
         }
 
         public void SetStdScaleType(PlotSettings plotSet, StdScaleType scaleType)
         {
-            plotSet.StdScaleType = scaleType;
         }
 
         public void SetPlotCentered(PlotSettings plotSet, bool isCentered)
         {
-            plotSet.PlotCentered = isCentered;
         }
 
         public void SetCurrentStyleSheet(PlotSettings plotSet, string styleSheetName)

@@ -15,8 +15,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public int NumNodes { get { return nodes.Count; } }
 
-        public XrefGraphNode HostDrawing { get { return nodes[0]; } }
-
         public XrefGraphNode GetXrefNode(int index)
         {
             return nodes[index];

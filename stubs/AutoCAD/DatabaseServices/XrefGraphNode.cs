@@ -12,8 +12,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public XrefStatus XrefStatus { get; internal set; }
 
-        public bool IsNested { get; internal set; }
-
         /// <summary>The stored path of the referenced drawing.</summary>
         internal string PathName { get; set; }
     }

@@ -1,7 +1,6 @@
 // Stand-in for AutoCAD's Autodesk.AutoCAD.EditorInput.Editor: the command line of a document.
 // There is no pointing device: a point prompt answers the origin, an entity prompt the entity
 // of an allowed class added last to the current space (Error when there is none).
-using System;
 using System.Linq;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
@@ -27,11 +26,6 @@ namespace Autodesk.AutoCAD.EditorInput
             BlockTableRecord space = (BlockTableRecord)database.CurrentSpaceId.Target;
             ObjectId picked = space.Cast<ObjectId>().LastOrDefault(id => options.AllowedClasses.Count == 0 || options.AllowedClasses.Any(t => t.IsInstanceOfType(id.Target)));
             return picked.IsNull ? new PromptEntityResult(PromptStatus.Error, ObjectId.Null) : new PromptEntityResult(PromptStatus.OK, picked);
-        }
-
-        public void WriteMessage(string message, params object[] parameter)
-        {
-            Console.Write(parameter.Length == 0 ? message : string.Format(message, parameter));
         }
     }
 }

@@ -15,11 +15,8 @@ namespace Autodesk.AutoCAD.EditorInput
 
         public string Message { get; set; }
 
-        public string RejectMessage { get; private set; }
-
         public void SetRejectMessage(string message)
         {
-            RejectMessage = message;
         }
 
         public void AddAllowedClass(Type type, bool exactMatch)

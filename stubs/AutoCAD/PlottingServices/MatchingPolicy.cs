@@ -3,9 +3,6 @@ namespace Autodesk.AutoCAD.PlottingServices
 {
     public enum MatchingPolicy
     {
-        MatchDisabled = 1,
-        MatchEnabled = 2,
-        MatchEnabledCustom = 3,
-        MatchEnabledTmpCustom = 4
+        MatchEnabled
     }
 }

@@ -5,21 +5,15 @@ namespace Autodesk.AutoCAD.Runtime
 {
     public class ProgressMeter : IDisposable
     {
-        public string Caption { get; private set; }
-
-        public int Limit { get; private set; }
-
         public int Position { get; private set; }
 
         public void Start(string displayString)
         {
-            Caption = displayString;
             Position = 0;
         }
 
         public void SetLimit(int max)
         {
-            Limit = max;
         }
 
         public void MeterProgress()
@@ -29,7 +23,6 @@ namespace Autodesk.AutoCAD.Runtime
 
         public void Stop()
         {
-            Caption = null;
         }
 
         public void Dispose()

@@ -12,7 +12,6 @@ namespace Autodesk.AutoCAD.Windows
 
         public PaletteSet(string name)
         {
-            Name = name;
             window.Title = name;
             window.Content = tabs;
             // A palette hides when the user closes it, and can be shown again.
@@ -22,8 +21,6 @@ namespace Autodesk.AutoCAD.Windows
                 window.Hide();
             };
         }
-
-        public string Name { get; set; }
 
         public bool Visible
         {
