@@ -32,7 +32,7 @@ namespace TorraLix.Tests
             string path = FileUtil.ToLocalPath(folder + name);
             using (Database db = new Database(true, true))
             {
-                db.SaveAs(path, DwgVersion.Current);
+                db.SaveAs(path, DwgVersion.AC1032);
             }
             return path;
         }
@@ -65,7 +65,7 @@ namespace TorraLix.Tests
                 BlockTableRecord model = (BlockTableRecord)((BlockTable)db.BlockTableId.GetObject(OpenMode.ForRead))[BlockTableRecord.ModelSpace].GetObject(OpenMode.ForWrite);
                 model.AppendEntity(new AttributeDefinition { Tag = "图号" });
                 model.AppendEntity(new AttributeDefinition { Tag = "设计" });
-                db.SaveAs(frame, DwgVersion.Current);
+                db.SaveAs(frame, DwgVersion.AC1032);
             }
             foreach ((string name, string designer) in new[] { ("结施-签名.dwg", "张三"), ("结施-无签名.dwg", "") })
             {
