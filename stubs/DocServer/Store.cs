@@ -16,7 +16,7 @@ namespace DocServer
         }
 
         /// <summary>
-        /// The records of dataFile; the files of the folder "files" beside it (templates, frames)
+        /// The records of dataFile; the files of the folder "files" beside it (templates, frames, the seeded drawings and PDFs)
         /// are put into filesFolder where it has none of that name yet.
         /// </summary>
         public static Store Load(string dataFile, string filesFolder)
