@@ -27,7 +27,6 @@ namespace CDCS_Util
         public IList<DwgFileLog> DoSign()
         {
             List<DwgFileLog> logs = new List<DwgFileLog>();
-            int index = 0;
             foreach (CommonFileNodeForBathOperateNode file in files)
             {
                 string target = FileUtil.ToRealDirectory(destFolder) + file.dwgFileName;
@@ -58,7 +57,7 @@ namespace CDCS_Util
                 {
                     logs.Add(new DwgFileLog(target, false, ex.Message));
                 }
-                CommonConstant.processBarCurrentValue = ++index;
+                CommonConstant.processBarCurrentValue++;
             }
             return logs;
         }

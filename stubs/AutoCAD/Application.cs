@@ -30,16 +30,20 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
         /// <summary>
         /// The system variables the plug-in reads; ROAMABLEROOTPREFIX is the stand-in's user folder
-        /// (under the local application data), DBMOD 0: nothing is edited in memory.
+        /// (under the local application data); DBMOD is asked of the active drawing.
         /// </summary>
         private static readonly System.Collections.Generic.Dictionary<string, object> systemVariables = new System.Collections.Generic.Dictionary<string, object>(System.StringComparer.OrdinalIgnoreCase)
         {
-            { "ROAMABLEROOTPREFIX", System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), "TorraLix CAD stand-in") + System.IO.Path.DirectorySeparatorChar },
-            { "DBMOD", (short)0 }
+            { "ROAMABLEROOTPREFIX", System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), "TorraLix CAD stand-in") + System.IO.Path.DirectorySeparatorChar }
         };
 
+        /// <summary>DBMOD is non-zero while the active drawing differs from what it held when last read or saved.</summary>
         public static object GetSystemVariable(string name)
         {
+            if (string.Equals(name, "DBMOD", System.StringComparison.OrdinalIgnoreCase))
+            {
+                return (short)(DocumentManager.MdiActiveDocument?.Database.IsModified == true ? 1 : 0);
+            }
             object value;
             if (!systemVariables.TryGetValue(name, out value))
             {

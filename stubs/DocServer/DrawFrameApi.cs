@@ -54,7 +54,7 @@ namespace DocServer
             });
 
             // The stored values of the packet (for the subitem and the specialty, or for all of them), then
-            // 工程名称, 子项 and 专业 from the records when no value is stored.
+            // 工程名称, 子项名 and 专业 from the records when no value is stored.
             Api.Post(app, "/api/drawframe/getDrawFrameAttrData", (p, _) =>
             {
                 string packetId = (string)p["projectPacketId"] ?? "-";
@@ -68,7 +68,7 @@ namespace DocServer
                 JObject project = packet == null ? null : store.Find("projects", ("projectId", (string)packet["projectId"])).FirstOrDefault();
                 JObject subitem = store.Find("subitems", ("projectSubitemId", subitemId ?? "-")).FirstOrDefault();
                 JObject specialty = store.Find("specialties", ("specialtyCode", specialtyCode ?? "-")).FirstOrDefault();
-                foreach ((string key, JToken value) in new[] { ("工程名称", project?["projectName"]), ("子项", subitem?["projectSubitemName"]), ("专业", specialty?["specialtyName"]) })
+                foreach ((string key, JToken value) in new[] { ("工程名称", project?["projectName"]), ("子项名", subitem?["projectSubitemName"]), ("专业", specialty?["specialtyName"]) })
                 {
                     if (value != null && !values.Any(v => (string)v["attributeKey"] == key))
                     {

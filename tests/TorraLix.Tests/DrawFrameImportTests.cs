@@ -71,7 +71,7 @@ namespace TorraLix.Tests
             Dictionary<string, DrawFrameAttrDataForDwgFile> jg = model.getDrawFrameAttrData("PK001", "S001", "JG", server.Token).ToDictionary(a => a.attributeKey);
             Assert.Equal("施工图", jg["设计阶段"].attributeValue);
             Assert.Equal("滨江住宅小区", jg["工程名称"].attributeValue);
-            Assert.Equal("1#楼", jg["子项"].attributeValue);
+            Assert.Equal("1#楼", jg["子项名"].attributeValue);
             Assert.Equal("结构", jg["专业"].attributeValue);
             Assert.NotEqual(0, jg["设计"].attributeType);
             Assert.Equal("张三", JsonConvert.DeserializeObject<List<SignatureUser>>(jg["设计"].attributeValue)[0].userDisplayName);

@@ -31,7 +31,7 @@ namespace TorraLix.Tests
 
         /// <summary>
         /// A drawing created from the JG template, opened, given the library frame A3标准图框 with
-        /// these values as DrawFrameWnd inserts it, then saved on closing.
+        /// these values as DrawFrameWnd inserts it (the drawing is then edited), then saved on closing.
         /// </summary>
         private string DrawingWithFrame(string name, Hashtable values)
         {
@@ -42,6 +42,7 @@ namespace TorraLix.Tests
             string frameFile = CommonUtil.GetLocalStandardDrawFramePath() + frame.drawframeFileId + ".dwg";
             new UtilModel().DownloadDwgFile(new[] { CommonUtil.GetServerStandardDrawFrameUrl() + frame.drawframeFileId + ".dwg" }, new[] { frameFile });
             CADUtil.InsertingDrawFrame(frameFile, frame.drawframeFileName, new Point3d(1000, 0, 0), new Scale3d(1), 0, values);
+            Assert.True(CADUtil.GetCurdocIsEdited());
             CADUtil.CloseFileWithSaveFlag(local, true);
             return local;
         }
@@ -57,6 +58,10 @@ namespace TorraLix.Tests
         public void AFrameInsertedAndSavedIsReadBackWithItsValues()
         {
             string local = DrawingWithFrame("结施-11.dwg", new Hashtable { { "图号", "结施-11" }, { "图纸名称", "板配筋图" }, { "子项名", "1#楼" } });
+            Assert.False(AcDocumentTools.IsDwgVersionHigherThanCurrent(local).Item1);
+            Assert.True(CADUtil.OpenFile(local));
+            Assert.False(CADUtil.GetCurdocIsEdited());
+            CADUtil.CloseFileWithSaveFlag(local, false);
 
             DrawFrameAttributeInfo info = Assert.Single(CADUtil.GetDrawFrameAttributeInfoFromDwgFile_New(local));
             Assert.Equal(("结施-11", "板配筋图", "1#楼"), (info.drawCode, info.drawName, info.subitemName));

@@ -32,7 +32,7 @@ namespace TorraLix.Tests
             Assert.All(mine, d => Assert.True(d.designerUserId == "U001" && d.projectSubitemId == "S001" && d.bDownloadSuceess));
 
             DesignFileListResultData newer = mine.Single(d => d.dwgFileId == "DF602");
-            Assert.Equal("dddb6b81c36ba45efd383bccc5918736", newer.md5History.Last());
+            Assert.Equal("965c890d9c157bf25e40f2e8125680c6", newer.md5History.Last());
             Assert.Equal(new object[] { 1, 2, "DD602A" }, new object[] { newer.preDwgFileVerJoin, newer.preDwgFinishedFlag, newer.preDwgFileDetailId });
             Assert.Contains(project.getSubitemDwgList("P001", "PK001", "S001", server.Token), d => d.dwgFileId == "D302");
         }

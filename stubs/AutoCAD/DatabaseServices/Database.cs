@@ -19,13 +19,23 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public string Filename { get; private set; } = "";
 
-        /// <summary>The version the drawing was read in; no DWG format, so the newest the plug-in names.</summary>
+        /// <summary>The version the drawing was read in; a new drawing has the newest the plug-in names.</summary>
         public DwgVersion OriginalFileVersion { get; private set; } = DwgVersion.AC1032;
+
+        /// <summary>What the drawing held when last read or saved; null for a drawing never read or saved.</summary>
+        private string heldContent;
+
+        /// <summary>Whether the drawing differs from what it held when last read or saved (a new one: from an empty drawing).</summary>
+        internal bool IsModified
+        {
+            get { return DrawingFile.Content(this) != (heldContent ?? DrawingFile.Content(new Database(false, true))); }
+        }
 
         public void ReadDwgFile(string fileName, FileOpenMode mode, bool allowCPConversion, string password)
         {
-            DrawingFile.Read(this, fileName);
+            OriginalFileVersion = DrawingFile.Read(this, fileName);
             Filename = Path.GetFullPath(fileName);
+            heldContent = DrawingFile.Content(this);
         }
 
         /// <summary>Resolves each reference against its stored path, then beside the drawing.</summary>
@@ -77,8 +87,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public void SaveAs(string fileName, DwgVersion version)
         {
-            DrawingFile.Write(this, fileName);
+            DrawingFile.Write(this, fileName, version);
             Filename = Path.GetFullPath(fileName);
+            heldContent = DrawingFile.Content(this);
             SaveComplete?.Invoke(this, new DatabaseIOEventArgs(Filename));
         }
 

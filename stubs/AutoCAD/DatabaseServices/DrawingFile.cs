@@ -1,8 +1,10 @@
-// No part of the AutoCAD API: the stand-in's own drawing file, plain JSON in place of DWG.
+// No part of the AutoCAD API: the stand-in's own drawing file, plain JSON in place of DWG,
+// after the drawing's version as a DWG begins with it (the DwgVersion name the drawing was saved in).
 // { "format": Format, "blocks": [ { "name", "extents"?, "path"?, "overlay"?, "entities": [...] } ] }:
 // the block definitions, model and paper space; a block with a path is an external reference.
 // An entity: { "type", "layer", ... } with tag, text, constant, position (AttributeDefinition),
 // text, position (DBText), block, position, scale, rotation, attributes [{ tag, text }] (BlockReference).
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -17,7 +19,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         private const string Format = "TorraLix CAD stand-in drawing";
 
-        public static void Write(Database db, string fileName)
+        public static void Write(Database db, string fileName, DwgVersion version)
+        {
+            File.WriteAllText(fileName, version + Content(db));
+        }
+
+        /// <summary>What the drawing holds, as its file holds it after the version.</summary>
+        public static string Content(Database db)
         {
             JsonArray blocks = new JsonArray();
             foreach (ObjectId id in (BlockTable)db.BlockTableId.Target)
@@ -37,24 +45,33 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 blocks.Add(block);
             }
             JsonObject root = new JsonObject { ["format"] = Format, ["blocks"] = blocks };
-            File.WriteAllText(fileName, root.ToJsonString(new JsonSerializerOptions { WriteIndented = true, Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping }));
+            return root.ToJsonString(new JsonSerializerOptions { WriteIndented = true, Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping });
         }
 
-        /// <summary>Reads the file into db; a file not in this form leaves db empty.</summary>
-        public static void Read(Database db, string fileName)
+        /// <summary>
+        /// Reads the file into db and returns the version it begins with; a file not in this form
+        /// leaves db empty, and one without a version the plug-in names is taken as the newest.
+        /// </summary>
+        public static DwgVersion Read(Database db, string fileName)
         {
+            string text = File.ReadAllText(fileName);
+            DwgVersion version;
+            if (text.Length < 6 || !Enum.TryParse(text.Substring(0, 6), out version))
+            {
+                version = DwgVersion.AC1032;
+            }
             JsonObject root;
             try
             {
-                root = JsonNode.Parse(File.ReadAllText(fileName)) as JsonObject;
+                root = JsonNode.Parse(text.Substring(Math.Min(6, text.Length))) as JsonObject;
             }
             catch (JsonException)
             {
-                return;
+                return version;
             }
             if (root == null || (string)root["format"] != Format)
             {
-                return;
+                return version;
             }
             BlockTable table = (BlockTable)db.BlockTableId.Target;
             List<JsonObject> blocks = root["blocks"].AsArray().Cast<JsonObject>().ToList();
@@ -82,6 +99,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                     record.AppendEntity(ReadEntity(entity, table));
                 }
             }
+            return version;
         }
 
         private static JsonObject WriteEntity(Entity entity)
