@@ -45,8 +45,8 @@ namespace TorraLix
         private List<CommonFileNodeForBathOperateNode> allFileList;                 // 文件节点列表(不包括pdf)       
         /// <summary>
         /// Stays null until BindDWGXrefFiles reaches the bind step for at least one drawing. After
-        /// that it holds the folder of the last drawing processed, and ExportJS signs into that
-        /// folder.
+        /// that it holds the folder of the last drawing processed; ExportJS exports only then, and
+        /// signs each drawing in its own folder.
         /// </summary>
         private string JsDestinationPath = null;
         public BatchOperateFiles()

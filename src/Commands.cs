@@ -267,13 +267,29 @@ namespace TorraLix.Com
                 foreach (KeyValuePair<string, string> subitem in subitemNames)
                 {
                     // 成品文件取成品区所列的图纸，即其最新的成品版本
-                    List<DesignFileListResultData> dwgList = batchOperate.fileType != 0
-                        ? projectModel.getSubitemDwgList(batchOperate.projectId, batchOperate.packageId, subitem.Key, token)
-                        : projectModel.GetFinishedFileList(subitem.Key, null, 0, token).Select(f => new DesignFileListResultData
+                    List<DesignFileListResultData> dwgList;
+                    if (batchOperate.fileType != 0)
+                    {
+                        dwgList = projectModel.getSubitemDwgList(batchOperate.projectId, batchOperate.packageId, subitem.Key, token);
+                    }
+                    else
+                    {
+                        dwgList = projectModel.GetFinishedFileList(subitem.Key, null, 0, token).Select(f => new DesignFileListResultData
                         {
-                            dwgFileId = f.dwgFileId, dwgFileName = f.dwgFileName, dwgFileDetailId = f.dwgFileDetailId, specialtyCode = f.specialtyCode, specialtyName = f.specialtyName, projectSubitemId = f.projectSubitemId,
-                            designerUserId = f.designerUserId, partsFlag = f.partsFlag, pdfExist = f.pdfExist, dwgFileVer = f.currentVersion, dwgFileTmpVer = f.temVersion, md5History = f.md5History
+                            dwgFileId = f.dwgFileId,
+                            dwgFileName = f.dwgFileName,
+                            dwgFileDetailId = f.dwgFileDetailId,
+                            specialtyCode = f.specialtyCode,
+                            specialtyName = f.specialtyName,
+                            projectSubitemId = f.projectSubitemId,
+                            designerUserId = f.designerUserId,
+                            partsFlag = f.partsFlag,
+                            pdfExist = f.pdfExist,
+                            dwgFileVer = f.currentVersion,
+                            dwgFileTmpVer = f.temVersion,
+                            md5History = f.md5History
                         }).ToList();
+                    }
                     foreach (DesignFileListResultData dwg in dwgList)
                     {
                         allFileList.Add(CreateBatchOperateNode(batchOperate, dwg, subitem.Value));

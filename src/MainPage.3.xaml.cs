@@ -906,8 +906,8 @@ namespace TorraLix
 
                         #region 批量更新
                         // Files designed by other users, or files with no designer, get the latest
-                        // formal version. The current user's own files get the latest temporary
-                        // version.
+                        // formal version. The current user's own files get the newest of the formal
+                        // and temporary versions.
                         if (!((designerUserId != null && !designerUserId.Equals(""))
                             && ApplicationVariable.userInfo.OBJ.userId.Equals(designerUserId)))
                         {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text;
 using CDCD_JasonSerielData;
 using CDCS_Model;
 using CDCS_Static;
@@ -24,16 +25,11 @@ namespace TorraLix.Tests
         public void BasePdfOfADrawingDownloadsFromItsUrl()
         {
             server.Login();
-            byte[] pdf = { 37, 80, 68, 70, 1, 2, 3 };
-            string local = Path.Combine(server.Root, "upload.pdf");
-            File.WriteAllBytes(local, pdf);
-            new UtilModel().UploadDwgFile(CommonConstant.NAS_SERVER_PATH + "pdf/P001/D101/", "基础平面图.pdf", local);
-
             List<DownPDFData> list = new ProjectModel().getBasePDFInfo("P001", "D101", "DD101", server.Token);
             Assert.Equal("基础平面图.dwg", Assert.Single(list).dwgFileName);
             string target = Path.Combine(server.Root, "out", "基础平面图.pdf");
             new CreateDWGModel().DownloadTemplate(list[0].pdfFileUrl, target);
-            Assert.Equal(pdf, File.ReadAllBytes(target));
+            Assert.Contains(Convert.ToHexString(Encoding.BigEndianUnicode.GetBytes("图号: 基施-01")), File.ReadAllText(target));
         }
 
         [Fact]

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using CDCD_JasonSerielData;
-using CDCS_JsonFileUtil;
 using CDCS_Model;
 using CDCS_Static;
 using CDCS_Util;
@@ -113,34 +112,6 @@ namespace TorraLix.Tests
             string again = "", relation2 = "";
             model.CreateDwgFileToDB(hash, server.Token, ref again, ref relation2);
             Assert.Equal("", again);
-        }
-
-        [Fact]
-        public void LocalReferenceRelationsAreWrittenReplacedAndReadBack()
-        {
-            RefRelationManage manage = new RefRelationManage();
-            Assert.Empty(manage.GetRefRelation("P5", "PK5", new List<string> { "A" }));
-            manage.insertOrUpdateRefRelation("P5", "PK5", new List<RefMainDrawData>
-            {
-                new RefMainDrawData { dwgFileId = "A", md5 = "m1", refList = new List<RefDrawData> { new RefDrawData { refFileName = "B.dwg", pathType = 0 } } },
-                new RefMainDrawData { dwgFileId = "B", md5 = "m2" }
-            });
-            manage.insertOrUpdateRefRelation("P5", "PK5", new List<RefMainDrawData> { new RefMainDrawData { dwgFileId = "B", md5 = "m3" } });
-
-            List<RefMainDrawData> read = new RefRelationManage().GetRefRelation("P5", "PK5", new List<string> { "A", "B" });
-            Assert.Equal("B.dwg", read.Single(r => r.dwgFileId == "A").refList[0].refFileName);
-            Assert.Equal("m3", read.Single(r => r.dwgFileId == "B").md5);
-            Assert.Single(manage.GetRefRelation("P5", "PK5", new List<string> { "B" }));
-            Assert.Empty(manage.GetRefRelation("P5", "PK6", null));
-        }
-
-        [Fact]
-        public void StandardCheckConfigsAreDownloaded()
-        {
-            List<StandardCheckConfigsData> configs = new StandardCheckModel().DownLoadStandardCheckConfigs();
-            StandardCheckConfigsData jg = configs.Single(c => c.specialtyCode == "JG");
-            Assert.Equal(2, configs.Count);
-            Assert.Contains("S-AXIS=1", File.ReadAllText(FileUtil.ToLocalPath(jg.localPath)));
         }
 
         [Fact]

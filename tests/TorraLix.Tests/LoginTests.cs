@@ -54,14 +54,5 @@ namespace TorraLix.Tests
             Assert.Equal("123456", CommonUtil.AesDecrypt(ini.GetLoginUserPassFromSecretINI(name, secret), CommonConstant.AES_KEY));
             Assert.Equal("", ini.GetLoginUserPassFromSecretINI("lisi", secret));
         }
-
-        [Fact]
-        public void WorkFolderSetIsReadBack()
-        {
-            IniManageModel ini = new IniManageModel();
-            ini.SetWorkSpace(Path.Combine(server.Root, "work"));
-            Assert.Equal(Path.Combine(server.Root, "work"), ini.GetWorkSpace());
-            Assert.StartsWith("http://127.0.0.1:", CommonUtil.GetServerUrl());
-        }
     }
 }

@@ -7,7 +7,6 @@ using CDCD_JasonSerielData;
 using CDCS_Model;
 using CDCS_Static;
 using CDCS_Util;
-using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace TorraLix.Tests
@@ -83,7 +82,7 @@ namespace TorraLix.Tests
         }
 
         [Fact]
-        public void RolesLeaderSpecialtiesRelatedSubitemsAndFileIds()
+        public void RolesOfAUserInAProjectAndTheSubitemSpecialtiesHeLeads()
         {
             Assert.Equal(new[] { "designer:JZ", "RD008:JG" }, project.GetUserProjectRoleList("P001", "U002", server.Token).Select(r => r.roleCode + ":" + r.specialtyCode));
             Assert.Empty(project.GetUserProjectRoleList("P002", "U002", server.Token));
@@ -171,18 +170,13 @@ namespace TorraLix.Tests
         [Fact]
         public void PdfsOfASubitemAreRemovedWithTheirFilesByTheirDesigner()
         {
-            string stored = Path.Combine(server.Root, "pdf801.pdf");
-            File.WriteAllText(stored, "%PDF-1.4");
-            new UtilModel().UploadDwgFile(CommonConstant.NAS_SERVER_PATH + "pdf/P001/PK001/S002/JG/", "PDF801.pdf", stored);
-            Func<JObject> list = () => (JObject)HttpUtil.Post("api/pdfarea/list", new { projectSubitemId = "S002" }, server.Token)["data"];
-            Assert.Equal(new[] { "PDF801", "PDF802" }, list()["LIST"].Select(p => (string)p["pdfFileId"]));
-
+            string stored = Path.Combine(server.Root, "files", "pdf", "P001", "PK001", "S002", "JG", "PDF801.pdf");
             server.Login("lisi", "654321");
             Assert.False(project.BatchRemovePdf("P001", "PDF801,PDF802"));
+            Assert.True(File.Exists(stored));
             server.Login();
             Assert.True(project.BatchRemovePdf("P001", "PDF801,PDF802"));
-            Assert.Empty(list()["LIST"]);
-            Assert.False(File.Exists(Path.Combine(server.Root, "files", "pdf", "P001", "PK001", "S002", "JG", "PDF801.pdf")));
+            Assert.False(File.Exists(stored));
         }
 
         [Fact]

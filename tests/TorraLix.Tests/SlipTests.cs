@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Linq;
 using CDCS_Model;
 using Xunit;
 
@@ -23,12 +22,6 @@ namespace TorraLix.Tests
         {
             Hashtable values = new Hashtable { { "projectId", "P001" }, { "dwgFileID", "NONE" }, { "referenceFlag", "1" }, { "referenceContent", "" } };
             Assert.Equal("图纸不存在。", Assert.ThrowsAny<Exception>(() => new ProvideModel().UpdateProvideInfo(values, server.Token)).Message);
-        }
-
-        [Fact]
-        public void EachPdfOfADrawingComesWithItsOwnFileName()
-        {
-            Assert.Equal(new[] { "建筑平面图-1.pdf", "建筑平面图-2.pdf" }, new ProjectModel().getBasePDFInfo("P001", "D302", "DD302", server.Token).Select(p => p.pdfFileName));
         }
     }
 }

@@ -37,9 +37,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
         /// <summary>The stored path of an external reference.</summary>
         public string PathName { get; set; } = "";
 
-        public bool IsFromExternalReference { get; internal set; }
+        internal bool IsFromExternalReference { get; set; }
 
-        public bool IsFromOverlayReference { get; internal set; }
+        internal bool IsFromOverlayReference { get; set; }
 
         /// <summary>The extents the drawing file gives the block (a frame's sheet), if any.</summary>
         internal Extents3d? Extents { get; set; }

@@ -10,7 +10,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         internal object Target { get; }
 
-        public bool IsNull { get { return Target == null; } }
+        internal bool IsNull { get { return Target == null; } }
 
         public static ObjectId Null { get { return new ObjectId(null); } }
 

@@ -8,9 +8,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
             ModelType = modelType;
         }
 
-        public bool ModelType { get; private set; }
-        public string CanonicalMediaName { get; internal set; }
-        public Extents2d PlotWindowArea { get; internal set; }
-        public string CurrentStyleSheet { get; internal set; }
+        internal bool ModelType { get; private set; }
+        internal string CanonicalMediaName { get; set; }
+        internal Extents2d PlotWindowArea { get; set; }
+        internal string CurrentStyleSheet { get; set; }
     }
 }
