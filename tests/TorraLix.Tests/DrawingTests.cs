@@ -122,7 +122,8 @@ namespace TorraLix.Tests
             Assert.Equal("参照文件未找到：梁构件", CADUtil.BindXrefFiles(main, folder + "out.dwg", DwgVersion.AC1027));
 
             Download("DF603", folder + "梁构件.dwg");
-            Assert.Equal("", CADUtil.BindXrefFiles(main, folder + "out.dwg", DwgVersion.AC1027));
+            Assert.Equal("", CADUtil.BindXrefFiles(main, folder + "out.dwg", DwgVersion.AC1800));
+            Assert.False(AcDocumentTools.IsDwgVersionHigherThanCurrent(folder + "out.dwg").Item1);
             Assert.Empty(CADUtil.GetDwgXrefFielList(folder + "out.dwg"));
             Assert.Equal("结施-01", Assert.Single(CADUtil.GetDrawFrameAttributeInfoFromDwgFile_New(folder + "out.dwg")).drawCode);
         }

@@ -1,5 +1,6 @@
 // No part of the AutoCAD API: the stand-in's own drawing file, plain JSON in place of DWG,
-// after the drawing's version as a DWG begins with it (the DwgVersion name the drawing was saved in).
+// after the drawing's version as a DWG begins with it (the DwgVersion name the drawing was saved in;
+// AC1018 for AC1800, the 2004 format).
 // { "format": Format, "blocks": [ { "name", "extents"?, "path"?, "overlay"?, "entities": [...] } ] }:
 // the block definitions, model and paper space; a block with a path is an external reference.
 // An entity: { "type", "layer", ... } with tag, text, constant, position (AttributeDefinition),
@@ -21,7 +22,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public static void Write(Database db, string fileName, DwgVersion version)
         {
-            File.WriteAllText(fileName, version + Content(db));
+            File.WriteAllText(fileName, (version == DwgVersion.AC1800 ? "AC1018" : version.ToString()) + Content(db));
         }
 
         /// <summary>What the drawing holds, as its file holds it after the version.</summary>
@@ -56,7 +57,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             string text = File.ReadAllText(fileName);
             DwgVersion version;
-            if (text.Length < 6 || !Enum.TryParse(text.Substring(0, 6), out version))
+            if (text.StartsWith("AC1018"))
+            {
+                version = DwgVersion.AC1800;
+            }
+            else if (text.Length < 6 || !Enum.TryParse(text.Substring(0, 6), out version))
             {
                 version = DwgVersion.AC1032;
             }
