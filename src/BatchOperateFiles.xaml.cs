@@ -151,17 +151,13 @@ namespace TorraLix
                 }
             }
         }
-        /// <summary>
-        /// The row comes from the grid's SelectedItem rather than the check box's own DataContext.
-        /// When no row is selected, the click changes no flag.
-        /// </summary>
         private void subitemSelected_ckeckbox_Click(object sender, RoutedEventArgs e)
         {
             try
             {
                 CheckBox cb = sender as CheckBox;
                 Boolean bselect = (Boolean)cb.IsChecked == true ? true : false;
-                ProjectSubitem curItem = (ProjectSubitem)this.batchSubItemGrid.SelectedItem;
+                ProjectSubitem curItem = (ProjectSubitem)cb.DataContext;
                 if (curItem != null)
                 {
                     SetSubItemSelectByID(this.batchSubitemDataList, bselect, curItem.projectSubitemId);
@@ -429,9 +425,9 @@ namespace TorraLix
                     return selFiles;                   
                 }
                 List<ProjectSubitem> selItems = GetBatchSelectedSubItemListFromList();
-                // Specialty leaders get every partsFlag 2 file in the selected subprojects that
-                // has their own specialty (OBJ2). Every other user gets only partsFlag 2 files
-                // whose designer is that user.
+                // Specialty leaders get every partsFlag 2 file in the selected subprojects they
+                // manage that has their own specialty (OBJ2); in the other selected subprojects,
+                // as every other user, only partsFlag 2 files whose designer is that user.
                 if(CommonConstant.ATTR_PROFESSIONAL_MAIN_LEADER_CODE.Equals(relateSubitemInfo.data.OBJ) || CommonConstant.ATTR_PROFESSIONAL_MINOR_LEADER_CODE.Equals(relateSubitemInfo.data.OBJ))
                 {
                     List<BriefProjectSubitem> manageSubitemList = relateSubitemInfo.data.LIST;
@@ -439,6 +435,10 @@ namespace TorraLix
                     {
                         Boolean bSubItemSelected = CurFileSubitemIsSelectedForSpecialtyLeader(selItems, manageSubitemList,item);
                         if (bSubItemSelected && item.partsFlag == 2 && item.specialtyCode.Equals(relateSubitemInfo.data.OBJ2))
+                        {
+                            selFiles.Add(item);
+                        }
+                        else if (!SubitemIdIsManagered(manageSubitemList, item.subitemId) && CurFileSubitemIsSelected(selItems, item) && item.designerUserId.Equals(batchOperate.userId) && item.partsFlag == 2)
                         {
                             selFiles.Add(item);
                         }
@@ -486,7 +486,7 @@ namespace TorraLix
                     break;
                 }
             }
-            return bSelect;
+            return bSelect && SubitemIdIsManagered(manageSubitemList, fileItem.subitemId);
         }     
         private Boolean BatchFileIsSelectByPM(CommonFileNodeForBathOperateNode fileItem, List<ProjectSubitem> selectSubitems, List<string> specialtyList, List<string> fileTypeList)
         {
@@ -777,6 +777,7 @@ namespace TorraLix
                                 {
                                     if (!FileUtil.DeleteFile(bindFile.localTempFile))
                                     {
+                                        bSucess = false;
                                         dwgNode.errorInfo = "删除临时文件异常";
                                         resultObj.errorInfo = "删除临时文件异常";
                                         break;
@@ -1200,7 +1201,7 @@ namespace TorraLix
             {
                 CheckBox cb = sender as CheckBox;
                 Boolean bselect = (Boolean)cb.IsChecked == true ? true : false;
-                CommonFileNodeForBathOperateNode curItem = (CommonFileNodeForBathOperateNode)this.curSubitemDataGrid.SelectedItem;
+                CommonFileNodeForBathOperateNode curItem = (CommonFileNodeForBathOperateNode)cb.DataContext;
                 if (curItem != null)
                 {
                     SetCurSubiteDataListSelectByDwgID(curSubitemFileDataList, bselect, curItem.dwgFileId);
