@@ -118,7 +118,7 @@ namespace TorraLix
 
                 // Opening read/write is a probe for whether another process holds the file; the
                 // handle is closed straight after and is not used for reading.
-                IntPtr vHandle = _lopen(@fileName, OF_READWRITE | OF_SHARE_DENY_NONE);
+                IntPtr vHandle = new IntPtr(_lopen(@fileName, OF_READWRITE | OF_SHARE_DENY_NONE));
 
                 if (vHandle == HFILE_ERROR)
                 {
@@ -157,9 +157,9 @@ namespace TorraLix
             }
             catch (Exception ex)
             {
-                // MessageBox.Show takes the text first and the caption second, so here "出现异常" is
-                // the body and the exception message is the title.
-                System.Windows.MessageBox.Show("出现异常", string.Format("{0}", ex.Message));
+                // MessageBox.Show takes the text first and the caption second, so here the
+                // exception message is the body and "出现异常" is the title.
+                System.Windows.MessageBox.Show(string.Format("{0}", ex.Message), "出现异常");
             }
 
 
@@ -197,7 +197,7 @@ namespace TorraLix
 
         [DllImport("kernel32.dll", EntryPoint = "_lopen")]
 
-       public static extern IntPtr _lopen(string lpPathName, int iReadWrite);
+       public static extern int _lopen(string lpPathName, int iReadWrite);
 
         [DllImport("kernel32.dll", EntryPoint = "CloseHandle")]
         public static extern bool CloseHandle(IntPtr hObject);
