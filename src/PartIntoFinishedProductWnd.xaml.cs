@@ -90,10 +90,10 @@ namespace TorraLix
                     gTreeNodesList
                 };
                 System.Threading.Thread threadTask = new System.Threading.Thread(loadData);
+                CommonConstant.processBarForceCloseFlag = false;
                 threadTask.Start(parameters);
                 //这个线程是用来加载表格中数据
                 //同时启动进度条，这个是用来显示加载数据的进度
-                CommonConstant.processBarForceCloseFlag = false;
                 FrmProcess frmProcess = new FrmProcess();
                 frmProcess.caption = MessageConstant.MESSAGE_I_224;
                 frmProcess.ShowDialog();
@@ -209,7 +209,15 @@ namespace TorraLix
                     string localPath = Util.CommonUtil.GetLocalDwgFilePath(projectid, packageid, subitemid, specialtyCode);
                     string filePath = Util.FileUtil.ToRealDirectory(localPath) + fileName;
 
-                    string md5 = Util.FileUtil.GetFileMD5(filePath);
+                    string md5 = null;
+                    try
+                    {
+                        md5 = Util.FileUtil.GetFileMD5(filePath);
+                    }
+                    catch (Exception)
+                    {
+                        // 读不出的文件按MD5不一致处理，其余文件照常检查
+                    }
                     RefMainDrawData refData = GetRefInfoFromList(refDataList,dwgFileId);
                     if (refData == null || refData.md5 == null || !refData.md5.Equals(md5))
                     {
@@ -678,10 +686,17 @@ namespace TorraLix
                 file.dwgFileId = dwgItem.dwgFileId;
                 file.projectPacketId = dwgItem.projectPacketId;
                 RefMainDrawData refData = GetRefInfoFromList(dwgRefList, fileKeyId);
-                string ret = designAreaModel.uploadDesignFile(file, version, Util.FileUtil.GetFileLastWriteTime(localFile), serverUrl,
-                    serverFileName, true, bAddAttachedFile, "", ApplicationVariable.tokenInfo.access_token, refData, partFlag, false,null);
-                // A failed upload does not stop the loop. All files are tried, and a single shared
-                // message is shown at the end.
+                string ret = null;
+                try
+                {
+                    ret = designAreaModel.uploadDesignFile(file, version, Util.FileUtil.GetFileLastWriteTime(localFile), serverUrl,
+                        serverFileName, true, bAddAttachedFile, "", ApplicationVariable.tokenInfo.access_token, refData, partFlag, false,null);
+                }
+                catch (Exception)
+                {
+                }
+                // A failed or throwing upload does not stop the loop. All files are tried, and a
+                // single shared message is shown at the end.
                 if (!CommonConstant.UPLOAD_SUCCESS_FLAG.Equals(ret))
                 {
                     uploadErrorMsg = MessageConstant.MESSAGE_I_223;
@@ -1182,7 +1197,7 @@ namespace TorraLix
                 }
                 else if (Keyboard.Modifiers == ModifierKeys.Alt && e.SystemKey == Key.F4)
                 {
-                    if (bAllowClosed)
+                    if (!bAllowClosed)
                     {
                         e.Handled = true;
                     }
@@ -1286,9 +1301,9 @@ namespace TorraLix
                         };
                         parameters[2] = refParams;
                         System.Threading.Thread threadTask = new System.Threading.Thread(submitFinished);
+                        CommonConstant.processBarForceCloseFlag = false;
                         threadTask.Start(parameters);
                         //启动进度条
-                        CommonConstant.processBarForceCloseFlag = false;
                         FrmProcess frmProcess = new FrmProcess();
                         frmProcess.caption = MessageConstant.MESSAGE_I_220;
                         frmProcess.ShowDialog();
