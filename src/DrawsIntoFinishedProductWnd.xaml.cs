@@ -123,7 +123,7 @@ namespace TorraLix
                 {
                     if ((Keyboard.Modifiers == ModifierKeys.Alt) && (e.SystemKey == Key.F4))
                     {
-                        if (bAllowClosed)
+                        if (!bAllowClosed)
                         {
                             e.Handled = true;
                         }
@@ -222,7 +222,15 @@ namespace TorraLix
 
                     localfilepath = CommonUtil.GetLocalDwgFilePath(projectid, packageid, fileItem.projectSubitemId, specialtyCode);
                     fullPath = FileUtil.ToRealDirectory(localfilepath) + filename;
-                    localMD5 = FileUtil.GetFileMD5(fullPath);
+                    localMD5 = null;
+                    try
+                    {
+                        localMD5 = FileUtil.GetFileMD5(fullPath);
+                    }
+                    catch (Exception)
+                    {
+                        // 读不出的文件按MD5不一致处理，其余文件照常检查
+                    }
 
                     drawRelations = GetRefInfoFromList(localRefRelations, fileItem.dwgFileId);
 
@@ -987,6 +995,12 @@ namespace TorraLix
             {
                 ExceptionUtil.ExceptionExport(ex);
             }
+            finally
+            {
+                // loadData is skipped when a step above throws, so the progress dialog is told to
+                // close here as well.
+                CommonConstant.processBarForceCloseFlag = true;
+            }
         }
 
         private void GetNeedDownloadDwglist(List<DesignFileListResultData> uploadList, List<DesignFileListResultData> needDownloadDwglist)
@@ -1073,8 +1087,8 @@ namespace TorraLix
                 // The dialog closes when processBarForceCloseFlag is set true by loadData's
                 // finally block.
                 Thread td = new Thread(new ParameterizedThreadStart(loadData));
-                td.Start(param);
                 CommonConstant.processBarForceCloseFlag = false;
+                td.Start(param);
                 FrmProcess frmProcess = new FrmProcess();
                 frmProcess.caption = MessageConstant.MESSAGE_I_224;
                 frmProcess.ShowDialog();
@@ -1107,7 +1121,6 @@ namespace TorraLix
 
             gPartList.Clear();
             gDesignList.Clear();
-            treeNodesList.Clear();
 
             int iPhasesCount = 3; // [获取提资文件1],[确定可以提资文件2],[获取文件关系3]
             int iCurrent = 0;
@@ -1116,6 +1129,7 @@ namespace TorraLix
             drawsIntoFinishedProductTree.Dispatcher.Invoke((Action)(() =>
                     drawsIntoFinishedProductTree.ItemsSource = null
             ));
+            treeNodesList.Clear();
 
             try
             {
@@ -1674,8 +1688,8 @@ namespace TorraLix
 
                         param[3] = param2;
                         Thread td = new Thread(new ParameterizedThreadStart(submitFinished));
-                        td.Start(param);
                         CommonConstant.processBarForceCloseFlag = false;
+                        td.Start(param);
                         FrmProcess frmProcess = new FrmProcess();
                         frmProcess.caption = MessageConstant.MESSAGE_I_220;
                         frmProcess.ShowDialog();
