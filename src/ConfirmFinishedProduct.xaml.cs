@@ -444,9 +444,9 @@ namespace TorraLix
                 // 如果是Alt+F4，根据当前绑定窗体是否能关闭设置是否阻止
                 else if (Keyboard.Modifiers == ModifierKeys.Alt && e.SystemKey == Key.F4)
                 {
-                    // Alt+F4 is marked handled when bAllowClosed is true; Window_Closing is the
-                    // only place that cancels a close when it is false.
-                    if (bAllowClosed)
+                    // Alt+F4 is marked handled, and the window kept open, when bAllowClosed is
+                    // false.
+                    if (!bAllowClosed)
                     {
                         e.Handled = true;
                     }
@@ -525,10 +525,10 @@ namespace TorraLix
                 // The data load runs on its own thread while the modal progress form blocks here
                 // until the worker sets the force-close flag.
                 Thread thread = new Thread(new ParameterizedThreadStart(loadDrawDatasAndBathComboBox));
-                thread.Start(param);
-                // Cleared after the thread starts, so a worker that finishes very quickly could
-                // set the flag to true before this line resets it.
+                // Cleared before the thread starts, so a worker that finishes very quickly still
+                // leaves the flag set for the progress form.
                 CommonConstant.processBarForceCloseFlag = false;
+                thread.Start(param);
                 FrmProcess form = new FrmProcess();
                 form.caption = MessageConstant.MESSAGE_I_224;
                 form.ShowDialog();
