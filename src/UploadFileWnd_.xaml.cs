@@ -9,7 +9,7 @@ namespace TorraLix
     public partial class UploadFileWnd : Window
     {
         /// <summary>
-        /// Starts false. No handler shown sets it to true.
+        /// Starts false. BackButton_Click sets it to true.
         /// </summary>
         public bool IsBack = false;
 
@@ -90,8 +90,8 @@ namespace TorraLix
             try
             {
                 // Closes without setting DialogResult, so ShowDialog returns false, the same as
-                // cancel. IsBack stays false.
-                this.IsBack = false;
+                // cancel; IsBack tells the caller it was back.
+                this.IsBack = true;
                 this.Close();
             }
             catch (System.Net.WebException webE)
