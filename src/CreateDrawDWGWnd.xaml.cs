@@ -163,8 +163,8 @@ namespace TorraLix
                     // Asks the server which of the names are already in use in this project and
                     // package.
                     AllowCreateFileNameResultRequestData data = model.GetAllowCreateFileNames(this.projectid, this.packageid, checkFileNameList);
-                    // If the reply is missing or its code is not OK, no isUsed flag changes, and
-                    // any flags set by an earlier check still apply.
+                    // If the reply is missing or its code is not OK, the names are not checked and
+                    // the dialog stays open, as when the server cannot be reached.
                     if (data != null && data.data != null && CommonConstant.REQ_STATUS_CODE_OK.Equals(data.code))
                     {
                         List<AllowCreateFileNameResultData> sFileList = data.data.LIST;
@@ -181,6 +181,10 @@ namespace TorraLix
                                 }
                             }
                         }
+                    }
+                    else
+                    {
+                        throw new Exception(MessageConstant.MESSAGE_I_213);
                     }
                     // Collects every used name, one per line; for example, a and b give
                     // "\r\na,\r\nb".

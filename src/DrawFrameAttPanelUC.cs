@@ -103,7 +103,7 @@ namespace TorraLix
                         else
                         {
                             // 从dataAtt.attributeValue里找到对应的签名人的列表
-                            List<SignatureUser> signatureList = JsonConvert.DeserializeObject<List<SignatureUser>>(CommonUtil.objToStr(dataAtt.attributeValue));
+                            List<SignatureUser> signatureList = JsonConvert.DeserializeObject<List<SignatureUser>>(CommonUtil.objToStr(dataAtt.attributeValue)) ?? new List<SignatureUser>();
                             // 赋值给combobox
                             ComboBox cb = new ComboBox();
                             cb.Width = 210; cb.Margin = new Thickness(3, 10, 0, 0);

@@ -189,9 +189,10 @@ namespace TorraLix
         {
             try
             {
-                // The grid is unbound first, so a sub-item with no id leaves it empty instead of
-                // showing the previous rows.
+                // The grid is unbound and the rows cleared first, so a sub-item with no id leaves
+                // it empty instead of keeping the previous rows.
                 drawCodeGrid.ItemsSource = null;
+                dataList.Clear();
                 string subitemId = CommonUtil.objToStr(this.cbSubItem.SelectedValue);
                 if (subitemId == "" || subitemId.Length == 0)
                 {

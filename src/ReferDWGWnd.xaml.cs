@@ -410,6 +410,7 @@ namespace TorraLix
         {
             try
             {
+                this.xrefDataList = lstXref;
                 // Clearing first makes the grid rebind even when xrefDataList is the same instance
                 // as before. A null or empty list leaves the grid empty.
                 this.finishedReferFileDataGrid.ItemsSource = null;

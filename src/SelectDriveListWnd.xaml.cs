@@ -53,6 +53,10 @@ namespace TorraLix
                 String specInfo = "";
                 foreach (DriveInfo fq1 in fenqu)
                 {//读取每个盘的信息并显示
+                    if (!fq1.IsReady)
+                    {
+                        continue;
+                    }
                     // Integer division truncates: 1.9 GB free shows as 1, and anything under 1 GB
                     // gives 0, which gets the separate "less than 1GB" text.
                     freeSize = fq1.TotalFreeSpace / GB;//计算剩余空间大小，以GB为单位

@@ -295,7 +295,7 @@ namespace TorraLix
             if (e.Key == Key.Return)
             {
                 // Enter reloads with the same condition as the Search button.
-                loadProjectList();
+                search_Click(sender, e);
             }
         }
 

@@ -31,7 +31,7 @@ namespace TorraLix
             try
             {
                 InitializeComponent();
-
+                IsPartsType = isPartsType;
             }
             catch (WebException ex)
             {
@@ -109,7 +109,7 @@ namespace TorraLix
                     return;
                 }
                 //判断输入的文件名是否为*.dwg
-                if (System.IO.Path.GetExtension(this.TargetFileName) != ".dwg")
+                if (!".dwg".Equals(System.IO.Path.GetExtension(this.TargetFileName), StringComparison.OrdinalIgnoreCase))
                 {
                     this.txtErrInfo.Text = CDCS_Static.MessageConstant.MESSAGE_I_035; ;
                     return;

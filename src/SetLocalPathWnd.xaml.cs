@@ -181,14 +181,14 @@ namespace TorraLix
                     System.Windows.MessageBox.Show(MessageConstant.MESSAGE_I_007);
                     return;
                 }
-                // Must be set before DialogResult = true, because that triggers Closing, which
-                // would otherwise cancel the close.
-                this.bConfirm = true;
                 IniManageModel framework = new IniManageModel();
                 // The path is written through IniManageModel and is also kept in
                 // ApplicationVariable.workSpace for the running session.
                 framework.SetWorkSpace(_localPath);
                 ApplicationVariable.workSpace = _localPath;
+                // Must be set before DialogResult = true, because that triggers Closing, which
+                // would otherwise cancel the close.
+                this.bConfirm = true;
                 this.DialogResult = true;
             }
             catch (WebException webException)

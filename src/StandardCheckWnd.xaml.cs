@@ -170,9 +170,9 @@ namespace TorraLix
                 object[] pValue ={ ResultInfoList, ProjectId, projectPacketId };
 
                 Thread th = new Thread(StandardCheckConfirm);
+                CommonConstant.processBarForceCloseFlag = false;
                 th.Start(pValue);
                 // 启动进行条
-                CommonConstant.processBarForceCloseFlag = false;
                 FrmProcess frmProcess = new FrmProcess();
                 frmProcess.caption = MessageConstant.MESSAGE_I_234;
                 // ShowDialog blocks here until FrmProcess closes itself, which happens once

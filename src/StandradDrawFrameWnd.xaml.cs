@@ -75,9 +75,9 @@ namespace TorraLix
         private bool checkDrawFrameNameExist(string name)
         {
             // Names are compared after trimming, so " A " and "A" count as the same name. An empty
-            // cache gives false.
+            // cache gives false; a list that failed to load is fetched again.
             bool result = false;
-            foreach (DrawFrame frame in allDrawFrameList)
+            foreach (DrawFrame frame in allDrawFrameList ?? GetDrawFrameList())
             {
                 if (name.Trim().Equals(frame.drawframeFileName.Trim()))
                 {
@@ -126,39 +126,46 @@ namespace TorraLix
             string fileName = CommonUtil.objToStr(param[1]);//图框文件名称（含扩展名）
             string drawFrameFileName = CommonUtil.objToStr(param[2]);//图框名称
             List<DrawframeAttribute> attrList = (List<DrawframeAttribute>)param[3];
-            DrawFrameModel model = new DrawFrameModel();
-            //获取图框文件的主键id
-            CommonConstant.processBarCurrentValue = CommonUtil.GetCurrentProcessValue(1, 5, CommonConstant.PROCESS_BAR_MAX_VALUE);
-            string primaryKeyId = model.getPrimaryKeyId();
-            // An empty id means the server gave no key. Nothing is uploaded in that case, and the
-            // user gets the same failure message as for a failed upload.
-            if (!primaryKeyId.Equals(""))
+            try
             {
-                CommonConstant.processBarCurrentValue = CommonUtil.GetCurrentProcessValue(2, 5, CommonConstant.PROCESS_BAR_MAX_VALUE);
-                //计算图框文件的md5
-                string md5Str = FileUtil.GetFileMD5(tempFileName);
-                //Mongodb上传地址
-                string uploadUri = CommonUtil.GetServerStandardDrawFrameUrl();
-                //生成的Mongodb文件名
-                string dwgFileName = primaryKeyId.Trim() + ".dwg";
-                //上传
-                UtilModel utilModel = new UtilModel();
-                bool uploadResult = utilModel.UploadDwgFile(uploadUri, dwgFileName, tempFileName);
-                //上传成功
-                if (uploadResult)
+                DrawFrameModel model = new DrawFrameModel();
+                //获取图框文件的主键id
+                CommonConstant.processBarCurrentValue = CommonUtil.GetCurrentProcessValue(1, 5, CommonConstant.PROCESS_BAR_MAX_VALUE);
+                string primaryKeyId = model.getPrimaryKeyId();
+                // An empty id means the server gave no key. Nothing is uploaded in that case, and the
+                // user gets the same failure message as for a failed upload.
+                if (!primaryKeyId.Equals(""))
                 {
-                    //上传成功后，更新图框及图框属性
-                    CommonConstant.processBarCurrentValue = CommonUtil.GetCurrentProcessValue(3, 5, CommonConstant.PROCESS_BAR_MAX_VALUE);
-                    // Steps 3 and 4 are set back to back, so the progress bar jumps past step 3.
-                    CommonConstant.processBarCurrentValue = CommonUtil.GetCurrentProcessValue(4, 5, CommonConstant.PROCESS_BAR_MAX_VALUE);
-                    DrawFrame frame = model.updateDrawFrameAndAttribute(primaryKeyId.Trim(), drawFrameFileName, CommonConstant.NAS_STANDARD_FOLD + "\\" + CommonConstant.NAS_STANDARD_DRAWFRAME_FOLD + "\\", md5Str, attrList,ApplicationVariable.tokenInfo.access_token);
-                    // The update counts as successful only if the server echoes back the same file
-                    // id that the upload used.
-                    if (frame != null && frame.drawframeFileId != null && frame.drawframeFileId.Equals(primaryKeyId.Trim()))
+                    CommonConstant.processBarCurrentValue = CommonUtil.GetCurrentProcessValue(2, 5, CommonConstant.PROCESS_BAR_MAX_VALUE);
+                    //计算图框文件的md5
+                    string md5Str = FileUtil.GetFileMD5(tempFileName);
+                    //Mongodb上传地址
+                    string uploadUri = CommonUtil.GetServerStandardDrawFrameUrl();
+                    //生成的Mongodb文件名
+                    string dwgFileName = primaryKeyId.Trim() + ".dwg";
+                    //上传
+                    UtilModel utilModel = new UtilModel();
+                    bool uploadResult = utilModel.UploadDwgFile(uploadUri, dwgFileName, tempFileName);
+                    //上传成功
+                    if (uploadResult)
                     {
-                        CommonConstant.processBarCurrentValue = CommonConstant.PROCESS_BAR_MAX_VALUE;
-                        // Remembered so the reopened window selects this frame by default.
-                        ApplicationVariable.lastUploadDrawFrameName = drawFrameFileName;
+                        //上传成功后，更新图框及图框属性
+                        CommonConstant.processBarCurrentValue = CommonUtil.GetCurrentProcessValue(3, 5, CommonConstant.PROCESS_BAR_MAX_VALUE);
+                        // Steps 3 and 4 are set back to back, so the progress bar jumps past step 3.
+                        CommonConstant.processBarCurrentValue = CommonUtil.GetCurrentProcessValue(4, 5, CommonConstant.PROCESS_BAR_MAX_VALUE);
+                        DrawFrame frame = model.updateDrawFrameAndAttribute(primaryKeyId.Trim(), drawFrameFileName, CommonConstant.NAS_STANDARD_FOLD + "\\" + CommonConstant.NAS_STANDARD_DRAWFRAME_FOLD + "\\", md5Str, attrList,ApplicationVariable.tokenInfo.access_token);
+                        // The update counts as successful only if the server echoes back the same file
+                        // id that the upload used.
+                        if (frame != null && frame.drawframeFileId != null && frame.drawframeFileId.Equals(primaryKeyId.Trim()))
+                        {
+                            CommonConstant.processBarCurrentValue = CommonConstant.PROCESS_BAR_MAX_VALUE;
+                            // Remembered so the reopened window selects this frame by default.
+                            ApplicationVariable.lastUploadDrawFrameName = drawFrameFileName;
+                        }
+                        else
+                        {
+                            System.Windows.MessageBox.Show(MessageConstant.MESSAGE_I_119);
+                        }
                     }
                     else
                     {
@@ -170,9 +177,18 @@ namespace TorraLix
                     System.Windows.MessageBox.Show(MessageConstant.MESSAGE_I_119);
                 }
             }
-            else
+            catch (WebException wex)
             {
-                System.Windows.MessageBox.Show(MessageConstant.MESSAGE_I_119);
+                ExceptionUtil.ExceptionExport(new BaseException(wex, ExceptionConstant.CANNOT_CONNECT_SERVER));
+            }
+            catch (Exception ex)
+            {
+                ExceptionUtil.ExceptionExport(ex);
+            }
+            finally
+            {
+                // 关闭进行条
+                CommonConstant.processBarForceCloseFlag = true;
             }
         }
 
@@ -251,11 +267,12 @@ namespace TorraLix
                                     param[2] = CommonUtil.objToStr(drawFrameFileName);
                                     param[3] = attrList;
                                     Thread thread = new Thread(new ParameterizedThreadStart(ThreadForUpdateDrawFrame));
-                                    thread.Start(param);
-                                    // The flag is cleared before the progress form opens. The
-                                    // finally block sets it back to true and resets the progress
-                                    // value whether the add succeeds or fails.
+                                    // The flag is cleared before the worker starts, which sets it
+                                    // back to true when it ends; the finally block below also sets
+                                    // it and resets the progress value whether the add succeeds or
+                                    // fails.
                                     CommonConstant.processBarForceCloseFlag = false;
+                                    thread.Start(param);
                                     FrmProcess processFrom = new FrmProcess();
                                     processFrom.caption = MessageConstant.MESSAGE_I_117;
                                     // This call is modal. It blocks until the progress form
@@ -285,8 +302,8 @@ namespace TorraLix
                                 param[2] = CommonUtil.objToStr(drawFrameFileName);
                                 param[3] = attrList;
                                 Thread thread = new Thread(new ParameterizedThreadStart(ThreadForUpdateDrawFrame));
-                                thread.Start(param);
                                 CommonConstant.processBarForceCloseFlag = false;
+                                thread.Start(param);
                                 FrmProcess processFrom = new FrmProcess();
                                 processFrom.caption = MessageConstant.MESSAGE_I_117;
                                 processFrom.ShowDialog();
