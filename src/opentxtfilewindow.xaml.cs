@@ -42,7 +42,7 @@ namespace TorraLix
         private String fileName = "";
 
         [DllImport("kernel32.dll")]
-        public static extern IntPtr _lopen(string lpPathName, int iReadWrite);
+        public static extern int _lopen(string lpPathName, int iReadWrite);
         [DllImport("kernel32.dll")]
         public static extern bool CloseHandle(IntPtr hObject);
         private void Init()
@@ -58,7 +58,7 @@ namespace TorraLix
                 // Opening with read/write access acts as a lock probe: _lopen returns HFILE_ERROR
                 // (-1) when another process holds the file, for instance while it is open
                 // elsewhere.
-                IntPtr vHandle = _lopen(this.fileName, OF_READWRITE | OF_SHARE_DENY_NONE);
+                IntPtr vHandle = new IntPtr(_lopen(this.fileName, OF_READWRITE | OF_SHARE_DENY_NONE));
                 if (vHandle == HFILE_ERROR)
                 {
                     MessageBox.Show("文件被占用！");
