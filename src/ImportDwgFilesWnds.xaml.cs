@@ -222,6 +222,10 @@ namespace TorraLix
             {
                 ExceptionUtil.ExceptionExport(ex);
             }
+            finally
+            {
+                Dispatcher.BeginInvoke(new Action(() => this.btnOK.IsEnabled = true));
+            }
         }
 
         /// <summary>
@@ -317,11 +321,23 @@ namespace TorraLix
         /// <returns></returns>
         private bool DoImport(ImportDwgModel dwg, ref string dwgFileId)
         {
-            Tuple<bool, string, string> res = this.ImportDwgToLocalProjectPathAndDb(dwg);
-            if (!res.Item1) return false;
-            // If upload fails here the server record from the previous step already exists; a
-            // retry will then be rejected by the File.Exists check because the local copy remains.
-            if (!this.UploadDwgToNas(dwg, res.Item2, res.Item3)) return false;
+            Tuple<bool, string, string> res = null;
+            try
+            {
+                res = this.ImportDwgToLocalProjectPathAndDb(dwg);
+                if (!res.Item1) return false;
+                if (!this.UploadDwgToNas(dwg, res.Item2, res.Item3)) return false;
+            }
+            finally
+            {
+                // A row that was not imported takes back its copy and its server record, so a
+                // retry is not rejected as an existing file.
+                if (dwg.IsOK != true)
+                {
+                    FileUtil.DeleteFile(this.workSpaceDwgPath + dwg.NewName);
+                    if (res != null && res.Item1) new CreateDWGModel().DeleteDwgFileInfoByDwgFileID(res.Item2);
+                }
+            }
             dwgFileId = res.Item2;
             // Clears any error text left from an earlier failed attempt on the same row.
             dwg.ErrInfo = null;
@@ -335,8 +351,8 @@ namespace TorraLix
         private Tuple<bool, string, string> ImportDwgToLocalProjectPathAndDb(ImportDwgModel dwg)
         {
             CreateDWGModel model = new CreateDWGModel();
-            // The copy happens before the database call, so a registration failure leaves the
-            // copied file in the workspace.
+            // The copy happens before the database call; DoImport removes it when registration
+            // fails.
             if (!model.CreateDwgFile(dwg.OldFullName, this.workSpaceDwgPath, dwg.NewName))
             {
                 dwg.ErrInfo = "dwg文件复制失败";
@@ -381,8 +397,8 @@ namespace TorraLix
             // is used as the file detail id for the upload.
             if (id == null || id.Equals("") || id.Equals("0"))
             {
-                // Raises an alert from the import thread, once per failing row.
-                Autodesk.AutoCAD.ApplicationServices.Application.ShowAlertDialog(MessageConstant.MESSAGE_E_012);
+                // Raises an alert on the UI thread, once per failing row.
+                Dispatcher.Invoke(new Action(() => Autodesk.AutoCAD.ApplicationServices.Application.ShowAlertDialog(MessageConstant.MESSAGE_E_012)));
                 dwg.ErrInfo = "dwg文件信息入库失败";
                 return new Tuple<bool, string, string>(false, null, null);
             }
@@ -450,9 +466,9 @@ namespace TorraLix
         {
             try
             {
-                // With no files loaded the column is not hidden, yet Checked also returned early
-                // without widening, so the width stays balanced.
-                if (this.dwgs == null || this.dwgs.Count == 0) return;
+                // Only a column that Checked showed (and widened the window for) is hidden again,
+                // so the width stays balanced.
+                if (this.dataGrid.Columns[indexOfRenameCol].Visibility != Visibility.Visible) return;
                 this.HideRenameCol();
             }
             catch (System.Net.WebException wex)
@@ -499,8 +515,9 @@ namespace TorraLix
             try
             {
                 this.GetSelectedSpecialCode();
-                // Runs on a separate thread so the UI stays responsive; OK stays enabled, so a
-                // second click can start a second concurrent run over the same list.
+                // Runs on a separate thread so the UI stays responsive; OK is disabled until the
+                // run ends, so a second click cannot start a second run over the same list.
+                this.btnOK.IsEnabled = false;
                 var importThread = new Thread(new ThreadStart(this.ImportThread));
                 importThread.Start();
             }
