@@ -185,54 +185,60 @@ namespace TorraLix
             // for server files whose id was selected, so ids with no matching file leave the bar
             // short of full.
             CADUtil.StartBarProgress("下载文件", fileIds.Count + 1, 0);
-            int barValue = 0;
-            foreach (CDCD_JasonSerielData.DesignAreaFile item in tmpFileList)
+            try
             {
-                // 只处理选择的图纸文件
-                if (fileIds.IndexOf(item.dwgFileId) < 0)
+                int barValue = 0;
+                foreach (CDCD_JasonSerielData.DesignAreaFile item in tmpFileList)
                 {
-                    continue;
-                }
+                    // 只处理选择的图纸文件
+                    if (fileIds.IndexOf(item.dwgFileId) < 0)
+                    {
+                        continue;
+                    }
 
-                CADUtil.SetBarProgressCurPos(++barValue);
-                // Every selected file is recorded for LoadedFileDrawCode, whether or not it is
-                // downloaded below.
-                tempDesignFile.Add(item);
+                    CADUtil.SetBarProgressCurPos(++barValue);
+                    // Every selected file is recorded for LoadedFileDrawCode, whether or not it is
+                    // downloaded below.
+                    tempDesignFile.Add(item);
 
-                string localSpecialtyCode = CDCS_Util.CommonUtil.objToStr(item.specialtyCode);
-                string dwgFileId = CDCS_Util.CommonUtil.objToStr(item.dwgFileId);
-                string dwgFileName = CDCS_Util.CommonUtil.objToStr(item.dwgFileName);
-                string localDwgFilePath = CDCS_Util.CommonUtil.GetLocalDwgFilePath(projectId, packageId, selectSubitemId, localSpecialtyCode);
-                string localFullPathToFileName = localDwgFilePath + dwgFileName;
+                    string localSpecialtyCode = CDCS_Util.CommonUtil.objToStr(item.specialtyCode);
+                    string dwgFileId = CDCS_Util.CommonUtil.objToStr(item.dwgFileId);
+                    string dwgFileName = CDCS_Util.CommonUtil.objToStr(item.dwgFileName);
+                    string localDwgFilePath = CDCS_Util.CommonUtil.GetLocalDwgFilePath(projectId, packageId, selectSubitemId, localSpecialtyCode);
+                    string localFullPathToFileName = localDwgFilePath + dwgFileName;
 
-                // The file is downloaded when it is missing locally or when the MD5 check reports
-                // an older version.
-                Boolean bDown = false;
-                // 判断本地文件是否存在
-                // 如果存在
-                if (CDCS_Util.FileUtil.IsFileExist(localFullPathToFileName))
-                {
-                    // 判断该文件是否需要更新
-                    int nStatus = CheckLocalFileStatusByMd5(item.md5History, localFullPathToFileName);
-                    // Only status 1 (the local MD5 matches an older server version) forces a
-                    // download here. Status 0 (already latest) and -1 (no history, or the local
-                    // MD5 is not in it) leave the existing local file as it is.
-                    if (nStatus > 0)
+                    // The file is downloaded when it is missing locally or when the MD5 check reports
+                    // an older version.
+                    Boolean bDown = false;
+                    // 判断本地文件是否存在
+                    // 如果存在
+                    if (CDCS_Util.FileUtil.IsFileExist(localFullPathToFileName))
+                    {
+                        // 判断该文件是否需要更新
+                        int nStatus = CheckLocalFileStatusByMd5(item.md5History, localFullPathToFileName);
+                        // Only status 1 (the local MD5 matches an older server version) forces a
+                        // download here. Status 0 (already latest) and -1 (no history, or the local
+                        // MD5 is not in it) leave the existing local file as it is.
+                        if (nStatus > 0)
+                        {
+                            bDown = true;
+                        }
+                    }
+                    else
                     {
                         bDown = true;
                     }
-                }
-                else
-                {
-                    bDown = true;
-                }
 
-                if (bDown)
-                {
-                    DownLoadDwg(projectId, packageId, selectSubitemId, item);
+                    if (bDown)
+                    {
+                        DownLoadDwg(projectId, packageId, selectSubitemId, item);
+                    }
                 }
             }
-            CADUtil.StopShowBarProgress();
+            finally
+            {
+                CADUtil.StopShowBarProgress();
+            }
         }
 
         /// <summary>
@@ -342,10 +348,16 @@ namespace TorraLix
                     }
                 }
             }
-            catch
+            catch (System.Net.WebException webex)
             {
-                // Any failure leaves the list null. The combo box is then empty and the create
-                // button reports MESSAGE_E_258.
+                ExceptionUtil.ExceptionExport(new BaseException(webex, 0));
+                retList = null;
+            }
+            catch (System.Exception ex)
+            {
+                // Any failure is reported and leaves the list null. The combo box is then empty
+                // and the create button reports MESSAGE_E_258.
+                ExceptionUtil.ExceptionExport(ex);
                 retList = null;
             }
 
