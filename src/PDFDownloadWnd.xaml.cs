@@ -162,8 +162,9 @@ namespace TorraLix
                 // A trailing separator is added; GetSaveFilePath handles paths with or without
                 // one.
                 this.mSavePath = path + "\\";
-                // Downloads run on a separate thread so the window stays responsive; a second
-                // click can start another thread over the same rows.
+                // Downloads run on a separate thread so the window stays responsive; the button
+                // is disabled until the thread ends, so a second click cannot start another.
+                this.btnOK.IsEnabled = false;
                 System.Threading.Thread trd = new Thread(new ThreadStart(this.DownloadThread));
                 trd.Start();
             }
@@ -237,6 +238,10 @@ namespace TorraLix
             catch (Exception ex)
             {
                 CDCS_Util.ExceptionUtil.ExceptionExport(ex);
+            }
+            finally
+            {
+                this.Dispatcher.BeginInvoke(new Action(() => this.btnOK.IsEnabled = true));
             }
         }
 
