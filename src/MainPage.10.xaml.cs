@@ -513,10 +513,9 @@ namespace TorraLix
                 Thread thread = new Thread(new ParameterizedThreadStart(DownloadDataForStandardCheck));
                 // STA is needed because the worker thread opens a WPF result window itself.
                 thread.TrySetApartmentState(ApartmentState.STA);
-                thread.Start(parameters);
-
-                //弹出进度条之前先将进度条消失标志设为false
+                //启动线程之前先将进度条消失标志设为false
                 CommonConstant.processBarForceCloseFlag = false;
+                thread.Start(parameters);
 
                 FrmProcess f = new FrmProcess();
                 f.caption = MessageConstant.MESSAGE_I_224;

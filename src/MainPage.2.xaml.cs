@@ -357,8 +357,8 @@ namespace TorraLix
                 {
                     foreach (PDFDrawFileData item in pDFDrawFileList)
                     {
-                        // Each file has its own try. A failed folder creation or download skips
-                        // only that file, and the progress bar and list refresh still run.
+                        // Each file has its own try. A failed folder creation or download is reported
+                        // and skips only that file; the progress bar and list refresh still run.
                         try
                         {
                             _current++;
@@ -398,8 +398,9 @@ namespace TorraLix
                                 createDWGModel.DownloadTemplate(item.pdfFileUrl, strPath);
                             }
                         }
-                        catch
+                        catch (Exception exc)
                         {
+                            ExceptionUtil.ExceptionExport(exc);
                         }
                     }
                 }
@@ -654,7 +655,7 @@ namespace TorraLix
                         _current++;
                         CADUtil.SetBarProgressCurPos(_current);
 
-                        // Errors for a single drawing are swallowed, so the remaining drawings are
+                        // An error for a single drawing is reported, and the remaining drawings are
                         // still created.
                         try
                         {
@@ -718,16 +719,18 @@ namespace TorraLix
                                                     }
                                                 }
                                             }
-                                            catch
+                                            catch (Exception exc)
                                             {
+                                                ExceptionUtil.ExceptionExport(exc);
                                             }
                                         }
                                     }
                                 }
                             }
                         }
-                        catch
+                        catch (Exception exc)
                         {
+                            ExceptionUtil.ExceptionExport(exc);
                         }
                     }
 

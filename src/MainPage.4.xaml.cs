@@ -52,13 +52,17 @@ namespace TorraLix
                 string userName = ApplicationVariable.userInfo.OBJ.userLoginName;
 
                 ProjectInfoInMainpage mainPageInfo = GetProjectInfoFromMainPage();
+                List<UserSpecialty> userSpList = ApplicationVariable.userInfo.OBJ.userSpecialtyList;
+                if (userSpList == null || userSpList.Count == 0)
+                {
+                    MessageBox.Show(MessageConstant.MESSAGE_I_022);
+                    return;
+                }
                 
                 CreateBaseLineWnd wnd = new CreateBaseLineWnd();
                 wnd.projectId = mainPageInfo.Projectid;
                 wnd.projectPacketId = mainPageInfo.ProjectPacket.projectPacketId;
-                // The null-conditional guards only a null list. An empty list still throws here
-                // and goes to the generic handler.
-                wnd.specialtyCode = ApplicationVariable.userInfo.OBJ.userSpecialtyList?[0].specialtyCode;
+                wnd.specialtyCode = userSpList[0].specialtyCode;
                 wnd.createUserId = userId;
                 wnd.createUserName = userName;
                 if (wnd.ShowDialog() == true)
@@ -477,9 +481,8 @@ namespace TorraLix
                 }
                 else
                 {
-                    // With no selection the message is shown but the method goes on. It opens the
-                    // subitem folder with an empty specialty and no file.
                     MessageBox.Show("请先选择文件！");
+                    return;
                 }
 
 

@@ -599,12 +599,12 @@ namespace TorraLix
                     para[2] = ProjectSubitemId;
                     // The download runs on a worker thread while the modal progress dialog blocks
                     // this handler. The list is refreshed only after the dialog closes. The
-                    // force-close flag is reset before the dialog is shown so that a previous
-                    // run's value cannot close it at once.
+                    // force-close flag is reset before the worker starts so that a previous
+                    // run's value cannot close the dialog at once, nor the reset wipe the worker's.
                     Thread thd = new Thread(ThreadForYYDownload);
+                    CommonConstant.processBarForceCloseFlag = false;
                     thd.Start(para);
 
-                    CommonConstant.processBarForceCloseFlag = false;
                     FrmProcess fp = new FrmProcess();
                     fp.caption = MessageConstant.MESSAGE_I_020;
                     fp.ShowDialog();
@@ -766,9 +766,13 @@ namespace TorraLix
                 string packetId = projectInfo.ProjectPacket.projectPacketId;
                 ProjectSubitem subitem = projectInfo.CurSubitem;
                 List<ProjectSubitem> sublist = projectInfo.SubItemList;
-                // The first entry of the user's specialty list is used as the plotting specialty,
-                // so the list is expected to have at least one element here.
-                string specialtyId = ApplicationVariable.userInfo.OBJ.userSpecialtyList[0].specialtyCode;
+                // The first entry of the user's specialty list is used as the plotting specialty.
+                List<UserSpecialty> userSpList = ApplicationVariable.userInfo.OBJ.userSpecialtyList;
+                if (userSpList == null || userSpList.Count == 0) {
+                    MessageBox.Show(MessageConstant.MESSAGE_I_022);
+                    return;
+                }
+                string specialtyId = userSpList[0].specialtyCode;
 
                 BatchPlotPdfWnd batch = new BatchPlotPdfWnd(projectNameLabel.Content.ToString(),projectId,packetId,sublist,subitem,specialtyId);
                 // The window is shown modeless so the user can keep working in the drawing while

@@ -354,11 +354,12 @@ namespace TorraLix
         /// <param name="packageid">子项集ID</param>
         /// <param name="subitemid">子项ID</param>
         /// <param name="beginPos">进度条开始位置</param>
-        private void UpLoadDesignDrawFiles(List<DesignAreaFile> uploadList, string projectId, string packageid, string subitemid, int beginPos)
+        /// <returns>全部上传成功时为true</returns>
+        private bool UpLoadDesignDrawFiles(List<DesignAreaFile> uploadList, string projectId, string packageid, string subitemid, int beginPos)
         {
             if (uploadList == null || uploadList.Count == 0)
             {
-                return;
+                return true;
             }
 
             // preFlag is never set to true in this method, so every file here is uploaded as a new
@@ -419,6 +420,12 @@ namespace TorraLix
                         failedUploadFileName += "," + item.dwgFileName;
                 }
             }
+            if (failedUploadFileName.Length > 0)
+            {
+                MessageBox.Show(failedUploadFileName + " " + MessageConstant.MESSAGE_I_005);
+                return false;
+            }
+            return true;
         }
 
         /// <summary>
@@ -784,9 +791,9 @@ namespace TorraLix
                 DesignAreaFile serverNewestFile = allFiles.FirstOrDefault(a => a.dwgFileId == fileToUpdate.dwgFileId);
                 if (serverNewestFile == null) continue;
 
-                // This only reassigns the local variable: the item in files is not replaced, and
-                // the color is set on the server object from allFiles.
-                fileToUpdate = serverNewestFile;
+                // The listed item takes the server's versions and is shown in black.
+                fileToUpdate.currentVersion = serverNewestFile.currentVersion;
+                fileToUpdate.temVersion = serverNewestFile.temVersion;
                 fileToUpdate.FgColor = Colors.Black;
             }
         }

@@ -595,10 +595,11 @@ namespace TorraLix
                 string packetId = CommonUtil.objToStr(param[2]);
                 string subitemId = CommonUtil.objToStr(param[3]);
                 string specialtyCode = CommonUtil.objToStr(param[4]);
+                string projectId = CommonUtil.objToStr(param[5]);
                 int processBarValue = 0;
 
                 // Get reference information.
-                List<RefMainDrawData> refInfoList = GetRefInfoList(selectedFileItems, ProjectId, packetId);
+                List<RefMainDrawData> refInfoList = GetRefInfoList(selectedFileItems, projectId, packetId);
                 // Get the file id name.
                 List<string> refFileNameList = GetRefFileNameList(refInfoList);
 
@@ -608,7 +609,7 @@ namespace TorraLix
 
                 // res set to true means the lookup failed; the upload stops before any file is
                 // sent and the bar jumps to full so it can close.
-                GetFileIdByName(ProjectId, packetId, refFileNameList, idNameList, ref res);
+                GetFileIdByName(projectId, packetId, refFileNameList, idNameList, ref res);
                 if (res)
                 {
                     CommonConstant.processBarCurrentValue = CommonConstant.PROCESS_BAR_MAX_VALUE;
@@ -645,7 +646,7 @@ namespace TorraLix
                     specialtyCode_yy = CommonUtil.GetServerDwgFileName(dwgFileId, serverVersion, tempVersion);
 
                     // Get DWG file path.
-                    string serverTempPath = CommonUtil.GetServerDwgFileUrl(ProjectId, packetId, subitemId, server_specialtyCode);
+                    string serverTempPath = CommonUtil.GetServerDwgFileUrl(projectId, packetId, subitemId, server_specialtyCode);
 
                     // Upload DWG file into the FTP server.
                     DesignAreaModel designAreaModel = new DesignAreaModel();
@@ -913,9 +914,15 @@ namespace TorraLix
                     // Get whole file path including file name.
                     string fileFullPath = FileUtil.ToRealDirectory(localPath) + dwgFileName;
 
-                    // A local file that is missing or unreadable throws here, and the catch then
-                    // returns only the files found so far.
-                    string md5 = FileUtil.GetFileMD5(fileFullPath);
+                    // A local file that cannot be read keeps md5 null and so counts as modified.
+                    string md5 = null;
+                    try
+                    {
+                        md5 = FileUtil.GetFileMD5(fileFullPath);
+                    }
+                    catch (Exception)
+                    {
+                    }
 
                     // Get acurrate related information.
                     RefMainDrawData relatedData = GetRefInfoFromList(relatedInfoList, day.dwgFileId);

@@ -830,7 +830,7 @@ namespace TorraLix
 
                         // Only files already open in AutoCAD are activated. Each edited one is
                         // closed, and saved only if the user answers yes. Any exception is
-                        // swallowed so that the other files still get processed.
+                        // reported and the other files still get processed.
                         if (this.isFileIdInOpenList(selectedRow.dwgFileId, 1))
                         {
                             bool isEdited = false;
@@ -857,8 +857,9 @@ namespace TorraLix
                                     CADUtil.CloseFileWithSaveFlag(localFilePath, saveFlag);
                                 }
                             }
-                            catch
+                            catch (Exception ex)
                             {
+                                ExceptionUtil.ExceptionExport(ex);
                             }
                         }
 
@@ -964,8 +965,11 @@ namespace TorraLix
 
                 // FF3 - 上传需要上传的文件
                 iCloseAcadCount = iCloseAcadCount + needDownLoadFileList.Count;
-                this.UpLoadDesignDrawFiles(needUploadFileList, projectId, packetId,
-                    subitemId, iCloseAcadCount);
+                if (!this.UpLoadDesignDrawFiles(needUploadFileList, projectId, packetId,
+                    subitemId, iCloseAcadCount))
+                {
+                    return;
+                }
                     
                 if (needUploadFileList.Count > 0)
                 {

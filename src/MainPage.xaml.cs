@@ -142,11 +142,8 @@ namespace TorraLix
                         if (bOk2)
                         {
                             //多段参照关系做成
-                            List<RefMainDrawData> refInfoList = GetRefInfoList(uploadFileList, ProjectId, packageid);
-                            // The class property ProjectId is used here, not the projectId
-                            // argument; the two can differ when this is called through
-                            // ApplicationVariable.UploadDwgFile.
-                            RefRelationManage.UpdateFileIDByFileName(refInfoList, ProjectId, packageid);
+                            List<RefMainDrawData> refInfoList = GetRefInfoList(uploadFileList, projectId, packageid);
+                            RefRelationManage.UpdateFileIDByFileName(refInfoList, projectId, packageid);
 
                             //文件上传：状态设置对话框表示
                             UploadFileWnd wnd1 = new UploadFileWnd();
@@ -165,27 +162,27 @@ namespace TorraLix
                             if (wnd1.DialogResult == true)
                             {
                                 // Slot order is the contract with ThreadForUpload: files,
-                                // temporary-upload flag, package id, sub-item id, description.
-                                object[] paramsObjInfo = new object[5];
+                                // temporary-upload flag, package id, sub-item id, description,
+                                // project id.
+                                object[] paramsObjInfo = new object[6];
 
                                 paramsObjInfo[0] = uploadFileList;
                                 // The radio button is read with .Value, which assumes IsChecked is
                                 // never null once the dialog returns true.
                                 paramsObjInfo[1] = wnd1.uploadTempRadioButton.IsChecked.Value;
-                                // Package and sub-item come from the current combo boxes, not from
-                                // the packageid and subitemid arguments.
-                                paramsObjInfo[2] = CommonUtil.objToStr(packetComboBox.SelectedValue);
-                                paramsObjInfo[3] = CommonUtil.objToStr(subitemComboBox.SelectedValue);
+                                paramsObjInfo[2] = packageid;
+                                paramsObjInfo[3] = subitemid;
                                 paramsObjInfo[4] = CommonUtil.objToStr(wnd1.uploadDescribeTextBox.Text);
+                                paramsObjInfo[5] = projectId;
 
                                 // The upload runs on a worker thread while the modal progress
                                 // window below blocks this thread until it closes.
                                 Thread Handler = new Thread(ThreadForUpload);
+                                // The flag is cleared before the worker starts, so a close request
+                                // left over from an earlier run does not close the window at once.
+                                CommonConstant.processBarForceCloseFlag = false;
                                 Handler.Start(paramsObjInfo);
 
-                                // The flag is cleared before the progress window opens, so a close
-                                // request left over from an earlier run does not close it at once.
-                                CommonConstant.processBarForceCloseFlag = false;
                                 FrmProcess processWnd = new FrmProcess();
                                 processWnd.caption = MessageConstant.MESSAGE_I_101;
                                 processWnd.ShowDialog();
