@@ -7,7 +7,7 @@ using Autodesk.AutoCAD.Colors;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.ApplicationServices;
-using Environ = Autodesk.AutoCAD.ApplicationServices.Application;
+using Application = Autodesk.AutoCAD.ApplicationServices.Application;
 using System.Windows.Controls;
 using CDCD_JasonSerielData;
 using CDCS_Util;
@@ -706,7 +706,7 @@ namespace TorraLix
         private void SentBatchOperateFileCommon()
         {
             //发送命令
-            DocumentCollection dm = Environ.DocumentManager;
+            DocumentCollection dm = Application.DocumentManager;
             Document doc = dm.MdiActiveDocument;
             // The trailing carriage return acts as Enter to run the command. The command is queued
             // and starts only after this handler returns, so the batch info must be created before
