@@ -259,8 +259,8 @@ namespace TorraLix
                 bool leaderFlag = false;
 
                 string projectId = CommonUtil.objToStr(this.ProjectId);
-                string packageId = this.GetDrawFile_SubitemID();
-                string subitemId = this.GetDrawFile_PacketID();
+                string subitemId = this.GetDrawFile_SubitemID();
+                string packageId = this.GetDrawFile_PacketID();
 
                 string myUserId = CommonUtil.objToStr(ApplicationVariable.userInfo.OBJ.userId);
 
@@ -271,7 +271,7 @@ namespace TorraLix
 
                 List<string> listHeader = new List<string>();
 
-                List<FinishedDwgFileData> listFinishedDwgFileData = this.GetFinishedProductFileListForCreatePDF(packageId);
+                List<FinishedDwgFileData> listFinishedDwgFileData = this.GetFinishedProductFileListForCreatePDF(subitemId);
 
                 string[] mySpecialtyCodeList = this.GetAllFileSpecialty();
 
@@ -284,18 +284,18 @@ namespace TorraLix
                     if (leaderFlag && mySpecialtyCodeList.Contains(finishedDwgData.specialtyCode))  //主/副专业负责人
                     {
                         FinishedFileCreatePDFDataInfo finishedFileInfo = new FinishedFileCreatePDFDataInfo(finishedDwgData);
-                        this.SetFinishedFileCreatePDFDataInfo(finishedFileInfo, finishedDwgData, projectId, subitemId, packageId);
+                        this.SetFinishedFileCreatePDFDataInfo(finishedFileInfo, finishedDwgData, projectId, packageId, subitemId);
                         listFinishedFile.Add(finishedFileInfo);
                     }
                     else if (myUserId.Equals(finishedDwgData.designerUserId))   //设计人
                     {
                         FinishedFileCreatePDFDataInfo finishedFileInfo = new FinishedFileCreatePDFDataInfo(finishedDwgData);
-                        this.SetFinishedFileCreatePDFDataInfo(finishedFileInfo, finishedDwgData, projectId, subitemId, packageId);
+                        this.SetFinishedFileCreatePDFDataInfo(finishedFileInfo, finishedDwgData, projectId, packageId, subitemId);
                         listFinishedFile.Add(finishedFileInfo);
                     }
                 }
 
-                this.ShowDwgFileForCreatePDF(listFinishedFile, projectId, subitemId, packageId);
+                this.ShowDwgFileForCreatePDF(listFinishedFile, projectId, packageId, subitemId);
             }
             catch (System.Net.WebException webExc)
             {
