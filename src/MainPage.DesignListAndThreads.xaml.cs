@@ -594,7 +594,7 @@ namespace TorraLix
                 string errorFileString = "";
                 string packetId = CommonUtil.objToStr(param[2]);
                 string subitemId = CommonUtil.objToStr(param[3]);
-                string specialtyCode = CommonUtil.objToStr(param[4]);
+                string uploadComment = CommonUtil.objToStr(param[4]);
                 string projectId = CommonUtil.objToStr(param[5]);
                 int processBarValue = 0;
 
@@ -627,7 +627,7 @@ namespace TorraLix
                     int serverVersion = df.currentVersion;
                     int tempVersion = df.temVersion;
                     bool isAssemblyFile = false;
-                    string specialtyCode_yy = "";
+                    string serverFileName = "";
 
                     // Append Version flag
                     if (IsAppendVersion)
@@ -643,7 +643,7 @@ namespace TorraLix
                     }
 
                     // Get server file name.
-                    specialtyCode_yy = CommonUtil.GetServerDwgFileName(dwgFileId, serverVersion, tempVersion);
+                    serverFileName = CommonUtil.GetServerDwgFileName(dwgFileId, serverVersion, tempVersion);
 
                     // Get DWG file path.
                     string serverTempPath = CommonUtil.GetServerDwgFileUrl(projectId, packetId, subitemId, server_specialtyCode);
@@ -661,10 +661,10 @@ namespace TorraLix
                         serverVersion,
                         FileUtil.GetFileLastWriteTime(df.localPath),
                         serverTempPath,
-                        specialtyCode_yy,
+                        serverFileName,
                         true,
                         isAssemblyFile,
-                        specialtyCode,
+                        uploadComment,
                         ApplicationVariable.tokenInfo.access_token,
                         refInfo, 0, false, null);
 
