@@ -653,12 +653,11 @@ namespace TorraLix
         private List<DesignAreaFile> GetDesignCanCreatePdfList(List<DesignAreaFile> fileList)
         {
             List<DesignAreaFile> result = new List<DesignAreaFile>();
-            string tokenId = ApplicationVariable.userInfo.OBJ.userId;
+            string userId = ApplicationVariable.userInfo.OBJ.userId;
             foreach (var item in fileList)
             {
-                // Only drawings designed by the current user are offered for PDF creation; the
-                // variable holds the user id, not a token.
-                if (tokenId.Equals(item.designerUserId))
+                // Only drawings designed by the current user are offered for PDF creation.
+                if (userId.Equals(item.designerUserId))
                 {
                     result.Add(item);
                 }
