@@ -74,11 +74,11 @@ namespace TorraLix
 
                     menu.Items.Add(new Separator());
                     MenuItem miFileDelete = this.CreateMenuItem("deleteFile", "删除", new RoutedEventHandler(this.deleteFile_Click), menu);
-                    MenuItem MiFileh = this.CreateMenuItem("renameFile", "重命名", new RoutedEventHandler(this.renameFile_Click), menu);
+                    MenuItem miFileRename = this.CreateMenuItem("renameFile", "重命名", new RoutedEventHandler(this.renameFile_Click), menu);
                     MenuItem MiHisVersion = this.CreateMenuItem("fileHistory", "历史版本", new RoutedEventHandler(this.fileHistory_Click), menu);
                     
                     miFileDelete.IsEnabled = false;
-                    MiFileh.IsEnabled = false;
+                    miFileRename.IsEnabled = false;
                     // 定位文件菜单
                     if( this.isMultiSpecialtyRowsSelected())
                     {
@@ -100,7 +100,7 @@ namespace TorraLix
                             miReference.IsEnabled = false;
 
                             miFileDelete.IsEnabled = false;
-                            MiFileh.IsEnabled = false;
+                            miFileRename.IsEnabled = false;
 
                             miProvideInfo.IsEnabled = false;
 
@@ -127,7 +127,7 @@ namespace TorraLix
                                     if (CommonUtil.objToStr(dataGridItem.designerUserId).Equals(CommonUtil.objToStr(ApplicationVariable.userInfo.OBJ.userId)))
                                     {
                                         miFileDelete.IsEnabled = true;
-                                        MiFileh.IsEnabled = true;
+                                        miFileRename.IsEnabled = true;
                                     }
                                 }
                                 else {
@@ -136,11 +136,11 @@ namespace TorraLix
                                     if (this.specialtyInUserSpecialty(dataGridItem.specialtyCode))
                                     {
                                         miFileDelete.IsEnabled = true;
-                                        MiFileh.IsEnabled = true;
+                                        miFileRename.IsEnabled = true;
                                     }
                                     else {
                                         miFileDelete.IsEnabled =  false ;
-                                        MiFileh.IsEnabled = false;
+                                        miFileRename.IsEnabled = false;
                                     }
                                 }
                             }
@@ -155,7 +155,7 @@ namespace TorraLix
                             miReference.IsEnabled = false;
                             miProvideInfo.IsEnabled = false;
                             miFileDelete.IsEnabled = false;
-                            MiFileh.IsEnabled = false;
+                            miFileRename.IsEnabled = false;
                         }
                     }
                     else
@@ -167,7 +167,7 @@ namespace TorraLix
                         miReference.IsEnabled = false;
                         miProvideInfo.IsEnabled = false;
                         miFileDelete.IsEnabled = false;
-                        MiFileh.IsEnabled = false;
+                        miFileRename.IsEnabled = false;
                     }
                 }
             }
