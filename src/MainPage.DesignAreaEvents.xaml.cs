@@ -66,7 +66,7 @@ namespace TorraLix
                 }
                 
                 bool isTzProfessionalLeader = false;
-                bool isTzProfessionalLeaderFlag = false;
+                bool bError = false;
                 // For a non-reference file (referenceFlag 0), only its own designer may rename it.
                 // For a reference file, only a professional leader may rename it; the first flag
                 // returned by the lookup blocks the rename before the leader check is made.
@@ -76,8 +76,8 @@ namespace TorraLix
                         return;
                     }
                 } else {
-                    GetCurUserIdIsProfessionalLeader(projectPacketId, projectId, userInfo.OBJ.userId, projectSubitemId, ref isTzProfessionalLeaderFlag,ref isTzProfessionalLeader);
-                    if(isTzProfessionalLeaderFlag) {
+                    GetCurUserIdIsProfessionalLeader(projectPacketId, projectId, userInfo.OBJ.userId, projectSubitemId, ref bError,ref isTzProfessionalLeader);
+                    if(bError) {
                         MessageBox.Show(MessageConstant.MESSAGE_E_281);
                         return;
                     }

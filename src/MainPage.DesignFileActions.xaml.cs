@@ -885,8 +885,8 @@ namespace TorraLix
                     return;
                 }
 
-                bool isSpecialtyFileCoreUser = false;
-                bool isSpecialtyFileReviewer = false;
+                bool bError = false;
+                bool bProfessionalLeader = false;
 
                 //本人设计文件可删除
                 if (selectFile.referenceFlag == 0)
@@ -902,14 +902,14 @@ namespace TorraLix
                 {
                     //检查当前人是否有删除权限：目前只允许条件专业主负责人可删除
                     GetCurUserIdIsProfessionalLeader(packageId, projectId, userInfo.OBJ.userId,
-                        subitemId, ref isSpecialtyFileCoreUser, ref isSpecialtyFileReviewer);
+                        subitemId, ref bError, ref bProfessionalLeader);
 
-                    if (isSpecialtyFileCoreUser)
+                    if (bError)
                     {
                         MessageBox.Show(MessageConstant.MESSAGE_E_281);
                         return;
                     }
-                    if (!isSpecialtyFileReviewer)
+                    if (!bProfessionalLeader)
                     {
                         MessageBox.Show(MessageConstant.MESSAGE_E_282);
                         return;
@@ -923,12 +923,12 @@ namespace TorraLix
                     ProjectModel projectDAL = new ProjectModel();
                     bool isConditionSpecialtyLeader = false;
                     // The server is asked again after the user confirms, and its answer overrides
-                    // the checks made before the prompt. isSpecialtyFileCoreUser is reused here as
+                    // the checks made before the prompt. bError is reused here as
                     // an out value, so the earlier local result is discarded.
                     projectDAL.GetAllowLogicalDel(selectFile.projectId,
                         selectFile.dwgFileId, userInfo.OBJ.userId,
-                        out isSpecialtyFileCoreUser, out isConditionSpecialtyLeader);
-                    if (isSpecialtyFileCoreUser)
+                        out bError, out isConditionSpecialtyLeader);
+                    if (bError)
                     {
                         MessageBox.Show(MessageConstant.MESSAGE_I_213);//MESSAGE_I_213
                         return;

@@ -348,16 +348,16 @@ namespace TorraLix
         {
             try
             {
-                // isJudgeAdmin true makes the PDF dialog return at once. isJudgOK marks the
+                // bError true makes the PDF dialog return at once. bProfessionalLeader marks the
                 // current user as the specialty leader.
-                bool isJudgeAdmin = false;
-                bool isJudgOK = false;
+                bool bError = false;
+                bool bProfessionalLeader = false;
                 string ProjectID = CommonUtil.objToStr(ProjectId);
                 string PacketID = GetFinishedProduct_PacketID();
                 string SubitemID = GetFinishedProduct_SubitemID();
                 string curUserId = CommonUtil.objToStr(ApplicationVariable.userInfo.OBJ.userId);
-                GetCurUserIdIsProfessionalLeader(PacketID, ProjectID, curUserId, SubitemID, ref isJudgeAdmin, ref isJudgOK);
-                if (isJudgeAdmin)
+                GetCurUserIdIsProfessionalLeader(PacketID, ProjectID, curUserId, SubitemID, ref bError, ref bProfessionalLeader);
+                if (bError)
                 {
                     return;
                 }
@@ -379,7 +379,7 @@ namespace TorraLix
                     // Specialty leaders get every drawing in their specialties. Other users get
                     // only the drawings where they are the designer. All other drawings are left
                     // out.
-                    if ((isJudgOK == true) && specialtyList.Contains(fileData.specialtyCode))
+                    if ((bProfessionalLeader == true) && specialtyList.Contains(fileData.specialtyCode))
                     {
                         //专业管理员
                         FinishedFileCreatePDFDataInfo drawData1 = new FinishedFileCreatePDFDataInfo(fileData);
