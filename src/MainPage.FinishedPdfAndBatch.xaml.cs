@@ -858,10 +858,10 @@ namespace TorraLix
             rqstData.Add("md5", FileUtil.GetFileMD5(localFile));
             string newDwgFileID = "";
             string createFileDesignRelationType = "";
-            CreateDWGModel cwgDwgModel = new CreateDWGModel();
+            CreateDWGModel createDWGModel = new CreateDWGModel();
             // The database record is created first because the server file name is built from the
             // new id.
-            cwgDwgModel.CreateDwgFileToDB(rqstData, ApplicationVariable.tokenInfo.access_token, ref newDwgFileID, ref createFileDesignRelationType);
+            createDWGModel.CreateDwgFileToDB(rqstData, ApplicationVariable.tokenInfo.access_token, ref newDwgFileID, ref createFileDesignRelationType);
 
             // An empty, null or "0" id means the record was not created, and nothing is uploaded.
             if (newDwgFileID == null || newDwgFileID.Equals("") || newDwgFileID.Equals("0"))
@@ -905,7 +905,7 @@ namespace TorraLix
                 else
                 {
                     // 新建文件没有上传，将DB也删掉
-                    cwgDwgModel.DeleteDwgFileInfoByDwgFileID(newDwgFileID);
+                    createDWGModel.DeleteDwgFileInfoByDwgFileID(newDwgFileID);
                     flag = false;
                 }
             }
@@ -974,8 +974,8 @@ namespace TorraLix
                     //先建立文件夹
                     if (FileUtil.CreateFolder(CommonUtil.GetLocalStandardTemplatePath()))
                     {
-                        CreateDWGModel cwgDwgModel = new CreateDWGModel();
-                        cwgDwgModel.DownloadTemplate(CommonUtil.GetServerStandardTemplateUrl() + CommonUtil.ToRealURL(CommonConstant.TEMPLATE_SPALL_CODE) + FileUtil.GetFileName(row.template), row.template);
+                        CreateDWGModel createDWGModel = new CreateDWGModel();
+                        createDWGModel.DownloadTemplate(CommonUtil.GetServerStandardTemplateUrl() + CommonUtil.ToRealURL(CommonConstant.TEMPLATE_SPALL_CODE) + FileUtil.GetFileName(row.template), row.template);
                     }
                     else
                     {
