@@ -920,7 +920,7 @@ namespace TorraLix
         private List<DesignAreaFile> GetMyDesignDwgFileList(string userId)
         {
             List<DesignAreaFile> localAll = GetMyNormalDesignDwgFileList();
-            List<DesignAreaFile> localLingjian = new List<DesignAreaFile>();
+            List<DesignAreaFile> myDesignDwgFileList = new List<DesignAreaFile>();
             if (localAll != null && localAll.Count > 0)
             {
                 foreach (DesignAreaFile fileRow in localAll)
@@ -939,11 +939,11 @@ namespace TorraLix
 
                     if (fileRow.designerUserId.Equals(userId))
                     {
-                        localLingjian.Add(fileRow);
+                        myDesignDwgFileList.Add(fileRow);
                     }
                 }
             }
-            return localLingjian;
+            return myDesignDwgFileList;
         }
 
         /// <summary>
