@@ -164,9 +164,9 @@ namespace TorraLix
 
                 #region FileList赋值
                 bool isLastOpen=false;
-                string lowSpecialtyCode = "";
+                string folderSpecialtyCode = "";
                 // Folders and their files are walked in list order, so each folder row must come
-                // before its own files. isLastOpen and lowSpecialtyCode always hold the state of
+                // before its own files. isLastOpen and folderSpecialtyCode always hold the state of
                 // the most recent folder row seen.
                 foreach (var finishedFileItem in FinishedProductFileList)
                 {
@@ -199,7 +199,7 @@ namespace TorraLix
                         if (finishedFileItem.folderFlag)
                         {
                             isLastOpen = finishedFileItem.isOpened;
-                            lowSpecialtyCode = finishedFileItem.specialtyCode;
+                            folderSpecialtyCode = finishedFileItem.specialtyCode;
                         }
                     }
                     #region showFileFlag 赋值
@@ -230,7 +230,7 @@ namespace TorraLix
                             // These are files of another discipline. They are shown only if their
                             // folder was already open. A file whose code does not match the most
                             // recent folder is dropped from the list.
-                            if (finishedFileItem.specialtyCode.Equals(lowSpecialtyCode))
+                            if (finishedFileItem.specialtyCode.Equals(folderSpecialtyCode))
                             {
                                 if (isLastOpen)
                                 {
@@ -316,7 +316,7 @@ namespace TorraLix
                 List<PDFDrawFileData> filterDrawData = new List<PDFDrawFileData>();
                 #region FileList赋值
                 bool isLastOpen = false;
-                string lowSpecialtyCode = "";
+                string folderSpecialtyCode = "";
                 // This follows the same pass as the finished-drawing folder toggle. Folder rows
                 // must come before their files, and isLastOpen holds the state from before the
                 // flip for the clicked discipline.
@@ -343,7 +343,7 @@ namespace TorraLix
                         if (pdfFileItem.folderFlag)
                         {
                             isLastOpen = pdfFileItem.isOpened;
-                            lowSpecialtyCode = pdfFileItem.specialtyCode;
+                            folderSpecialtyCode = pdfFileItem.specialtyCode;
                         }
                     }
                     #region showFileFlag 赋值
@@ -371,7 +371,7 @@ namespace TorraLix
                         {
                             // Files of other disciplines keep the visibility their folder already
                             // had.
-                            if (pdfFileItem.specialtyCode.Equals(lowSpecialtyCode))
+                            if (pdfFileItem.specialtyCode.Equals(folderSpecialtyCode))
                             {
                                 if (isLastOpen)
                                 {
