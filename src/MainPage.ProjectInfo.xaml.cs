@@ -41,11 +41,11 @@ namespace TorraLix {
                 files.Add(fileName);
                 AllowCreateFileNameResultRequestData res = model.GetAllowCreateFileNames(projectId, packageId, files);
                 if (res != null && res.data != null && CommonConstant.REQ_STATUS_CODE_OK.Equals(res.code)) {
-                    var ab = res.data.LIST;
-                    if (ab != null && ab.Count > 0) {
+                    var fileList = res.data.LIST;
+                    if (fileList != null && fileList.Count > 0) {
                         // The match ignores case under the current culture, so "a-01" finds an
                         // entry named "A-01".
-                        var anode = GetNodeByName(ab, fileName);
+                        var anode = GetNodeByName(fileList, fileName);
                         if (anode != null) {
                             bAllow = !anode.bused;
                         }
@@ -191,10 +191,10 @@ namespace TorraLix {
         /// <param name="sender"></param>
         /// <param name="e"></param>
         private void BindAndUpdateTest(object sender, RoutedEventArgs e) {
-            MenuItem ss = sender as MenuItem;
-            if (ss == null) return;
+            MenuItem menuItem = sender as MenuItem;
+            if (menuItem == null) return;
 
-            if (ss.Name == "bingDataTest") {
+            if (menuItem.Name == "bingDataTest") {
                 // The data manager is fed the list and then the project info before the two style
                 // passes run. The grid is bound to its Files afterwards, so it shows the processed
                 // items.
@@ -208,7 +208,7 @@ namespace TorraLix {
                 //绑定数据
                 this.finishedDataGrid.ItemsSource = this.finishAreaDataMgr.Files;
             }
-            else if (ss.Name == "updateBindTest") {
+            else if (menuItem.Name == "updateBindTest") {
                  this.finishAreaDataMgr.UpdateSpecialty("测试",null);
             }
         }
