@@ -215,7 +215,7 @@ namespace TorraLix
                             // Any reply code other than "1000" only shows E_272. The list is
                             // refreshed either way, so the grid always shows what the server now
                             // holds.
-                            if (!json.code.Equals("1000"))
+                            if (!json.code.Equals(CommonConstant.REQ_STATUS_CODE_OK))
                             {
                                 MessageBox.Show(MessageConstant.MESSAGE_E_272);//E_272
                             }

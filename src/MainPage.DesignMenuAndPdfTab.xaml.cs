@@ -648,7 +648,7 @@ namespace TorraLix
                         // Each new drawing is stored under the specialty chosen on its row.
                         string spCode = newDrawFile.specialtyCode;
                         string spname = spNames[Array.IndexOf(spCodes, spCode)];
-                        string strFileName = newDrawFile.drawDwgFileName + ".dwg";
+                        string strFileName = newDrawFile.drawDwgFileName + CommonConstant.DWG_FILE_EXTENSION;
                         string strDir = CommonUtil.GetLocalDwgFilePath(strProjectid, gPackageId, gSubItemId, spCode);
                         string strDest = strDir + strFileName;
 

@@ -486,7 +486,7 @@ namespace TorraLix
             {
                 // Only these two role codes may create a baseline; a null role list means no
                 // permission.
-                List<string> AllowedRoleList = new List<string>() { "RD008", "RD021" };
+                List<string> AllowedRoleList = new List<string>() { CommonConstant.ATTR_PROFESSIONAL_MAIN_LEADER_CODE, CommonConstant.ATTR_PROFESSIONAL_MINOR_LEADER_CODE };
                 foreach (UserProjectRoleData roleListData in userProjectRoleList)
                 {
                     if (AllowedRoleList.Contains(roleListData.roleCode))
