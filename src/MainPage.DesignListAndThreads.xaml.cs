@@ -324,11 +324,11 @@ namespace TorraLix
                 int applcationType = 0;
                 if (rdoNormal.IsChecked == true)
                 {
-                    applcationType = 2;
+                    applcationType = DesignAreaType.kAllMyDwg;
                 }
                 else if (rdoLingjian.IsChecked == true)
                 {
-                    applcationType = 1;
+                    applcationType = DesignAreaType.kMyDesignDwg;
                 }
 
 

@@ -720,13 +720,13 @@ namespace TorraLix
             // option.
             if (rdoNormal.IsChecked == true)
             {
-                return 2;
+                return DesignAreaType.kAllMyDwg;
             }
             else if (rdoLingjian.IsChecked == true)
             {
-                return 1;
+                return DesignAreaType.kMyDesignDwg;
             }
-            else return 2;
+            else return DesignAreaType.kAllMyDwg;
         }
 
 
