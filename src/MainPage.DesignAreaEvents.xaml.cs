@@ -4,6 +4,7 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using CDCS_Util;
+using CDCS_Variable;
 using System.Windows.Input;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
@@ -50,7 +51,7 @@ namespace TorraLix
                 UserInfoData userInfo = ApplicationVariable.userInfo;
                 // A drawing that is currently open (list type 1) cannot be renamed, because its
                 // file on disk is in use by the editor.
-                if (isFileIdInOpenList(daf.dwgFileId, 1)) {
+                if (isFileIdInOpenList(daf.dwgFileId, (int)DwgFileTypeEnum.DesignFile)) {
                     MessageBox.Show(MessageConstant.MESSAGE_I_228);
                     return;
                 }

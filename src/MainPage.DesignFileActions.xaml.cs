@@ -11,6 +11,7 @@ using CDCS_Static;
 using Autodesk.AutoCAD.ApplicationServices;
 using System.Net;
 using CDCS_Util;
+using CDCS_Variable;
 using Newtonsoft.Json;
 using System.Windows.Controls.Primitives;
 using System.Windows.Interop;
@@ -324,7 +325,7 @@ namespace TorraLix
                 addFileToOpenFileList(ProjectId, CommonUtil.objToStr(packetComboBox.SelectedValue), 
                     CommonUtil.objToStr(subitemComboBox.SelectedValue), downloadFile.specialtyCode, 
                     downloadFile.dwgFileId, localBaseDirectory, downloadFile.designerUserId, 
-                    downloadFile.partsFlag, 1);
+                    downloadFile.partsFlag, (int)DwgFileTypeEnum.DesignFile);
 
                 // These global values describe the drawing just opened. The GetXrefList command
                 // sent below works from them, so they must be set before it runs.
@@ -559,7 +560,7 @@ namespace TorraLix
                     // filtered out above. One such file blocks the whole check.
                     foreach (DesignAreaFile att in rowFiles)
                     {
-                        if (isFileIdInOpenList(att.dwgFileId, 1))
+                        if (isFileIdInOpenList(att.dwgFileId, (int)DwgFileTypeEnum.DesignFile))
                         {
                             isFileConfiguting = true;
                             break;
@@ -622,7 +623,7 @@ namespace TorraLix
                 // (flag 1) blocks PDF creation for the whole selection.
                 foreach (DesignAreaFile att in rowFiles)
                 {
-                    if (isFileIdInOpenList(att.dwgFileId, 1))
+                    if (isFileIdInOpenList(att.dwgFileId, (int)DwgFileTypeEnum.DesignFile))
                     {
                         isFileConfiguting = true;
                         break;
@@ -857,7 +858,7 @@ namespace TorraLix
                 UserInfoData userInfo = ApplicationVariable.userInfo;
                 // Flag 1 marks a file opened for configuration. A file open in that mode cannot be
                 // deleted, so the user must close it first.
-                if ( isFileIdInOpenList(selectFile.dwgFileId, 1))//1为配置
+                if ( isFileIdInOpenList(selectFile.dwgFileId, (int)DwgFileTypeEnum.DesignFile))//1为配置
                 {
                     //提示：该文件正在使用状态不能删除
                     MessageBox.Show(MessageConstant.MESSAGE_I_228);

@@ -20,6 +20,7 @@ using CDCD_JasonSerielData;
 using CDCS_Model;
 using CDCS_Static;
 using CDCS_Util;
+using CDCS_Variable;
 
 namespace TorraLix
 {
@@ -831,7 +832,7 @@ namespace TorraLix
                         // Only files already open in AutoCAD are activated. Each edited one is
                         // closed, and saved only if the user answers yes. Any exception is
                         // reported and the other files still get processed.
-                        if (this.isFileIdInOpenList(selectedRow.dwgFileId, 1))
+                        if (this.isFileIdInOpenList(selectedRow.dwgFileId, (int)DwgFileTypeEnum.DesignFile))
                         {
                             bool isEdited = false;
                             bool saveFlag = false;

@@ -11,6 +11,7 @@ using Application = Autodesk.AutoCAD.ApplicationServices.Application;
 using System.Windows.Controls;
 using CDCD_JasonSerielData;
 using CDCS_Util;
+using CDCS_Variable;
 using CDCS_Model;
 using CDCS_Static;
 using System.Windows;
@@ -89,7 +90,7 @@ namespace TorraLix
                         // Type 0 marks the finished-file list in the open-file lookup. The drawing
                         // is closed without saving, so unsaved edits in that open copy are
                         // discarded.
-                        if (isFileIdInOpenList(fileRow.dwgFileId, 0))
+                        if (isFileIdInOpenList(fileRow.dwgFileId, (int)DwgFileTypeEnum.FormalFile))
                         {
                             CADUtil.CloseFileWithSaveFlag(destFile, false);
                         }
@@ -198,7 +199,7 @@ namespace TorraLix
 
             foreach (FinishedDwgFileData fileRow in fileList)
             {
-                if (isFileIdInOpenList(fileRow.dwgFileId, 0))
+                if (isFileIdInOpenList(fileRow.dwgFileId, (int)DwgFileTypeEnum.FormalFile))
                 {
                     isOpen = true;
                     break;
@@ -234,7 +235,7 @@ namespace TorraLix
             foreach (DesignAreaFile fileRow in fileList)
             {
                 // Type 1 marks the design-file list in the open-file lookup.
-                if (isFileIdInOpenList(fileRow.dwgFileId, 1))
+                if (isFileIdInOpenList(fileRow.dwgFileId, (int)DwgFileTypeEnum.DesignFile))
                 {
                     specialtyCode = CommonUtil.objToStr(fileRow.specialtyCode);
                     dwgFileId = CommonUtil.objToStr(fileRow.dwgFileId);
@@ -890,7 +891,7 @@ namespace TorraLix
                     if (curDoc.Equals(curFile + fileName))
                     {
                         addFileToOpenFileList(projectid, packageid, subitemid, selectspcode, newDwgFileID,
-                                    localFile, userId, partsFlag, 1);
+                                    localFile, userId, partsFlag, (int)DwgFileTypeEnum.DesignFile);
 
                         //上传Ref关系。
                         RefMainDrawData newMainDrawInfo = UpdateCreateFileRefRelation(projectid, packageid, curFile + fileName, newDwgFileID);
@@ -1090,8 +1091,8 @@ namespace TorraLix
                 return r;
             }
 
-            //是设计文件
-            if (fileInfo.type == 0)
+            //是成品文件
+            if (fileInfo.type == (int)DwgFileTypeEnum.FormalFile)
             {
                 r = false;
                 MessageBox.Show(MessageConstant.MESSAGE_E_256);

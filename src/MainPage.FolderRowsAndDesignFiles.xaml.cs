@@ -7,6 +7,7 @@ using CDCD_JasonSerielData;
 using System.IO;
 using System.Windows.Input;
 using CDCS_Util;
+using CDCS_Variable;
 using CDCS_Static;
 using CDCS_Model;
 using System.Windows.Interop;
@@ -654,7 +655,7 @@ namespace TorraLix
                                         #region 已打开文件列表中添加新建的文件
                                         // The last argument, 1, is the same version given to the
                                         // database and to the upload name.
-                                        addFileToOpenFileList(projectID, selectedPacketID, selectedSubItemID, selectSpCode, strDwgFileId, filePathInLocal, designerUserId, Convert.ToInt32(partsFlag), 1);
+                                        addFileToOpenFileList(projectID, selectedPacketID, selectedSubItemID, selectSpCode, strDwgFileId, filePathInLocal, designerUserId, Convert.ToInt32(partsFlag), (int)DwgFileTypeEnum.DesignFile);
                                         #endregion
 
                                         #region 更新新建文件的参照关系
