@@ -528,7 +528,7 @@ namespace TorraLix
                     helper.Owner = window.Handle;
                 }
                 //获取从“新建文件对话框”传回的数据
-                if (createDWGWnd.ShowDialog() == (bool)false)
+                if (createDWGWnd.ShowDialog() == false)
                 {
                     return;
                 }
