@@ -272,8 +272,7 @@ namespace TorraLix
                 ccWnd.allSpcodes = GetAllFileSpecialty();
                 ccWnd.tzSpcodes = GetTZFileSpecialty();
                 ccWnd.selectFileIds = selectDwgIds;
-                List<ProjectSubitem> subitemList1 = subitemComboBox.Items.Cast<ProjectSubitem>().ToList();
-                ccWnd.subitemList = subitemList1;
+                ccWnd.subitemList = subitemComboBox.Items.Cast<ProjectSubitem>().ToList();
                 HwndSource source = PresentationSource.FromDependencyObject(this) as HwndSource;
                 if(source != null) {
                     WindowInteropHelper helper = new WindowInteropHelper(ccWnd);

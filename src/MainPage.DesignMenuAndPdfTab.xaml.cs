@@ -715,7 +715,7 @@ namespace TorraLix
                                                         
                                                         //当前文件
                                                         //设置引用
-                                                        bool isTure = referDWGModel.referDwgFiles(gSubItemId, newDrawFile.specialtyCode, listFileReferred, true, 0, new Autodesk.AutoCAD.Geometry.Point3d(0, 0, 0), new Autodesk.AutoCAD.Geometry.Scale3d(0, 0, 0));
+                                                        referDWGModel.referDwgFiles(gSubItemId, newDrawFile.specialtyCode, listFileReferred, true, 0, new Autodesk.AutoCAD.Geometry.Point3d(0, 0, 0), new Autodesk.AutoCAD.Geometry.Scale3d(0, 0, 0));
                                                     }
                                                 }
                                             }

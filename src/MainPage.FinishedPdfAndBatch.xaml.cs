@@ -480,8 +480,7 @@ namespace TorraLix
             try
             {
                 // Exceptions are logged and not rethrown. Callers must check resultList for null.
-                List<string> roleCodes = model.GetSubitemSpecialtyDynamicRoleExist(data, ApplicationVariable.tokenInfo.access_token);
-                data.resultList = roleCodes;
+                data.resultList = model.GetSubitemSpecialtyDynamicRoleExist(data, ApplicationVariable.tokenInfo.access_token);
 
             }
             catch (WebException ex)

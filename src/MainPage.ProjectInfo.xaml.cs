@@ -82,8 +82,6 @@ namespace TorraLix {
             if (designDataGrid.ItemsSource == null) {
                 return;
             }
-            DataGrid datagrid = designDataGrid;
-
             for (int i = 0; i < designDataGrid.Items.Count; i++) {
                 // ContainerFromIndex returns null for rows that have no generated container, such
                 // as virtualized rows off screen, so those rows are skipped and cannot be selected
@@ -105,13 +103,13 @@ namespace TorraLix {
                     // The last row is selected and scrolled to first, then the target row.
                     // Scrolling from the bottom usually leaves the target near the top of the
                     // view.
-                    datagrid.SelectedItem = datagrid.Items[datagrid.Items.Count - 1];
-                    datagrid.CurrentColumn = datagrid.Columns[0];
-                    datagrid.ScrollIntoView(datagrid.SelectedItem, datagrid.CurrentColumn);
-                    datagrid.Focus();
-                    datagrid.SelectedItem = fileData;
-                    datagrid.CurrentColumn = datagrid.Columns[0];
-                    datagrid.ScrollIntoView(datagrid.SelectedItem, datagrid.CurrentColumn);
+                    designDataGrid.SelectedItem = designDataGrid.Items[designDataGrid.Items.Count - 1];
+                    designDataGrid.CurrentColumn = designDataGrid.Columns[0];
+                    designDataGrid.ScrollIntoView(designDataGrid.SelectedItem, designDataGrid.CurrentColumn);
+                    designDataGrid.Focus();
+                    designDataGrid.SelectedItem = fileData;
+                    designDataGrid.CurrentColumn = designDataGrid.Columns[0];
+                    designDataGrid.ScrollIntoView(designDataGrid.SelectedItem, designDataGrid.CurrentColumn);
 
                     break;
                 }
