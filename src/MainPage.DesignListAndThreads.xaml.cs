@@ -336,9 +336,7 @@ namespace TorraLix
 
                 // The two specialty arrays go to the service separately, all-file specialties
                 // first and TZ specialties second.
-                List<DesignAreaFile> lst = designAreaModel.getProjectSubitemFileListNew(subitemId, chkDataArray, tzChkDataArray, applcationType, 0, ApplicationVariable.userInfo.OBJ.userId, ApplicationVariable.tokenInfo.access_token);
-
-                return lst;
+                return designAreaModel.getProjectSubitemFileListNew(subitemId, chkDataArray, tzChkDataArray, applcationType, 0, ApplicationVariable.userInfo.OBJ.userId, ApplicationVariable.tokenInfo.access_token);
             }
             else
             {
@@ -358,9 +356,7 @@ namespace TorraLix
             {
                 DesignAreaModel designAreaModel = new DesignAreaModel();
 
-                List<ProjectSpecialty> projectSpecialyList = designAreaModel.getProjectSpecialtyByProjectId(ProjectId, ApplicationVariable.tokenInfo.access_token);
-
-                return projectSpecialyList;
+                return designAreaModel.getProjectSpecialtyByProjectId(ProjectId, ApplicationVariable.tokenInfo.access_token);
             }
             else
             {
@@ -1041,8 +1037,7 @@ namespace TorraLix
             RefRelationManage refRelationManage = new RefRelationManage();
 
             // 查询已选中的DWG图形是否已被其它文档所引用。
-            List<RefMainDrawData> activatedDocInfoList = refRelationManage.GetRefRelation(projectid, packageid, lstDwgFileId);
-            return activatedDocInfoList;
+            return refRelationManage.GetRefRelation(projectid, packageid, lstDwgFileId);
         }
 
         /// <summary>
@@ -1056,9 +1051,7 @@ namespace TorraLix
         {
             RefRelationManage refRelationManage = new RefRelationManage();
 
-            List<RefMainDrawData> activatedDocInfoList = refRelationManage.GetRefRelation(projectId, packageId, fileIds);
-
-            return activatedDocInfoList;
+            return refRelationManage.GetRefRelation(projectId, packageId, fileIds);
         }
 
         /// <summary>

@@ -959,9 +959,8 @@ namespace TorraLix
             int fileType = 2;
             // query dwg file list
             DesignAreaModel designAreaModel = new DesignAreaModel();
-            List<DesignAreaFile> fileList = designAreaModel.getProjectSubitemFileListNew(subitemid, sps, null, fileType, 0,
+            return designAreaModel.getProjectSubitemFileListNew(subitemid, sps, null, fileType, 0,
                 ApplicationVariable.userInfo.OBJ.userId, ApplicationVariable.tokenInfo.access_token);
-            return fileList;
         }
 
         private bool DownEmptyTemplate(ObservableCollection<NewDrawFileInfo> fileList)

@@ -674,11 +674,9 @@ namespace TorraLix
         /// <returns>true是，false否</returns>
         private bool isUserFile(string designerUserId)
         {
-            bool result = false;
             // objToStr on both sides is used for the comparison, so two missing ids are compared
             // as strings rather than as null.
-            result = CommonUtil.objToStr(designerUserId).Equals(CommonUtil.objToStr(ApplicationVariable.userInfo.OBJ.userId));
-            return result;
+            return CommonUtil.objToStr(designerUserId).Equals(CommonUtil.objToStr(ApplicationVariable.userInfo.OBJ.userId));
         }
         #endregion
 
@@ -825,8 +823,7 @@ namespace TorraLix
             if (ProjectId != null && !ProjectId.Equals(""))
             {
                 DesignAreaModel designModel = new DesignAreaModel();
-                List<ProjectPacket> lstPacket = designModel.getProjectPacketByProjectID(ProjectId, ApplicationVariable.tokenInfo.access_token);
-                return lstPacket;
+                return designModel.getProjectPacketByProjectID(ProjectId, ApplicationVariable.tokenInfo.access_token);
             }
             return null;
         }
@@ -909,8 +906,7 @@ namespace TorraLix
         private List<SubitemType> GetSubitemTypeList()
         {
             DesignAreaModel designModel = new DesignAreaModel();
-            List<SubitemType> lstSubitemType = designModel.GetSubitemType(ApplicationVariable.tokenInfo.access_token);
-            return lstSubitemType;
+            return designModel.GetSubitemType(ApplicationVariable.tokenInfo.access_token);
         }
 
         /// <summary>
@@ -923,8 +919,7 @@ namespace TorraLix
             if (packetid != null && !packetid.Equals(""))
             {
                 DesignAreaModel designModel = new DesignAreaModel();
-                List<ProjectBatch> lstProjectBacth = designModel.getProjectBatchByProjectPacketId(packetid, ApplicationVariable.tokenInfo.access_token);
-                return lstProjectBacth;
+                return designModel.getProjectBatchByProjectPacketId(packetid, ApplicationVariable.tokenInfo.access_token);
             }
             return null;
         }
@@ -942,8 +937,7 @@ namespace TorraLix
             if (packetid != null && !packetid.Equals("") && batchid != null && !batchid.Equals("") && subitemtypeid != null && !subitemtypeid.Equals(""))
             {
                 DesignAreaModel designModel = new DesignAreaModel();
-                List<ProjectSubitem> lstProjectSubitem = designModel.getProjectSubitemByProjectBatchId(packetid, batchid, subitemtypeid, ApplicationVariable.tokenInfo.access_token);
-                return lstProjectSubitem;
+                return designModel.getProjectSubitemByProjectBatchId(packetid, batchid, subitemtypeid, ApplicationVariable.tokenInfo.access_token);
             }
             return null;
         }

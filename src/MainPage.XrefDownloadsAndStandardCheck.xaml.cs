@@ -724,10 +724,7 @@ namespace TorraLix
         private List<UserProjectRoleData> GetRoleList(string projectId, string userId)
         {
             ProjectModel model = new ProjectModel();
-            List<UserProjectRoleData> result =
-                model.GetUserProjectRoleList(projectId, userId, ApplicationVariable.tokenInfo.access_token);
-
-            return result;
+            return model.GetUserProjectRoleList(projectId, userId, ApplicationVariable.tokenInfo.access_token);
         }
 
         //展示dwg文件用来创建PDF
