@@ -269,8 +269,6 @@ namespace TorraLix
                     leaderFlag = true;
                 }
 
-                List<string> listHeader = new List<string>();
-
                 List<FinishedDwgFileData> listFinishedDwgFileData = this.GetFinishedProductFileListForCreatePDF(subitemId);
 
                 string[] mySpecialtyCodeList = this.GetAllFileSpecialty();

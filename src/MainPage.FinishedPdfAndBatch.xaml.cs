@@ -524,7 +524,6 @@ namespace TorraLix
             List<PDFDrawFileData> fileList = new List<PDFDrawFileData>();
             //取得画面表中的ItemsSource
             IList dataItems = pdfDrawFile_DataGrid.SelectedItems;
-            List<PDFDrawFileData> rows = new List<PDFDrawFileData>();
             if (dataItems.Count > 0)
             {
                 foreach (PDFDrawFileData row in dataItems)
