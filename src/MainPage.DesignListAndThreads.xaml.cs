@@ -53,23 +53,23 @@ namespace TorraLix
                 // One folder row is inserted the first time a specialty code appears, so files of
                 // one specialty must arrive together or the folder row lands above only the first
                 // run of them.
-                foreach (DesignAreaFile day in FullDesignAreaFileList)
+                foreach (DesignAreaFile file in FullDesignAreaFileList)
                 {
                     // Add Folder
-                    if (!specialtyCodeList.Contains(day.specialtyCode))
+                    if (!specialtyCodeList.Contains(file.specialtyCode))
                     {
-                        specialtyCodeList.Add(day.specialtyCode);
+                        specialtyCodeList.Add(file.specialtyCode);
                         DesignAreaFile df = new DesignAreaFile();
                         df.folderFlag = true;
-                        df.specialtyName = day.specialtyName;
+                        df.specialtyName = file.specialtyName;
                         df.showFileFlag = Visibility.Hidden;
                         df.showFolderFlag = Visibility.Visible;
-                        df.specialtyCode = day.specialtyCode;
+                        df.specialtyCode = file.specialtyCode;
                         df.FgColor = Colors.Gray;
 
                         // An open folder is always shown; a closed folder is shown only while the
                         // collaboration box is unchecked.
-                        if (chkDataArray.Contains(day.specialtyCode))
+                        if (chkDataArray.Contains(file.specialtyCode))
                         {
                             df.isOpened = true;
                             df.iconPathData = CommonConstant.PATH_NAME_DATA_OPEN;
@@ -96,34 +96,34 @@ namespace TorraLix
 
                     // Every file row is forced to file mode here, even one that arrived marked as
                     // a folder.
-                    day.showFileFlag = Visibility.Visible;
-                    day.showFolderFlag = Visibility.Hidden;
-                    day.folderFlag = false;
+                    file.showFileFlag = Visibility.Visible;
+                    file.showFolderFlag = Visibility.Hidden;
+                    file.folderFlag = false;
 
                     // Add file list.
                     if (isChecked)
                     {
-                        if (chkDataArray.Contains(day.specialtyCode))
+                        if (chkDataArray.Contains(file.specialtyCode))
                         {
-                            showDesignAreaFileList.Add(day);
+                            showDesignAreaFileList.Add(file);
 
-                             CurrentDesignAreaFileList.Add(day);
+                             CurrentDesignAreaFileList.Add(file);
                         }
                     }
                     else
                     {
                         // Unchecked: in open specialties only the current user's own files are
                         // shown.
-                        if (chkDataArray.Contains(day.specialtyCode))
+                        if (chkDataArray.Contains(file.specialtyCode))
                         {
                             // designerUserId must not be null, or Equals throws; the user id is
                             // turned into a string first so that the comparison is string to
                             // string.
-                            if(day.designerUserId.Equals(CommonUtil.objToStr(ApplicationVariable.userInfo.OBJ.userId)))
+                            if(file.designerUserId.Equals(CommonUtil.objToStr(ApplicationVariable.userInfo.OBJ.userId)))
                             {
-                                showDesignAreaFileList.Add(day);
+                                showDesignAreaFileList.Add(file);
 
-                                   CurrentDesignAreaFileList.Add(day);
+                                   CurrentDesignAreaFileList.Add(file);
 
                             }
                         }
@@ -131,7 +131,7 @@ namespace TorraLix
                         {
                             // Files of closed specialties go into CurrentDesignAreaFileList but
                             // not into the returned list, so the two lists differ in this case.
-                            CurrentDesignAreaFileList.Add(day);
+                            CurrentDesignAreaFileList.Add(file);
                         }
                     }
                 }
@@ -820,19 +820,19 @@ namespace TorraLix
             {
                 string specialtyCode = "";
                 bool isFirstItem = true;
-                foreach (DesignAreaFile day in selectedRows)
+                foreach (DesignAreaFile row in selectedRows)
                 {
 
                     // Get first item specialtyCode information.
                     if (isFirstItem)
                     {
-                        specialtyCode = day.specialtyCode;
+                        specialtyCode = row.specialtyCode;
                         isFirstItem = false;
                     }
 
                     // Folder rows are counted too, so a selected folder of another specialty also
                     // returns true.
-                    if (!day.specialtyCode.Equals(specialtyCode))
+                    if (!row.specialtyCode.Equals(specialtyCode))
                     {
                         return true;
                     }
@@ -899,10 +899,10 @@ namespace TorraLix
             try
             {
                 //根据xml文件信息和文件id进行计算MD5
-                foreach (DesignAreaFile day in fileList)
+                foreach (DesignAreaFile file in fileList)
                 {
-                    string dwgFileName = day.dwgFileName;
-                    string specialtyCode = day.specialtyCode;
+                    string dwgFileName = file.dwgFileName;
+                    string specialtyCode = file.specialtyCode;
 
                     // Get local path.
                     string localPath = CommonUtil.GetLocalDwgFilePath(projectid, packageid, subitemid, specialtyCode);
@@ -921,12 +921,12 @@ namespace TorraLix
                     }
 
                     // Get acurrate related information.
-                    RefMainDrawData relatedData = GetRefInfoFromList(relatedInfoList, day.dwgFileId);
+                    RefMainDrawData relatedData = GetRefInfoFromList(relatedInfoList, file.dwgFileId);
 
                     //MD5不同才覆盖
                     if (relatedData == null || relatedData.md5 == null || !relatedData.md5.Equals(md5))
                     {
-                        notLegalMd5FileList.Add(day);
+                        notLegalMd5FileList.Add(file);
                     }
                 }
             }
@@ -979,11 +979,11 @@ namespace TorraLix
 
             RefMainDrawData result = null;
 
-            foreach (RefMainDrawData day in refInfoList)
+            foreach (RefMainDrawData refInfo in refInfoList)
             {
-                if (dwgFileId.Equals(day.dwgFileId))
+                if (dwgFileId.Equals(refInfo.dwgFileId))
                 {
-                    result = day;
+                    result = refInfo;
                     break;
                 }
             }
