@@ -11,7 +11,7 @@ using System.Windows.Documents;
 namespace TorraLix
 {
     /// <summary>
-    /// opentxtfilewindow.xaml的交互逻辑
+    /// OpenTxtFileWindow.xaml的交互逻辑
     /// </summary>
     public partial class OpenTxtFileWindow : Window
     {

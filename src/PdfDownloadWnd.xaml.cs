@@ -66,7 +66,7 @@ namespace TorraLix
         }
     }
     /// <summary>
-    /// PDFDownloadWnd.xaml 的交互逻辑
+    /// PdfDownloadWnd.xaml 的交互逻辑
     /// </summary>
     public partial class PdfDownloadWnd : Window
     {
