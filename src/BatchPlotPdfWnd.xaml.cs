@@ -257,7 +257,7 @@ namespace TorraLix
         {
             try
             {
-                if (string.IsNullOrEmpty(((TextBox)(txtPath)).Text))
+                if (string.IsNullOrEmpty(txtPath.Text))
                 {
                     Application.ShowAlertDialog(MessageConstant.MESSAGE_I_028);
                     return;
@@ -305,7 +305,7 @@ namespace TorraLix
                     // e.g. D:\out\ + "ProjA" gives D:\out\ProjA.
                     TargetFilePath = dialog.SelectedPath + @"\";
                     TargetFilePath += mProjectName;
-                    ((TextBox)(txtPath)).Text = TargetFilePath;
+                    txtPath.Text = TargetFilePath;
                 }
             }
             catch (System.Net.WebException fex)
