@@ -11,7 +11,7 @@ using System.Windows.Input;
 namespace TorraLix
 {
     /// <summary>
-    /// CreateNewBaseLineWnd.xaml 的交互逻辑
+    /// CreateBaseLineWnd.xaml 的交互逻辑
     /// </summary>
     public partial class CreateBaseLineWnd : Window
     {

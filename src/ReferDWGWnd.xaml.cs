@@ -27,7 +27,7 @@ namespace TorraLix
         public string subitemTypeID;
         public List<XrefData> xrefDataList;//已选附着简图列表
         public string currentFileName;
-        public string selectSubitemID;//当前图纸ID
+        public string selectSubitemID;//选中的子项ID
         public IList selectReferDwgFileList;//选择附着的简图列表
         /// <summary>
         /// Read once, when the sub-item list loads, to pick the sub-item selected first.
