@@ -547,18 +547,18 @@ namespace TorraLix
                     this.selectSubitemID = CommonUtil.objToStr(this.subitemsComboBox.SelectedValue);
 
                     //角度
-                    this.angle = double.Parse(this.rotationTextBox.Text.ToString());
+                    this.angle = double.Parse(this.rotationTextBox.Text);
 
                     //插入点
-                    double x = double.Parse(this.insertXTextBox.Text.ToString());
-                    double y = double.Parse(this.insertYTextBox.Text.ToString());
-                    double z = double.Parse(this.insertZTextBox.Text.ToString());
+                    double x = double.Parse(this.insertXTextBox.Text);
+                    double y = double.Parse(this.insertYTextBox.Text);
+                    double z = double.Parse(this.insertZTextBox.Text);
                     this.insPt = new Point3d(x, y, z);
 
                     //缩放比
-                    double sx = double.Parse(this.insertScaleXTextBox.Text.ToString());
-                    double sy = double.Parse(this.insertScaleYTextBox.Text.ToString());
-                    double sz = double.Parse(this.insertScaleZTextBox.Text.ToString());
+                    double sx = double.Parse(this.insertScaleXTextBox.Text);
+                    double sy = double.Parse(this.insertScaleYTextBox.Text);
+                    double sz = double.Parse(this.insertScaleZTextBox.Text);
                     this.scale3D = new Scale3d(sx, sy, sz);
 
                     //附着类型
