@@ -52,7 +52,7 @@ namespace TorraLix
         /// Delegate type taking the list of attached drawings; it has the same shape as
         /// SetXrefDataGrid, so that method can be passed as one.
         /// </summary>
-        public delegate void SXDG(List<XrefData> lstXref);
+        public delegate void SetXrefDataGridHandler(List<XrefData> lstXref);
         /// <summary>
         /// 构造
         /// </summary>
