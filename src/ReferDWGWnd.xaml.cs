@@ -301,9 +301,8 @@ namespace TorraLix
             if (!this.subitemID.Equals(""))
             {
                 string specialtyCode = CommonUtil.objToStr(file.specialtyCode);
-                string jpgFileName = CommonUtil.objToStr(file.dwgFileName);
-                string localFile1 = FileUtil.ToRealDirectory(CommonUtil.GetLocalDwgFilePath(packetID, this.packetID, this.subitemID, specialtyCode)) + jpgFileName;
-                retStr = localFile1;
+                string dwgFileName = CommonUtil.objToStr(file.dwgFileName);
+                retStr = FileUtil.ToRealDirectory(CommonUtil.GetLocalDwgFilePath(packetID, this.packetID, this.subitemID, specialtyCode)) + dwgFileName;
             }
             return retStr;
         }
