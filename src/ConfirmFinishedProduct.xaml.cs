@@ -249,17 +249,17 @@ namespace TorraLix
         {
             DesignAreaModel designAreaModel = new DesignAreaModel();
             List<ProjectBatch> batchList = designAreaModel.getProjectBatchByProjectPacketId(PackageId, ApplicationVariable.tokenInfo.access_token);
-            batchComboBox.Dispatcher.Invoke(((Action)(() =>
+            batchComboBox.Dispatcher.Invoke(() =>
             {
                 batchComboBox.ItemsSource = null;
-            })));
+            });
             if (batchList != null)
             {
-                batchComboBox.Dispatcher.Invoke(((Action)(() =>
+                batchComboBox.Dispatcher.Invoke(() =>
                 {
                     batchComboBox.ItemsSource = batchList;
-                })));
-                batchComboBox.Dispatcher.Invoke(((Action)(() =>
+                });
+                batchComboBox.Dispatcher.Invoke(() =>
                 {
                     if (batchComboBox.Items.Count > 0)
                     {
@@ -267,7 +267,7 @@ namespace TorraLix
                         // the sub-item list for the first batch.
                         batchComboBox.SelectedIndex = 0;
                     }
-                })));
+                });
             }
         }
 
@@ -318,7 +318,7 @@ namespace TorraLix
                 else
                 {
                     //列表重新加载
-                    subitemListBox.Dispatcher.Invoke(((Action)(() => {
+                    subitemListBox.Dispatcher.Invoke(() => {
                         //保持原来列表焦点不变,重新赋值焦点会变化
                         //列表重新加载
                         int selectedIndex = subitemListBox.SelectedIndex;
@@ -330,7 +330,7 @@ namespace TorraLix
                             subitemListBox.SelectedIndex = -1;
                             subitemListBox.SelectedIndex = selectedIndex;
                         }
-                    })));
+                    });
                 }
             }
             catch (WebException ex)

@@ -1154,7 +1154,7 @@ namespace TorraLix
                 if (bError)
                 {
                     MessageBox.Show("获取参照关系异常");
-                    this.Dispatcher.Invoke((Action)(() => this.Close()));
+                    this.Dispatcher.Invoke(() => this.Close());
                 }
 
                 // Tree nodes are built only from the design list. Structure drawings in the part
