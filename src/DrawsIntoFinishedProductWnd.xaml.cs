@@ -273,8 +273,7 @@ namespace TorraLix
         {
             List<string> idList = GetIDList(fileList);
             RefRelationManage refMag = new RefRelationManage();
-            List<RefMainDrawData> retList = refMag.GetRefRelation(projectid, packageid, idList);
-            return retList;
+            return refMag.GetRefRelation(projectid, packageid, idList);
         }
         private bool isInFileList(List<DesignFileListResultData> list, string fileId)
         {
@@ -1442,7 +1441,6 @@ namespace TorraLix
         private void CheckVerandNeedDownload(DesignFileListResultData dw)
         {
             string special_code = CommonUtil.objToStr(dw.specialtyCode);
-            string dwg_file_id = CommonUtil.objToStr(dw.dwgFileId);
             string dwgfilename = CommonUtil.objToStr(dw.dwgFileName);
 
             string path = CommonUtil.GetLocalDwgFilePath(dw.projectId, dw.projectPacketId, dw.projectSubitemId, special_code);

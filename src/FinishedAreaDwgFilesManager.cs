@@ -66,7 +66,6 @@ namespace TorraLix
         /// <returns></returns>
         public bool Add(FinishedDwgFileData newFile)
         {
-            int oldCount = mFiles.Count;
             mFiles.Add(newFile);
             // Duplicates are allowed. The result only reports that the file is now in the list.
             return mFiles.Contains(newFile);
@@ -239,7 +238,6 @@ namespace TorraLix
         /// </summary>
         public void DealFileItemStyle()
         {
-            List<string> specialtyCodes = new List<string>();
             string[] sCodes = GetAllFileSpecialty();
             // An empty list gets no headers.
             if (mFiles == null || mFiles.Count < 1) return;
@@ -303,10 +301,9 @@ namespace TorraLix
                 throw new ArgumentNullException("ProjectInfo");
             }
            
-            ObservableCollection<FinishedDwgFileData> fileInfo = mFiles;
-            if (fileInfo != null && fileInfo.Count > 0)
+            if (mFiles != null && mFiles.Count > 0)
             {
-                foreach(FinishedDwgFileData fd in fileInfo)
+                foreach(FinishedDwgFileData fd in mFiles)
                 {
                     // Folder header rows are skipped.
                     if (!fd.folderFlag)

@@ -262,8 +262,7 @@ namespace TorraLix
         {
             List<string> idList = GetIDList(fileList);
             CDCS_JsonFileUtil.RefRelationManage manager = new CDCS_JsonFileUtil.RefRelationManage();
-            List<RefMainDrawData> refDataList = manager.GetRefRelation(projectid, packageid, idList);
-            return refDataList;
+            return manager.GetRefRelation(projectid, packageid, idList);
         }
 
         /// <summary>
@@ -439,7 +438,6 @@ namespace TorraLix
             foreach (DesignFileListResultData item in sourceList)
             {
                 string specialtyCode = Util.CommonUtil.objToStr(item.specialtyCode);
-                string dwgFileId = Util.CommonUtil.objToStr(item.dwgFileId);
                 string fileName = Util.CommonUtil.objToStr(item.dwgFileName);
                 string localPath = Util.CommonUtil.GetLocalDwgFilePath(item.projectId, item.projectPacketId, item.projectSubitemId, specialtyCode);
                 string localDwgFile = localPath + fileName;
