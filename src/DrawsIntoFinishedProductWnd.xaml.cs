@@ -827,8 +827,8 @@ namespace TorraLix
             try
             {
                 object[] param = (object[])obj;
-                string fileids = (string)param[0];
-                string fileids2 = (string)param[1];
+                string partDetailIds = (string)param[0];
+                string designDetailIds = (string)param[1];
                 List<DesignFileListResultData> uploadList = (List<DesignFileListResultData>)param[2];
                 object param4 = param[3];
                 string sErrorMsg1 = "";
@@ -836,7 +836,7 @@ namespace TorraLix
                 int iPhaseCount = 0;
                 // One extra phase is counted for the finished-flag update, and only when there are
                 // ids to send.
-                if (fileids.Length > 0 || fileids2.Length > 0)
+                if (partDetailIds.Length > 0 || designDetailIds.Length > 0)
                 {
                     iPhaseCount = 1;
                 }
@@ -849,13 +849,13 @@ namespace TorraLix
                 iPhaseCount = iPhaseCount + uploadList.Count + needDownloadDwglist.Count;
                 int iCurrent = 0;
 
-                if (fileids.Length > 0 || fileids2.Length > 0)
+                if (partDetailIds.Length > 0 || designDetailIds.Length > 0)
                 {
                     try
                     {
                         CommonConstant.processBarCurrentValue = CommonUtil.GetCurrentProcessValue(++iCurrent, iPhaseCount, CommonConstant.PROCESS_BAR_MAX_VALUE);
                         ProjectModel projectModel = new ProjectModel();
-                        projectModel.updateDrawsFinishedFlag(ProjectId, fileids2, fileids, ApplicationVariable.tokenInfo.access_token);
+                        projectModel.updateDrawsFinishedFlag(ProjectId, designDetailIds, partDetailIds, ApplicationVariable.tokenInfo.access_token);
                     }
                     catch
                     {
@@ -1654,31 +1654,31 @@ namespace TorraLix
                 List<DesignFileListResultData> designList = new List<DesignFileListResultData>();
                 List<DesignFileListResultData> partList = new List<DesignFileListResultData>();
 
-                GetSelectDwgList(partList, designList);
+                GetSelectDwgList(designList, partList);
 
-                string finished1 = GetFinishedIs(designList);
-                string finished2 = GetFinishedIs(partList);
-                List<DesignFileListResultData> uploadList = getNeedUploadList(designList, partList);
+                string finishedPartIds = GetFinishedIs(partList);
+                string finishedDesignIds = GetFinishedIs(designList);
+                List<DesignFileListResultData> uploadList = getNeedUploadList(partList, designList);
 
                 // Closing is blocked before the worker starts and re-enabled in finally once the
                 // modal progress dialog returns.
                 bAllowClosed = false;
                 // When nothing is finished or uploadable, the dialog is unlocked again without
                 // contacting the server.
-                if (finished1.Length > 0 || finished2.Length > 0 || uploadList.Count > 0)
+                if (finishedPartIds.Length > 0 || finishedDesignIds.Length > 0 || uploadList.Count > 0)
                 {
                     bNeedRefresh = true;
                     try
                     {
                         object[] param = new object[4];
-                        param[0] = finished1;
-                        param[1] = finished2;
+                        param[0] = finishedPartIds;
+                        param[1] = finishedDesignIds;
                         param[2] = uploadList;
 
                         object[] param2 = new object[6];
 
-                        param2[0] = designList;
-                        param2[1] = partList;
+                        param2[0] = partList;
+                        param2[1] = designList;
                         param2[2] = this.drawsIntoFinishedProductTree;
                         param2[3] = this.gRefInfoList;
                         param2[4] = this.gDwgFileList;
