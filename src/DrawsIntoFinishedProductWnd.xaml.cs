@@ -830,9 +830,9 @@ namespace TorraLix
                 string partDetailIds = (string)param[0];
                 string designDetailIds = (string)param[1];
                 List<DesignFileListResultData> uploadList = (List<DesignFileListResultData>)param[2];
-                object param4 = param[3];
-                string sErrorMsg1 = "";
-                string sErrorMsg2 = "";
+                object reloadParams = param[3];
+                string finishErrorMsg = "";
+                string uploadErrorMsg = "";
                 int iPhaseCount = 0;
                 // One extra phase is counted for the finished-flag update, and only when there are
                 // ids to send.
@@ -859,7 +859,7 @@ namespace TorraLix
                     }
                     catch
                     {
-                        sErrorMsg1 = MessageConstant.MESSAGE_I_222;
+                        finishErrorMsg = MessageConstant.MESSAGE_I_222;
                     }
                 }
 
@@ -964,7 +964,7 @@ namespace TorraLix
                     // files, and the message is used only to suppress the final success notice.
                     if (!CommonConstant.UPLOAD_SUCCESS_FLAG.Equals(returnstatu))
                     {
-                        sErrorMsg2 = MessageConstant.MESSAGE_I_223;
+                        uploadErrorMsg = MessageConstant.MESSAGE_I_223;
                     }
 
                     CommonConstant.processBarCurrentValue = CommonUtil.GetCurrentProcessValue(++iCurrent, iPhaseCount, CommonConstant.PROCESS_BAR_MAX_VALUE);
@@ -974,13 +974,13 @@ namespace TorraLix
                 // The tree is reloaded on this worker thread, using the lists packed by
                 // confirmButton_Click. loadData itself marshals only its ItemsSource changes onto
                 // the UI thread.
-                loadData(param4);
+                loadData(reloadParams);
 
                 // The success notice appears only if at least one progress step ran and neither
                 // the flag update nor any upload failed.
                 if (iCurrent > 0)
                 {
-                    if (sErrorMsg1.Length == 0 && sErrorMsg2.Length == 0)
+                    if (finishErrorMsg.Length == 0 && uploadErrorMsg.Length == 0)
                     {
                         MessageBox.Show(MessageConstant.MESSAGE_I_221);
                     }
