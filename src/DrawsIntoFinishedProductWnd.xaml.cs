@@ -273,8 +273,7 @@ namespace TorraLix
         {
             List<string> idList = GetIDList(fileList);
             RefRelationManage refMag = new RefRelationManage();
-            List<RefMainDrawData> retList = refMag.GetRefRelation(projectid, packageid, idList);
-            return retList;
+            return refMag.GetRefRelation(projectid, packageid, idList);
         }
         private bool isInFileList(List<DesignFileListResultData> list, string fileId)
         {
@@ -828,16 +827,16 @@ namespace TorraLix
             try
             {
                 object[] param = (object[])obj;
-                string fileids = (string)param[0];
-                string fileids2 = (string)param[1];
+                string partDetailIds = (string)param[0];
+                string designDetailIds = (string)param[1];
                 List<DesignFileListResultData> uploadList = (List<DesignFileListResultData>)param[2];
-                object param4 = param[3];
-                string sErrorMsg1 = "";
-                string sErrorMsg2 = "";
+                object reloadParams = param[3];
+                string finishErrorMsg = "";
+                string uploadErrorMsg = "";
                 int iPhaseCount = 0;
                 // One extra phase is counted for the finished-flag update, and only when there are
                 // ids to send.
-                if (fileids.Length > 0 || fileids2.Length > 0)
+                if (partDetailIds.Length > 0 || designDetailIds.Length > 0)
                 {
                     iPhaseCount = 1;
                 }
@@ -850,17 +849,17 @@ namespace TorraLix
                 iPhaseCount = iPhaseCount + uploadList.Count + needDownloadDwglist.Count;
                 int iCurrent = 0;
 
-                if (fileids.Length > 0 || fileids2.Length > 0)
+                if (partDetailIds.Length > 0 || designDetailIds.Length > 0)
                 {
                     try
                     {
                         CommonConstant.processBarCurrentValue = CommonUtil.GetCurrentProcessValue(++iCurrent, iPhaseCount, CommonConstant.PROCESS_BAR_MAX_VALUE);
                         ProjectModel projectModel = new ProjectModel();
-                        projectModel.updateDrawsFinishedFlag(ProjectId, fileids2, fileids, ApplicationVariable.tokenInfo.access_token);
+                        projectModel.updateDrawsFinishedFlag(ProjectId, designDetailIds, partDetailIds, ApplicationVariable.tokenInfo.access_token);
                     }
                     catch
                     {
-                        sErrorMsg1 = MessageConstant.MESSAGE_I_222;
+                        finishErrorMsg = MessageConstant.MESSAGE_I_222;
                     }
                 }
 
@@ -965,7 +964,7 @@ namespace TorraLix
                     // files, and the message is used only to suppress the final success notice.
                     if (!CommonConstant.UPLOAD_SUCCESS_FLAG.Equals(returnstatu))
                     {
-                        sErrorMsg2 = MessageConstant.MESSAGE_I_223;
+                        uploadErrorMsg = MessageConstant.MESSAGE_I_223;
                     }
 
                     CommonConstant.processBarCurrentValue = CommonUtil.GetCurrentProcessValue(++iCurrent, iPhaseCount, CommonConstant.PROCESS_BAR_MAX_VALUE);
@@ -975,13 +974,13 @@ namespace TorraLix
                 // The tree is reloaded on this worker thread, using the lists packed by
                 // confirmButton_Click. loadData itself marshals only its ItemsSource changes onto
                 // the UI thread.
-                loadData(param4);
+                loadData(reloadParams);
 
                 // The success notice appears only if at least one progress step ran and neither
                 // the flag update nor any upload failed.
                 if (iCurrent > 0)
                 {
-                    if (sErrorMsg1.Length == 0 && sErrorMsg2.Length == 0)
+                    if (finishErrorMsg.Length == 0 && uploadErrorMsg.Length == 0)
                     {
                         MessageBox.Show(MessageConstant.MESSAGE_I_221);
                     }
@@ -1154,7 +1153,7 @@ namespace TorraLix
                 if (bError)
                 {
                     MessageBox.Show("获取参照关系异常");
-                    this.Dispatcher.Invoke((Action)(() => this.Close()));
+                    this.Dispatcher.Invoke(() => this.Close());
                 }
 
                 // Tree nodes are built only from the design list. Structure drawings in the part
@@ -1442,7 +1441,6 @@ namespace TorraLix
         private void CheckVerandNeedDownload(DesignFileListResultData dw)
         {
             string special_code = CommonUtil.objToStr(dw.specialtyCode);
-            string dwg_file_id = CommonUtil.objToStr(dw.dwgFileId);
             string dwgfilename = CommonUtil.objToStr(dw.dwgFileName);
 
             string path = CommonUtil.GetLocalDwgFilePath(dw.projectId, dw.projectPacketId, dw.projectSubitemId, special_code);
@@ -1656,31 +1654,31 @@ namespace TorraLix
                 List<DesignFileListResultData> designList = new List<DesignFileListResultData>();
                 List<DesignFileListResultData> partList = new List<DesignFileListResultData>();
 
-                GetSelectDwgList(partList, designList);
+                GetSelectDwgList(designList, partList);
 
-                string finished1 = GetFinishedIs(designList);
-                string finished2 = GetFinishedIs(partList);
-                List<DesignFileListResultData> uploadList = getNeedUploadList(designList, partList);
+                string finishedPartIds = GetFinishedIs(partList);
+                string finishedDesignIds = GetFinishedIs(designList);
+                List<DesignFileListResultData> uploadList = getNeedUploadList(partList, designList);
 
                 // Closing is blocked before the worker starts and re-enabled in finally once the
                 // modal progress dialog returns.
                 bAllowClosed = false;
                 // When nothing is finished or uploadable, the dialog is unlocked again without
                 // contacting the server.
-                if (finished1.Length > 0 || finished2.Length > 0 || uploadList.Count > 0)
+                if (finishedPartIds.Length > 0 || finishedDesignIds.Length > 0 || uploadList.Count > 0)
                 {
                     bNeedRefresh = true;
                     try
                     {
                         object[] param = new object[4];
-                        param[0] = finished1;
-                        param[1] = finished2;
+                        param[0] = finishedPartIds;
+                        param[1] = finishedDesignIds;
                         param[2] = uploadList;
 
                         object[] param2 = new object[6];
 
-                        param2[0] = designList;
-                        param2[1] = partList;
+                        param2[0] = partList;
+                        param2[1] = designList;
                         param2[2] = this.drawsIntoFinishedProductTree;
                         param2[3] = this.gRefInfoList;
                         param2[4] = this.gDwgFileList;

@@ -27,7 +27,7 @@ namespace TorraLix
         public string subitemTypeID;
         public List<XrefData> xrefDataList;//已选附着简图列表
         public string currentFileName;
-        public string selectSubitemID;//当前图纸ID
+        public string selectSubitemID;//选中的子项ID
         public IList selectReferDwgFileList;//选择附着的简图列表
         /// <summary>
         /// Read once, when the sub-item list loads, to pick the sub-item selected first.
@@ -52,7 +52,7 @@ namespace TorraLix
         /// Delegate type taking the list of attached drawings; it has the same shape as
         /// SetXrefDataGrid, so that method can be passed as one.
         /// </summary>
-        public delegate void SXDG(List<XrefData> lstXref);
+        public delegate void SetXrefDataGridHandler(List<XrefData> lstXref);
         /// <summary>
         /// 构造
         /// </summary>
@@ -301,9 +301,8 @@ namespace TorraLix
             if (!this.subitemID.Equals(""))
             {
                 string specialtyCode = CommonUtil.objToStr(file.specialtyCode);
-                string jpgFileName = CommonUtil.objToStr(file.dwgFileName);
-                string localFile1 = FileUtil.ToRealDirectory(CommonUtil.GetLocalDwgFilePath(packetID, this.packetID, this.subitemID, specialtyCode)) + jpgFileName;
-                retStr = localFile1;
+                string dwgFileName = CommonUtil.objToStr(file.dwgFileName);
+                retStr = FileUtil.ToRealDirectory(CommonUtil.GetLocalDwgFilePath(packetID, this.packetID, this.subitemID, specialtyCode)) + dwgFileName;
             }
             return retStr;
         }
@@ -547,18 +546,18 @@ namespace TorraLix
                     this.selectSubitemID = CommonUtil.objToStr(this.subitemsComboBox.SelectedValue);
 
                     //角度
-                    this.angle = double.Parse(this.rotationTextBox.Text.ToString());
+                    this.angle = double.Parse(this.rotationTextBox.Text);
 
                     //插入点
-                    double x = double.Parse(this.insertXTextBox.Text.ToString());
-                    double y = double.Parse(this.insertYTextBox.Text.ToString());
-                    double z = double.Parse(this.insertZTextBox.Text.ToString());
+                    double x = double.Parse(this.insertXTextBox.Text);
+                    double y = double.Parse(this.insertYTextBox.Text);
+                    double z = double.Parse(this.insertZTextBox.Text);
                     this.insPt = new Point3d(x, y, z);
 
                     //缩放比
-                    double sx = double.Parse(this.insertScaleXTextBox.Text.ToString());
-                    double sy = double.Parse(this.insertScaleYTextBox.Text.ToString());
-                    double sz = double.Parse(this.insertScaleZTextBox.Text.ToString());
+                    double sx = double.Parse(this.insertScaleXTextBox.Text);
+                    double sy = double.Parse(this.insertScaleYTextBox.Text);
+                    double sz = double.Parse(this.insertScaleZTextBox.Text);
                     this.scale3D = new Scale3d(sx, sy, sz);
 
                     //附着类型
