@@ -88,14 +88,13 @@ namespace TorraLix
         /// </summary>
         private bool AllowClose()
         {
-            bool isClose = this.LocalFileNameIsIllegal();
-            return isClose;
+            return this.FileNameIsLegal();
         }
         /// <summary>
         /// 检验文件名是否合法
         /// </summary>
         /// <returns></returns>
-        private bool LocalFileNameIsIllegal()
+        private bool FileNameIsLegal()
         {
             bool isClose = true;
             // An empty queue is refused, so confirming with no files keeps the dialog open.
@@ -315,7 +314,7 @@ namespace TorraLix
         /// 复制模版文件列表
         /// </summary>
         /// <returns></returns>
-        private List<TemplateInfo> CreateTemplateInfoWithEmptyFile(List<TemplateInfo> lsttemplate)
+        private List<TemplateInfo> CopyTemplateInfoList(List<TemplateInfo> lsttemplate)
         {
             List<TemplateInfo> myList = new List<TemplateInfo>();
             if (lsttemplate != null && lsttemplate.Count > 0)
@@ -342,7 +341,7 @@ namespace TorraLix
                 List<TemplateInfo> lsttemplate = (List<TemplateInfo>)ht[spCodes[0]];
                 if (lsttemplate != null && lsttemplate.Count > 0)
                 {
-                    List<TemplateInfo> myList = CreateTemplateInfoWithEmptyFile(lsttemplate);
+                    List<TemplateInfo> myList = CopyTemplateInfoList(lsttemplate);
                     DataTable ds = initTemplateTable(myList);
                     templeteListcomboBox.ItemsSource = ds.DefaultView;
                     templeteListcomboBox.DisplayMemberPath = "fileName";
