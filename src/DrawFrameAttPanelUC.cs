@@ -64,24 +64,24 @@ namespace TorraLix
         {
             // With no data list the panel stays empty, and getDrawframeAtts then returns null.
             if (drawFrameAttrDateList == null) return;
-            foreach (DrawframeAttribute draFrArrtj in attributeList)
+            foreach (DrawframeAttribute frameAttribute in attributeList)
             {
 
                 StackPanel hp = new StackPanel();
                 hp.Orientation = Orientation.Horizontal;
                 Label label = new Label();
-                label.Content = draFrArrtj.drawframeAttributeName+" : ";
+                label.Content = frameAttribute.drawframeAttributeName+" : ";
                 label.Margin= new Thickness(2,10,0,0);
                 label.MinWidth = 100; label.MinHeight = 30;
                 hp.Children.Add(label);
-                bool labelTemp = false;
+                bool hasValue = false;
                 // Every matching data entry adds its own editor, so a name that appears twice gets
                 // two editors in one row.
                 foreach (DrawFrameAttrDataForDwgFile dataAtt in drawFrameAttrDateList)
                 {
-                       if (draFrArrtj.drawframeAttributeName.Equals(dataAtt.attributeKey))
+                       if (frameAttribute.drawframeAttributeName.Equals(dataAtt.attributeKey))
                     {
-                        labelTemp = true;
+                        hasValue = true;
                         // Type 0 is plain text. Any other type is read as a JSON list of signers.
                         if (dataAtt.attributeType==0)
                         {
@@ -90,12 +90,12 @@ namespace TorraLix
                             tb.Tag = CommonUtil.objToStr(dataAtt.attributeKey);
                             tb.Width = 210; tb.Margin = new Thickness(3, 10, 0, 0);
                             hp.Children.Add(tb);
-                            if (draFrArrtj.drawframeAttributeName == "专业")
+                            if (frameAttribute.drawframeAttributeName == "专业")
                             {
                                 specialtyTextBox = tb;
                             }
                             // 设计阶段默认值给
-                            if (draFrArrtj.drawframeAttributeName == "设计阶段")
+                            if (frameAttribute.drawframeAttributeName == "设计阶段")
                             {
                                 SetDesignPhase(tb);
                             }
@@ -120,13 +120,13 @@ namespace TorraLix
                 
                 // Attributes with no stored value get a text box with a default. "出图时间1" gets the
                 // current year and month, dot-separated. "版号1" gets "1".
-                if (!labelTemp )
+                if (!hasValue )
                 {
                     TextBox tb = new TextBox();
                     tb.Width = 210; tb.Margin = new Thickness(3, 10, 0, 0);
                     // 默认的 空值 操作
-                    string draftname = draFrArrtj.drawframeAttributeName;
-                    if (draFrArrtj.drawframeAttributeName.Equals("比例")) {
+                    string draftname = frameAttribute.drawframeAttributeName;
+                    if (frameAttribute.drawframeAttributeName.Equals("比例")) {
                         // The scale and drawing number boxes are kept so they can be filled later.
                         // Scale is filled through the Scale setter.
                         this.scaleTextBox = tb;
@@ -140,7 +140,7 @@ namespace TorraLix
                         tb.Text = "";
                     }
                     // Tagged with the attribute name so pasted values can find this box by key.
-                    tb.Tag = CommonUtil.objToStr(draFrArrtj.drawframeAttributeName);
+                    tb.Tag = CommonUtil.objToStr(frameAttribute.drawframeAttributeName);
                     
                     hp.Children.Add(tb);
                 }
