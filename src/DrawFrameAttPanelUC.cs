@@ -193,7 +193,7 @@ namespace TorraLix
                             // Clearing ItemsSource first makes the ComboBox re-read the list. A
                             // plain List raises no change notification.
                             comb.ItemsSource = null;
-                            comb.ItemsSource = (System.Collections.IEnumerable)signatureList;
+                            comb.ItemsSource = signatureList;
                             comb.SelectedItem = user;
                         }
                     }

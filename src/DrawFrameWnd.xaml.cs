@@ -328,7 +328,7 @@ namespace TorraLix
                                 ComboBox comboBox = (ComboBox)element;
                                 string attValue = CommonUtil.objToStr(comboBox.Tag);
                                 if (attValue.Equals(attrName))
-                                    attrValue = (SignatureUser)comboBox.SelectedItem;
+                                    attrValue = comboBox.SelectedItem;
                                     
                             }
                         }
@@ -739,7 +739,7 @@ namespace TorraLix
                             {
                                 // The scale combo is updated only for a known scale text, and
                                 // unknown values leave it unchanged.
-                                if (cobScale.Items.Contains(textBox.Text.ToString()))
+                                if (cobScale.Items.Contains(textBox.Text))
                                     cobScale.SelectedItem = mPickedAttsDict[textBox.Tag.ToString()];
                             }
                         }

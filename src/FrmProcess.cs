@@ -42,11 +42,11 @@ namespace TorraLix
                 // Clamped because ProgressBar.Value throws when set above Maximum.
                 if (ipos > CommonConstant.PROCESS_BAR_MAX_VALUE)
                 {
-                    this.progressBar1.Value = Convert.ToInt32(CommonConstant.PROCESS_BAR_MAX_VALUE);
+                    this.progressBar1.Value = CommonConstant.PROCESS_BAR_MAX_VALUE;
                 }
                 else
                 {
-                    this.progressBar1.Value = Convert.ToInt32(ipos);
+                    this.progressBar1.Value = ipos;
                 }
             }
         }
@@ -73,7 +73,7 @@ namespace TorraLix
         {
             this.Text = this.caption;
             this.progressBar1.Minimum = 0;
-            this.progressBar1.Maximum = Convert.ToInt32(CommonConstant.PROCESS_BAR_MAX_VALUE);
+            this.progressBar1.Maximum = CommonConstant.PROCESS_BAR_MAX_VALUE;
             // Started in Load, after the window handle exists, so the Invoke calls from the thread
             // have a target.
             Thread awThread = new Thread(SleepT);
@@ -92,8 +92,8 @@ namespace TorraLix
                 // is set.
                 while (true)
                 {
-                    Thread.Sleep(Convert.ToInt32(CommonConstant.PROCESS_BAR_SLEEP_INTERVAL));
-                    SetProcessPos(Convert.ToInt32(CommonConstant.processBarCurrentValue));
+                    Thread.Sleep(CommonConstant.PROCESS_BAR_SLEEP_INTERVAL);
+                    SetProcessPos(CommonConstant.processBarCurrentValue);
                     if (CommonConstant.processBarCurrentValue >= CommonConstant.PROCESS_BAR_MAX_VALUE)
                     {
                         break;
