@@ -303,9 +303,9 @@ namespace TorraLix
                 
                 Hashtable drawFrameAttrNameAndContentMap = new Hashtable();
                 UIElementCollection itemsControl = attUC.Children;
-                foreach (DrawframeAttribute sno in attributeList)
+                foreach (DrawframeAttribute attribute in attributeList)
                 {
-                    string attrName = sno.drawframeAttributeName;
+                    string attrName = attribute.drawframeAttributeName;
                     Object attrValue = null;
                     foreach (UIElement item in itemsControl)
                     {
@@ -477,9 +477,8 @@ namespace TorraLix
         /// <returns></returns>
         private List<DrawFrame> getDrawFrameList()
         {
-            DrawFrameModel drawFrame = new DrawFrameModel();
-            List<DrawFrame> drawFrameAttr = drawFrame.getDrawFrameAndAttributeList(ApplicationVariable.tokenInfo.access_token, false);
-            return drawFrameAttr;
+            DrawFrameModel model = new DrawFrameModel();
+            return model.getDrawFrameAndAttributeList(ApplicationVariable.tokenInfo.access_token, false);
         }
 
         /// <summary>
