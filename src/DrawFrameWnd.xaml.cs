@@ -490,9 +490,9 @@ namespace TorraLix
             // Formal frames are those whose names start with one prefix and small frames another.
             // Any other type leaves the list as it was.
             if (mDrawFrameType == DrawFrameType.kFormal)
-                drawFramelistView.ItemsSource = drawFrameList.Where(a => a.drawframeFileName.StartsWith("正式图"));
+                drawFramelistView.ItemsSource = drawFrameList.Where(a => a.drawframeFileName.StartsWith(CommonConstant.DRAW_FORMALVIEW_KEY));
             if (mDrawFrameType == DrawFrameType.kSmall)
-                drawFramelistView.ItemsSource = drawFrameList.Where(a => a.drawframeFileName.StartsWith("C"));
+                drawFramelistView.ItemsSource = drawFrameList.Where(a => a.drawframeFileName.StartsWith(CommonConstant.DRAW_INFORMAL_LIST_KEY));
 
             drawFrameNameLabel.Content = "";
             return drawFrameList;
