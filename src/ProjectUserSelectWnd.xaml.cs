@@ -62,7 +62,7 @@ namespace TorraLix
         /// Fills the user combo box from the project member list. When the list is null or empty
         /// the box is left without items, so a later confirm yields an empty id.
         /// </summary>
-        private void bindComboxProgram(UserInfoListRequestData uird)
+        private void bindUserComboBox(UserInfoListRequestData uird)
         {
             // Reads uird.data without a null check, so a response without data throws and is
             // passed to the exception reporter.
@@ -127,7 +127,7 @@ namespace TorraLix
                 // A network failure surfaces as WebException and is wrapped in BaseException
                 // before reporting; the window stays open with an empty list.
                 UserInfoListRequestData uird = projectModel.getProjectUserList(this.projectId, this.packageId, this.spCode, ApplicationVariable.tokenInfo.access_token);
-                bindComboxProgram(uird);
+                bindUserComboBox(uird);
             }
             catch (WebException ex1)
             {

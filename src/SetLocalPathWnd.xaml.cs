@@ -181,10 +181,10 @@ namespace TorraLix
                     System.Windows.MessageBox.Show(MessageConstant.MESSAGE_I_007);
                     return;
                 }
-                IniManageModel framework = new IniManageModel();
+                IniManageModel iniManageModel = new IniManageModel();
                 // The path is written through IniManageModel and is also kept in
                 // ApplicationVariable.workSpace for the running session.
-                framework.SetWorkSpace(_localPath);
+                iniManageModel.SetWorkSpace(_localPath);
                 ApplicationVariable.workSpace = _localPath;
                 // Must be set before DialogResult = true, because that triggers Closing, which
                 // would otherwise cancel the close.

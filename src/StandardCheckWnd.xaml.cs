@@ -209,14 +209,14 @@ namespace TorraLix
         {
             bError = false;
             resultList.Clear();
-            ProjectModel lien = new ProjectModel();
+            ProjectModel projectModel = new ProjectModel();
             List<FileIDandName> tmpResultList = new List<FileIDandName>();
             if (fileNames == null || fileNames.Count == 0)
             {
                 return;
             }
             try {
-                tmpResultList = lien.GetFileIDByFileName(projectId, packageId, fileNames, CDCS_Static.ApplicationVariable.tokenInfo.access_token);
+                tmpResultList = projectModel.GetFileIDByFileName(projectId, packageId, fileNames, CDCS_Static.ApplicationVariable.tokenInfo.access_token);
 
                 if (tmpResultList != null)
                 {
