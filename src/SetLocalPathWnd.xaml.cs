@@ -68,8 +68,7 @@ namespace TorraLix
         /// </summary>
         private string getPath()
         {
-            string _localPath = this.localPathTextBox.Text;
-            return CommonUtil.Trim(_localPath);
+            return CommonUtil.Trim(this.localPathTextBox.Text);
         }
 
         /// <summary>

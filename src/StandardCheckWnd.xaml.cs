@@ -646,8 +646,7 @@ namespace TorraLix
         {
             List<string> idList = GetIDList(needUploadList);
             RefRelationManage rrManage = new RefRelationManage();
-            List<RefMainDrawData> refMainDrawDataList=rrManage.GetRefRelation(projectid, packageid, idList);
-            return refMainDrawDataList;
+            return rrManage.GetRefRelation(projectid, packageid, idList);
         }
 
         /// <summary>
