@@ -151,7 +151,7 @@ namespace TorraLix
             try
             {
                 this.userId = CommonUtil.objToStr(this.userComboBox.SelectedValue);
-                this.userName = CommonUtil.objToStr(this.userComboBox.Text); ;
+                this.userName = CommonUtil.objToStr(this.userComboBox.Text);
                 // Setting DialogResult to true makes ShowDialog return true to the caller.
                 this.DialogResult = true;
                 this.Close();

@@ -111,7 +111,7 @@ namespace TorraLix
                 //判断输入的文件名是否为*.dwg
                 if (!".dwg".Equals(System.IO.Path.GetExtension(this.TargetFileName), StringComparison.OrdinalIgnoreCase))
                 {
-                    this.txtErrInfo.Text = CDCS_Static.MessageConstant.MESSAGE_I_035; ;
+                    this.txtErrInfo.Text = CDCS_Static.MessageConstant.MESSAGE_I_035;
                     return;
                 }
 
