@@ -303,9 +303,9 @@ namespace TorraLix
                 
                 Hashtable drawFrameAttrNameAndContentMap = new Hashtable();
                 UIElementCollection itemsControl = attUC.Children;
-                foreach (DrawframeAttribute sno in attributeList)
+                foreach (DrawframeAttribute attribute in attributeList)
                 {
-                    string attrName = sno.drawframeAttributeName;
+                    string attrName = attribute.drawframeAttributeName;
                     Object attrValue = null;
                     foreach (UIElement item in itemsControl)
                     {
@@ -328,7 +328,7 @@ namespace TorraLix
                                 ComboBox comboBox = (ComboBox)element;
                                 string attValue = CommonUtil.objToStr(comboBox.Tag);
                                 if (attValue.Equals(attrName))
-                                    attrValue = (SignatureUser)comboBox.SelectedItem;
+                                    attrValue = comboBox.SelectedItem;
                                     
                             }
                         }
@@ -477,9 +477,8 @@ namespace TorraLix
         /// <returns></returns>
         private List<DrawFrame> getDrawFrameList()
         {
-            DrawFrameModel drawFrame = new DrawFrameModel();
-            List<DrawFrame> drawFrameAttr = drawFrame.getDrawFrameAndAttributeList(ApplicationVariable.tokenInfo.access_token, false);
-            return drawFrameAttr;
+            DrawFrameModel model = new DrawFrameModel();
+            return model.getDrawFrameAndAttributeList(ApplicationVariable.tokenInfo.access_token, false);
         }
 
         /// <summary>
@@ -491,9 +490,9 @@ namespace TorraLix
             // Formal frames are those whose names start with one prefix and small frames another.
             // Any other type leaves the list as it was.
             if (mDrawFrameType == DrawFrameType.kFormal)
-                drawFramelistView.ItemsSource = drawFrameList.Where(a => a.drawframeFileName.StartsWith("正式图"));
+                drawFramelistView.ItemsSource = drawFrameList.Where(a => a.drawframeFileName.StartsWith(CommonConstant.DRAW_FORMALVIEW_KEY));
             if (mDrawFrameType == DrawFrameType.kSmall)
-                drawFramelistView.ItemsSource = drawFrameList.Where(a => a.drawframeFileName.StartsWith("C"));
+                drawFramelistView.ItemsSource = drawFrameList.Where(a => a.drawframeFileName.StartsWith(CommonConstant.DRAW_INFORMAL_LIST_KEY));
 
             drawFrameNameLabel.Content = "";
             return drawFrameList;
@@ -739,7 +738,7 @@ namespace TorraLix
                             {
                                 // The scale combo is updated only for a known scale text, and
                                 // unknown values leave it unchanged.
-                                if (cobScale.Items.Contains(textBox.Text.ToString()))
+                                if (cobScale.Items.Contains(textBox.Text))
                                     cobScale.SelectedItem = mPickedAttsDict[textBox.Tag.ToString()];
                             }
                         }
