@@ -41,7 +41,6 @@ namespace CDCS_Static
         /// </summary>
         public const string ATTR_PROFESSIONAL_MAIN_LEADER_CODE = "RD008";
         public const string ATTR_PROFESSIONAL_MINOR_LEADER_CODE = "RD021";
-        public const string DRAW_FRAME_FOLD = "DRAWFRAME";
         /// <summary>
         /// 目录的比例：比例文字 → 插入图框的比例
         /// </summary>

@@ -170,7 +170,7 @@ namespace CDCS_Util
         /// </summary>
         public static string GetLocalStandardDrawFramePath()
         {
-            return FileUtil.ToRealDirectory(ApplicationVariable.workSpace) + CommonConstant.NAS_STANDARD_FOLD + "\\" + CommonConstant.DRAW_FRAME_FOLD + "\\";
+            return FileUtil.ToRealDirectory(ApplicationVariable.workSpace) + CommonConstant.NAS_STANDARD_FOLD + "\\" + CommonConstant.NAS_STANDARD_DRAWFRAME_FOLD + "\\";
         }
 
         /// <summary>
