@@ -9,7 +9,7 @@ namespace CDCS_Util
     /// </summary>
     public class BaseException : Exception
     {
-        public BaseException(WebException ex) : this(ex, 0)
+        public BaseException(WebException ex) : this(ex, ERROR_CODE.NetWorkError)
         {
         }
 
