@@ -1,4 +1,4 @@
 namespace TorraLix.Entity.ProjectDynamicInputData
 {
-    // 项目动态输入数据的命名空间（MainPage.6引用）；目前没有成员
+    // 项目动态输入数据的命名空间（MainPage引用）；目前没有成员
 }

@@ -1,4 +1,4 @@
 namespace TorraLix.Entity.UploadFileListView
 {
-    // 上传文件一览的命名空间（MainPage.6引用）；目前没有成员
+    // 上传文件一览的命名空间（MainPage引用）；目前没有成员
 }

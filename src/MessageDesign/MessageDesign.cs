@@ -1,4 +1,4 @@
 namespace TorraLix.MessageDesign
 {
-    // 消息设计的命名空间（MainPage.6引用）；目前没有成员
+    // 消息设计的命名空间（MainPage引用）；目前没有成员
 }
