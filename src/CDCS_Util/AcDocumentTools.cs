@@ -15,7 +15,7 @@ namespace CDCS_Util
         private const string CURRENT_DWG_VERSION = "AC1032";
 
         /// <summary>
-        /// DWG的版本是否高于当前AutoCAD：Item1为null时无法判断，Item2为提示信息
+        /// DWG的版本是否高于当前AutoCAD：Item1为null时无法判断，Item2为提示信息；否则Item2为DWG的版本
         /// </summary>
         public static Tuple<bool?, string> IsDwgVersionHigherThanCurrent(string dwgPath)
         {
