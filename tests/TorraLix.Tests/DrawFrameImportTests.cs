@@ -13,7 +13,7 @@ using Xunit;
 namespace TorraLix.Tests
 {
     /// <summary>
-    /// Frames, standard check, DWG import and the local reference relations (issue 5).
+    /// Frames, standard check, DWG import and the local reference relations.
     /// </summary>
     [Collection("server")]
     public class DrawFrameImportTests
@@ -24,12 +24,12 @@ namespace TorraLix.Tests
         {
             this.server = server;
             server.Login();
-            ApplicationVariable.workSpace = Path.Combine(server.Root, "work5");
+            ApplicationVariable.workSpace = Path.Combine(server.Root, "workImport");
         }
 
         private string LocalFile(string name, string text)
         {
-            string path = Path.Combine(server.Root, "src5", name);
+            string path = Path.Combine(server.Root, "import", name);
             Directory.CreateDirectory(Path.GetDirectoryName(path));
             File.WriteAllText(path, text);
             return path;
@@ -105,7 +105,7 @@ namespace TorraLix.Tests
             Assert.Equal("导入图.dwg", record.dwgFileName);
             Assert.Equal(FileUtil.GetFileMD5(local), record.md5History[0]);
             Assert.Equal(2, record.partsFlag);
-            string back = Path.Combine(server.Root, "back5", "导入图.dwg");
+            string back = Path.Combine(server.Root, "back", "导入图.dwg");
             new UtilModel().DownloadDwgFile(new[] { CommonUtil.GetServerDwgFileUrl("P001", "PK001", "S002", "JG") + CommonUtil.GetServerDwgFileName(id, 1, 0) }, new[] { back });
             Assert.Equal(File.ReadAllBytes(source), File.ReadAllBytes(back));
 

@@ -15,7 +15,7 @@ using Xunit;
 namespace TorraLix.Tests
 {
     /// <summary>
-    /// Drawings that keep what they hold: frames, plots, the standard check and binding (issue 12).
+    /// Drawings that keep what they hold: frames, plots, the standard check and binding.
     /// </summary>
     [Collection("server")]
     public class DrawingTests
@@ -26,7 +26,7 @@ namespace TorraLix.Tests
         {
             this.server = server;
             server.Login();
-            ApplicationVariable.workSpace = Path.Combine(server.Root, "work12");
+            ApplicationVariable.workSpace = Path.Combine(server.Root, "workDrawing");
         }
 
         /// <summary>
@@ -73,7 +73,7 @@ namespace TorraLix.Tests
         [Fact]
         public void EachFrameIsPlottedToItsOwnPdfHoldingItsDrawCode()
         {
-            BatchPlotFactory factory = new BatchPlotFactory { TargetPath = Path.Combine(server.Root, "pdf12") + Path.DirectorySeparatorChar };
+            BatchPlotFactory factory = new BatchPlotFactory { TargetPath = Path.Combine(server.Root, "plots") + Path.DirectorySeparatorChar };
             Directory.CreateDirectory(factory.TargetPath);
             string[] ids = { "DF601", "DF602" };
             foreach (string id in ids)
@@ -116,7 +116,7 @@ namespace TorraLix.Tests
         [Fact]
         public void ADrawingIsBoundWithItsReferenceFoundBesideIt()
         {
-            string folder = Path.Combine(server.Root, "bind12") + Path.DirectorySeparatorChar;
+            string folder = Path.Combine(server.Root, "bind") + Path.DirectorySeparatorChar;
             string main = Download("DF601", folder + "结施-01.dwg");
             Assert.Equal("梁构件", Assert.Single(CADUtil.GetDwgXrefFielList(main)).xrefName);
             Assert.Equal("参照文件未找到：梁构件", CADUtil.BindXrefFiles(main, folder + "out.dwg", DwgVersion.AC1027));

@@ -98,7 +98,7 @@ namespace TorraLix.Tests
         /// <summary>Registers a drawing of S002/JG as the new-drawing job does.</summary>
         private (string id, string relation, string local) Register(string name, bool upload)
         {
-            string local = Path.Combine(server.Root, "mp8", name);
+            string local = Path.Combine(server.Root, "register", name);
             Directory.CreateDirectory(Path.GetDirectoryName(local));
             File.WriteAllText(local, name + " v1");
             Hashtable fields = new Hashtable

@@ -21,7 +21,7 @@ namespace TorraLix.Tests
 
         public SaveAndSignTests(ServerFixture server)
         {
-            ApplicationVariable.workSpace = Path.Combine(server.Root, "work12s");
+            ApplicationVariable.workSpace = Path.Combine(server.Root, "workSave");
             folder = CommonUtil.GetLocalDwgFilePath("P001", "PK001", "S001", "JG");
             Directory.CreateDirectory(FileUtil.ToLocalPath(folder));
         }

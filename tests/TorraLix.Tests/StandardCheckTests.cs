@@ -20,7 +20,7 @@ namespace TorraLix.Tests
         {
             this.server = server;
             server.Login();
-            ApplicationVariable.workSpace = Path.Combine(server.Root, "work8c");
+            ApplicationVariable.workSpace = Path.Combine(server.Root, "workCheck");
         }
 
         private static DesignFileListResultData Dwg(string id, int partsFlag, params string[] md5History)
