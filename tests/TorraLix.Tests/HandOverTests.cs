@@ -5,13 +5,13 @@ using Xunit;
 
 namespace TorraLix.Tests
 {
-    /// <summary>Slips seen on the jobs' paths, through the models that carry their mends.</summary>
+    /// <summary>Hand-over (提资) of a drawing through ProvideModel.</summary>
     [Collection("server")]
-    public class SlipTests
+    public class HandOverTests
     {
         private readonly ServerFixture server;
 
-        public SlipTests(ServerFixture server)
+        public HandOverTests(ServerFixture server)
         {
             this.server = server;
             server.Login();
