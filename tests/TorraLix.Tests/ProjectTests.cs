@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using CDCD_JasonSerielData;
 using CDCS_Model;
+using CDCS_Static;
 using CDCS_Util;
 using Xunit;
 
@@ -33,9 +34,9 @@ namespace TorraLix.Tests
             ProjectModel model = new ProjectModel();
             Assert.Equal(new[] { "U001", "U002" }, model.getProjectUserList("P001", "PK001", "JG", server.Token).data.LIST.Select(u => u.userId));
             Assert.Equal(new[] { "李四" }, model.getProjectUserList("P001", "PK001", "JZ", server.Token).data.LIST.Select(u => u.userName));
-            Assert.Equal("1000", model.updDWGDesigner("P001", new[] { "D302" }, "U001", "张三", server.Token).code);
-            Assert.Equal("1000", model.updDWGDesigner("P001", new[] { "D302" }, "U002", "李四", server.Token).code);
-            Assert.NotEqual("1000", model.updDWGDesigner("P001", new[] { "D302", "NONE" }, "U001", "张三", server.Token).code);
+            Assert.Equal(CommonConstant.REQ_STATUS_CODE_OK, model.updDWGDesigner("P001", new[] { "D302" }, "U001", "张三", server.Token).code);
+            Assert.Equal(CommonConstant.REQ_STATUS_CODE_OK, model.updDWGDesigner("P001", new[] { "D302" }, "U002", "李四", server.Token).code);
+            Assert.NotEqual(CommonConstant.REQ_STATUS_CODE_OK, model.updDWGDesigner("P001", new[] { "D302", "NONE" }, "U001", "张三", server.Token).code);
         }
 
         [Fact]
