@@ -222,7 +222,7 @@ namespace TorraLix.Com
             }
             catch (System.Net.WebException ex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(ex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(ex, ERROR_CODE.NetWorkError));
             }
             catch (System.Exception ex)
             {

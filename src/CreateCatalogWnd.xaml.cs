@@ -350,7 +350,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webex, ERROR_CODE.NetWorkError));
                 retList = null;
             }
             catch (System.Exception ex)
@@ -669,7 +669,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webex, ERROR_CODE.NetWorkError));
             }
             catch (System.Exception ex)
             {
@@ -706,7 +706,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webex, ERROR_CODE.NetWorkError));
             }
             catch (System.Exception ex)
             {
@@ -732,7 +732,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webex, ERROR_CODE.NetWorkError));
             }
             catch (System.Exception ex)
             {
@@ -778,7 +778,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webex, ERROR_CODE.NetWorkError));
             }
             catch (System.Exception ex)
             {
@@ -809,7 +809,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webex, ERROR_CODE.NetWorkError));
             }
             catch (System.Exception ex)
             {
@@ -837,7 +837,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webex, ERROR_CODE.NetWorkError));
             }
             catch (System.Exception ex)
             {
@@ -865,7 +865,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webex, ERROR_CODE.NetWorkError));
             }
             catch (System.Exception ex)
             {
@@ -927,7 +927,7 @@ namespace TorraLix
                 }
                 catch (System.Net.WebException webex)
                 {
-                    ExceptionUtil.ExceptionExport(new BaseException(webex, 0));
+                    ExceptionUtil.ExceptionExport(new BaseException(webex, ERROR_CODE.NetWorkError));
                 }
                 catch (System.Exception ex)
                 {
@@ -978,7 +978,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webex, ERROR_CODE.NetWorkError));
             }
             catch (System.Exception ex)
             {
@@ -1027,7 +1027,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webex, ERROR_CODE.NetWorkError));
             }
             catch (System.Exception ex)
             {
@@ -1050,7 +1050,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webex, ERROR_CODE.NetWorkError));
             }
             catch (System.Exception ex)
             {
@@ -1107,7 +1107,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webex, ERROR_CODE.NetWorkError));
             }
             catch (System.Exception ex)
             {
@@ -1129,7 +1129,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webex, ERROR_CODE.NetWorkError));
                 return "1:1";
             }
             catch (System.Exception ex)
@@ -1160,7 +1160,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webex, ERROR_CODE.NetWorkError));
                 return new List<DwgFileWithDrawCode>();
             }
             catch (System.Exception ex)
@@ -1184,7 +1184,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webex, ERROR_CODE.NetWorkError));
                 return null;
             }
             catch (System.Exception ex)
@@ -1207,7 +1207,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webex, ERROR_CODE.NetWorkError));
                 return "";
             }
             catch (System.Exception ex)
@@ -1229,7 +1229,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webex, ERROR_CODE.NetWorkError));
                 return "";
             }
             catch (System.Exception ex)

@@ -50,7 +50,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException wex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(wex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(wex, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -216,7 +216,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException wex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(wex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(wex, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -304,7 +304,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException wex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(wex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(wex, ERROR_CODE.NetWorkError));
                 return false;
             }
             catch (Exception ex)
@@ -454,7 +454,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException wex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(wex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(wex, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -473,7 +473,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException wex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(wex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(wex, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -502,7 +502,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException wex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(wex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(wex, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -523,7 +523,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException wex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(wex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(wex, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -546,7 +546,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException wex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(wex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(wex, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -569,7 +569,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException wex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(wex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(wex, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -605,7 +605,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException wex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(wex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(wex, ERROR_CODE.NetWorkError));
                 return null;
             }
             catch (Exception ex)
@@ -638,7 +638,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException wex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(wex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(wex, ERROR_CODE.NetWorkError));
                 return false;
             }
             catch (Exception ex)
@@ -657,7 +657,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException wex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(wex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(wex, ERROR_CODE.NetWorkError));
                 return (int)ImportDrawType.NotParts;
             }
             catch (Exception ex)

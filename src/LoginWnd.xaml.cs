@@ -80,7 +80,7 @@ namespace TorraLix
             }
             catch (WebException ex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(ex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(ex, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -153,7 +153,7 @@ namespace TorraLix
             }
             catch (WebException ex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(ex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(ex, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -184,7 +184,7 @@ namespace TorraLix
             }
             catch (WebException ex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(ex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(ex, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {

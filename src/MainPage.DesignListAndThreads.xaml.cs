@@ -559,7 +559,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException exWeb)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(exWeb, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(exWeb, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -705,7 +705,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException exWeb)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(exWeb, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(exWeb, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -792,7 +792,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException exWeb)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(exWeb, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(exWeb, ERROR_CODE.NetWorkError));
 
                 return null;
             }
@@ -932,7 +932,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException exWeb)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(exWeb, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(exWeb, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -1075,7 +1075,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException exWeb)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(exWeb, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(exWeb, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -1163,7 +1163,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException exWeb)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(exWeb, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(exWeb, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {

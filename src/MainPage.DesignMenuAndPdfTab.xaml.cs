@@ -175,7 +175,7 @@ namespace TorraLix
             {
                 // Network errors are wrapped with code 0 before export. Every other error is
                 // exported as it stands.
-                ExceptionUtil.ExceptionExport(new BaseException(webExc, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webExc, ERROR_CODE.NetWorkError));
             }
             catch (Exception exc)
             {
@@ -241,7 +241,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webExc)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webExc, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webExc, ERROR_CODE.NetWorkError));
             }
             catch (Exception exc)
             {
@@ -297,7 +297,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webExc)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webExc, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webExc, ERROR_CODE.NetWorkError));
             }
             catch (Exception exc)
             {
@@ -316,7 +316,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webExc)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webExc, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webExc, ERROR_CODE.NetWorkError));
             }
             catch (Exception exc)
             {
@@ -407,7 +407,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webExc)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webExc, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webExc, ERROR_CODE.NetWorkError));
             }
             catch (Exception exc)
             {
@@ -445,7 +445,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webExc)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webExc, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webExc, ERROR_CODE.NetWorkError));
             }
             catch (Exception exc)
             {
@@ -523,7 +523,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webExc)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webExc, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webExc, ERROR_CODE.NetWorkError));
             }
             catch (Exception exc)
             {
@@ -555,7 +555,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webExc)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webExc, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webExc, ERROR_CODE.NetWorkError));
             }
             catch (Exception exc)
             {
@@ -742,7 +742,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webExc)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webExc, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webExc, ERROR_CODE.NetWorkError));
             }
             catch (Exception exc)
             {
@@ -758,7 +758,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webExc)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webExc, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webExc, ERROR_CODE.NetWorkError));
             }
             catch (Exception exc)
             {
@@ -788,7 +788,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webExc)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webExc, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webExc, ERROR_CODE.NetWorkError));
             }
             catch (Exception exc)
             {
@@ -818,7 +818,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webExc)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webExc, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webExc, ERROR_CODE.NetWorkError));
             }
             catch (Exception exc)
             {
@@ -838,7 +838,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webExc)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webExc, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webExc, ERROR_CODE.NetWorkError));
             }
             catch (Exception exc)
             {
@@ -869,7 +869,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webExc)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webExc, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webExc, ERROR_CODE.NetWorkError));
             }
             catch (Exception exc)
             {
@@ -893,7 +893,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webExc)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webExc, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webExc, ERROR_CODE.NetWorkError));
             }
             catch (Exception exc)
             {
@@ -926,7 +926,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webExc)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webExc, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webExc, ERROR_CODE.NetWorkError));
             }
             catch (Exception exc)
             {
@@ -951,7 +951,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webExc)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webExc, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webExc, ERROR_CODE.NetWorkError));
             }
             catch (Exception exc)
             {
@@ -993,7 +993,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webExc)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webExc, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webExc, ERROR_CODE.NetWorkError));
             }
             catch (Exception exc)
             {

@@ -273,7 +273,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException wex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(wex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(wex, ERROR_CODE.NetWorkError));
             }
             catch (Exception e)
             {
@@ -304,7 +304,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException wex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(wex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(wex, ERROR_CODE.NetWorkError));
             }
             catch (Exception e)
             {
@@ -995,7 +995,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException wex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(wex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(wex, ERROR_CODE.NetWorkError));
                 return;
             }
             catch (Exception e)
@@ -1025,7 +1025,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException wex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(wex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(wex, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {

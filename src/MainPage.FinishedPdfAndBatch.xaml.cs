@@ -177,7 +177,7 @@ namespace TorraLix
                 }
                 catch (WebException ex)
                 {
-                    ExceptionUtil.ExceptionExport(new BaseException(ex, 0));
+                    ExceptionUtil.ExceptionExport(new BaseException(ex, ERROR_CODE.NetWorkError));
                 }
                 catch (Exception ex)
                 {
@@ -451,7 +451,7 @@ namespace TorraLix
             }
             catch (WebException ex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(ex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(ex, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -485,7 +485,7 @@ namespace TorraLix
             }
             catch (WebException ex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(ex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(ex, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {

@@ -42,7 +42,7 @@ namespace TorraLix
             {
                 // WebException is wrapped in BaseException with code 0 before it is reported.
                 // Every handler in this panel does the same.
-                ExceptionUtil.ExceptionExport(new BaseException(ex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(ex, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -60,7 +60,7 @@ namespace TorraLix
             }
             catch (WebException ex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(ex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(ex, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -79,7 +79,7 @@ namespace TorraLix
             }
             catch (WebException ex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(ex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(ex, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -97,7 +97,7 @@ namespace TorraLix
             }
             catch (WebException ex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(ex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(ex, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -115,7 +115,7 @@ namespace TorraLix
             }
             catch (WebException ex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(ex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(ex, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -133,7 +133,7 @@ namespace TorraLix
             }
             catch (WebException ex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(ex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(ex, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -255,7 +255,7 @@ namespace TorraLix
             }
             catch (WebException ex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(ex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(ex, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -280,7 +280,7 @@ namespace TorraLix
             }
             catch (WebException ex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(ex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(ex, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -299,7 +299,7 @@ namespace TorraLix
             }
             catch(WebException ex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(ex,0));
+                ExceptionUtil.ExceptionExport(new BaseException(ex, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -396,7 +396,7 @@ namespace TorraLix
             }
             catch (WebException ex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(ex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(ex, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -440,7 +440,7 @@ namespace TorraLix
             }
             catch (WebException ex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(ex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(ex, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -459,7 +459,7 @@ namespace TorraLix
             }
             catch (WebException ex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(ex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(ex, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -699,7 +699,7 @@ namespace TorraLix
             }
             catch (WebException ex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(ex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(ex, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -774,7 +774,7 @@ namespace TorraLix
             }
             catch (WebException ex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(ex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(ex, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -837,7 +837,7 @@ namespace TorraLix
             }
             catch (WebException ex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(ex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(ex, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -1068,7 +1068,7 @@ namespace TorraLix
             }
             catch (WebException ex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(ex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(ex, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {

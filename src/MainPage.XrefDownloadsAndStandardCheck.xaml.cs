@@ -357,7 +357,7 @@ namespace TorraLix
                 // Any failure sets bError and leaves resultList empty or partly filled; the
                 // exception is logged, not rethrown.
                 bError = true;
-                ExceptionUtil.ExceptionExport(new BaseException(ex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(ex, ERROR_CODE.NetWorkError));
             }
             catch (System.Exception ex)
             {
@@ -668,7 +668,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException ex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(ex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(ex, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {

@@ -69,7 +69,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webEx)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webEx, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webEx, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -205,7 +205,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webEx)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webEx, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webEx, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -264,7 +264,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webEx)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webEx, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webEx, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -295,7 +295,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webEx)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webEx, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webEx, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -332,7 +332,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webEx)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webEx, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webEx, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -407,7 +407,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webEx)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webEx, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webEx, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -434,7 +434,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webEx)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webEx, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webEx, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -465,7 +465,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webEx)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webEx, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webEx, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -494,7 +494,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webEx)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webEx, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webEx, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -526,7 +526,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webEx)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webEx, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webEx, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -555,7 +555,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webEx)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webEx, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webEx, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -585,7 +585,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webEx)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webEx, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webEx, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -614,7 +614,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webEx)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webEx, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webEx, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -642,7 +642,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webEx)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webEx, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webEx, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -667,7 +667,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webEx)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webEx, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webEx, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -690,7 +690,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webEx)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webEx, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webEx, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -710,7 +710,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webEx)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webEx, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webEx, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -730,7 +730,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webEx)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webEx, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webEx, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -751,7 +751,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webEx)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webEx, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webEx, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -788,7 +788,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webEx)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webEx, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webEx, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {

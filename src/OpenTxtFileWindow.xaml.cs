@@ -26,7 +26,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException wex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(wex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(wex, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -87,7 +87,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException wex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(wex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(wex, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -103,7 +103,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException wex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(wex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(wex, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {

@@ -39,7 +39,7 @@ namespace TorraLix
             }
             catch (WebException ex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(ex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(ex, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -156,7 +156,7 @@ namespace TorraLix
             }
             catch (WebException ex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(ex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(ex, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -226,7 +226,7 @@ namespace TorraLix
             }
             catch (WebException ex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(ex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(ex, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -250,7 +250,7 @@ namespace TorraLix
             }
             catch (WebException ex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(ex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(ex, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -296,7 +296,7 @@ namespace TorraLix
             }
             catch (WebException ex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(ex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(ex, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -318,7 +318,7 @@ namespace TorraLix
             }
             catch (WebException ex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(ex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(ex, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -334,7 +334,7 @@ namespace TorraLix
             }
             catch (WebException ex)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(ex, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(ex, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {

@@ -64,7 +64,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webE)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webE, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webE, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -97,7 +97,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webE)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webE, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webE, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -119,7 +119,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webE)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webE, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webE, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -141,7 +141,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webE)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webE, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webE, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -178,7 +178,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webE)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webE, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webE, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -212,7 +212,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webE)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webE, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webE, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -394,7 +394,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webE)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webE, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webE, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -420,7 +420,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webE)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webE, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webE, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -472,7 +472,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webE)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webE, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webE, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -498,7 +498,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webE)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webE, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webE, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -520,7 +520,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webE)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webE, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webE, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
@@ -575,7 +575,7 @@ namespace TorraLix
             }
             catch (System.Net.WebException webE)
             {
-                ExceptionUtil.ExceptionExport(new BaseException(webE, 0));
+                ExceptionUtil.ExceptionExport(new BaseException(webE, ERROR_CODE.NetWorkError));
             }
             catch (Exception ex)
             {
