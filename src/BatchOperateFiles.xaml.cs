@@ -174,9 +174,7 @@ namespace TorraLix
         }
         private string CteatePDFTargetName(DownPDFData pdfNode)
         {
-            string targetFileName = "";
-            targetFileName = pdfNode.pdfFileName;
-            return targetFileName;
+            return pdfNode.pdfFileName;
         }
         /// <summary>
         /// Returns true only when the file exists at the target after the download. Any exception

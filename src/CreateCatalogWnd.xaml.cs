@@ -322,8 +322,7 @@ namespace TorraLix
         /// <returns></returns>
         private List<DrawFrame> initDrawFrameTemplateTable()
         {
-            List<DrawFrame> list = GetDrawFrameList();
-            return list;
+            return GetDrawFrameList();
         }
 
         /// <summary>
@@ -531,11 +530,8 @@ namespace TorraLix
         /// <returns></returns>
         private List<CatalogKeySort> LoadCatalogKeySort(string specialtyCode)
         {
-            List<CatalogKeySort> ret = new List<CatalogKeySort>();
             DrawFrameModel model = new DrawFrameModel();
-            ret = model.GetCatalogKeySortList(specialtyCode);
-
-            return ret;
+            return model.GetCatalogKeySortList(specialtyCode);
         }
 
         /// <summary>
@@ -1178,9 +1174,7 @@ namespace TorraLix
         {
             try
             {
-                DrawFrame ret = null;
-                ret = (DrawFrame)drawFramecomboBox.SelectedItem;
-                return ret;
+                return (DrawFrame)drawFramecomboBox.SelectedItem;
             }
             catch (System.Net.WebException webex)
             {

@@ -63,9 +63,7 @@ namespace TorraLix
         {
             try
             {
-                string fileName = newFileNameEidt.Text;
-                fileName = CommonUtil.objToStr(fileName).Trim();
-                return fileName;
+                return CommonUtil.objToStr(newFileNameEidt.Text).Trim();
             }
             catch (System.Net.WebException ex)
             {
